@@ -1,0 +1,11 @@
+using IxroVio.Data;
+
+namespace IxroVio.Forms.DateGridView
+{
+    public class GridVewClass
+    {
+        public GridVewClass()
+        {
+        }
+    }
+}

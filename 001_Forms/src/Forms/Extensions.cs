@@ -1,0 +1,13 @@
+using IxroVio.Data;
+
+namespace IxroVio.Forms
+{
+    public static class Extensions
+    {
+        public static string ToShort(this string str,int x=25)
+        {
+            if (str.Length > x) return str.Substring(0, x - 1);
+            return str;
+        }
+    }
+}

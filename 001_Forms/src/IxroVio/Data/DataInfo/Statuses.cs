@@ -1,0 +1,11 @@
+using DocumentFormat.OpenXml.Text;
+using IxroVio.Helpers;
+using Newtonsoft.Json.Linq;
+
+
+namespace IxroVio.Data.DataInfo
+{
+    class Statuses
+    {
+    }
+}

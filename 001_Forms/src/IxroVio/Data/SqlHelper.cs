@@ -1,0 +1,6 @@
+namespace IxroVio.Data
+{
+    public class SqlHelper
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace IxroVio.Data
+{
+    public class MessageStrategy
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using System.IO;
+
+namespace IxroVio.Connection
+{
+    public enum MultiParamType
+    {
+        File,
+        Field
+    }
+}

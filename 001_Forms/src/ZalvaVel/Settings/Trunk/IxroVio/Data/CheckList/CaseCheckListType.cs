@@ -1,0 +1,13 @@
+using IxroVio.Forms.AdminPanel;
+
+namespace IxroVio.Data.CheckList
+{
+    public enum CaseCheckListType
+    {
+        FromBucket = 0,
+
+        ToBucket = 1,
+
+        Picture = 2
+    }
+}

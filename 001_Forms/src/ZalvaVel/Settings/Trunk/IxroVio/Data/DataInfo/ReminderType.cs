@@ -1,0 +1,7 @@
+namespace IxroVio.Data.DataInfo
+{
+    public enum ReminderType
+    {
+        FilterECD = 0
+    }
+}

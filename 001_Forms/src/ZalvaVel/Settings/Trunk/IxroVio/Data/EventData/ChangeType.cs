@@ -1,0 +1,7 @@
+namespace IxroVio.Data.EventData
+{
+    public enum ChangeType
+    {
+        Status, Assigenment, Order
+    }
+}

@@ -1,0 +1,8 @@
+namespace IxroVio.Data.PAYROLL
+{
+    public enum PayRollStatus
+    {
+        CREATED = 0,
+        PAYED = 5
+    }
+}

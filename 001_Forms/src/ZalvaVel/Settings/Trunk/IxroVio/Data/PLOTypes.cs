@@ -1,0 +1,8 @@
+namespace IxroVio.Data
+{
+    public interface PLOTypes
+    {
+        string GetCode();
+    }
+  
+}

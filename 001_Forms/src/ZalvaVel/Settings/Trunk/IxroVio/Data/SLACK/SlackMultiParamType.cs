@@ -1,0 +1,11 @@
+using System.IO;
+
+namespace IxroVio.Data.SLACK
+{
+    public enum SlackMultiParamType
+    {
+        File,
+        Field,
+        Raw
+    }
+}

@@ -1,0 +1,9 @@
+namespace IxroVio.Forms.CaseControls.MiniForms
+{
+    public enum CasePartRowType
+    {
+        PartRow = 0,
+        ScheduledRow = 1,
+        Unknown = 2,
+    }
+}

@@ -1,0 +1,8 @@
+namespace IxroVio.Forms.Schedule.GridView
+{
+    public enum FilterPadType
+    {
+        Color = 0,
+        Choose = 1
+    }
+}

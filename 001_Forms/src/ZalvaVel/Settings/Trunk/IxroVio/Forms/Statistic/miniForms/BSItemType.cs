@@ -1,0 +1,9 @@
+namespace IxroVio.Forms.Statistic.miniForms
+{
+  public enum BSItemType
+    {
+        Insurance = 0,
+        Case = 1
+
+    }
+}

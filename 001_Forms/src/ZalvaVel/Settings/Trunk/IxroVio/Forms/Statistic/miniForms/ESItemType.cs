@@ -1,0 +1,9 @@
+namespace IxroVio.Forms.Statistic.miniForms
+{
+    public enum ESItemType
+    {
+        Case = 0,
+        Line = 1
+
+    }
+}

@@ -1,0 +1,7 @@
+namespace IxroVio.Forms.Statistic.miniForms
+{
+    public enum WorkTimeRowType
+    {
+        Item, User, DateItem
+    }
+}

@@ -1,0 +1,7 @@
+namespace IxroVio.Helpers
+{
+    public enum FolderItemType {
+
+       File = 1, Folder = 0
+    }
+}
