@@ -121,8 +121,8 @@ namespace IxroVioServer
             return 0;
         }
 
-        // a number as the client's Value<int>/Value<decimal> read it: integral values as integers
-        public static JValue NumVal(string s) { double d = Num(s); return d == Math.Floor(d) && Math.Abs(d) < 9e15 ? new JValue((long)d) : new JValue(d); }
+        // a number as the client's Value<int>/Value<decimal> read it: integral values as integers (True/False stay booleans)
+        public static JValue NumVal(string s) { if (bool.TryParse((s ?? "").Trim(), out bool b)) return new JValue(b); double d = Num(s); return d == Math.Floor(d) && Math.Abs(d) < 9e15 ? new JValue((long)d) : new JValue(d); }
 
         public static bool Same(JToken t, object v) => t != null && Str(t) == Convert.ToString(v, System.Globalization.CultureInfo.InvariantCulture);
 
