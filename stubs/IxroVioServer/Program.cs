@@ -268,7 +268,7 @@ namespace IxroVioServer
             return s;
         }
 
-        // first start: one user and one company from the settings, and the seeded statuses
+        // first start: one user and one company from the settings
         void Seed()
         {
             if (!db.All("users").Any())
@@ -287,8 +287,10 @@ namespace IxroVioServer
                     ["company"] = Json.Str(settings["company"]),
                     ["company_type"] = Json.Long(settings["company_type"]),
                 });
-            if (!db.All("statuses").Any() && settings["statuses"] is JArray st)
-                foreach (var s in st) db.Add("statuses", (JObject)s.DeepClone());
+            // company configuration that no action writes, seeded from settings.json where it has it
+            foreach (var coll in new[] { "statuses", "status_params", "note_types", "staitments", "prec_list", "sms_templates" })
+                if (!db.All(coll).Any() && settings[coll] is JArray seed)
+                    foreach (var s in seed.OfType<JObject>()) db.Add(coll, (JObject)s.DeepClone());
         }
     }
 }
