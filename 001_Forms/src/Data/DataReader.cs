@@ -1,6 +1,5 @@
 using IxroVio.Connection;
 using IxroVio.Data.EstimateRules;
-using IxroVio.Data.Payments;
 using IxroVio.Data.Reports;
 using IxroVio.Forms.Controls;
 using IxroVio.Helpers;

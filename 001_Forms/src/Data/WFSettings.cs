@@ -1,5 +1,4 @@
 using IxroVio.Data.DataInfo;
-using IxroVio.Sources.repair_order;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,7 @@ using IxroVio.Connection;
 
 namespace IxroVio.Data
 {
-    public class DataReader
+    public partial class DataReader
     {
 
         public static async void GetEstLineRules()

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using IxroVio.Connection;
-using IxroVio.Data.AccountingInvoice;
 using IxroVio.Data.GMapData;
 using IxroVio.Data.PAYROLL;
 using IxroVio.EvenManager;

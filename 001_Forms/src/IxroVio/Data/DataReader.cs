@@ -2,7 +2,6 @@ using IxroVio.Connection;
 using IxroVio.Data.PAYROLL;
 using IxroVio.EvenManager;
 using IxroVio.Helpers;
-using EvisBusiness.Payroll;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

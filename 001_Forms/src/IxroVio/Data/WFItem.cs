@@ -506,8 +506,8 @@ namespace IxroVio.Data
 				}
 				if (!isfind)
 				{
-					dynamic b = new bf<long, int, int>(Envelope_id, p.type, p.user_id);
-					WFEventManager.Event(this, Events.bestest, JsonConvert.SerializeObject(b, Formatting.Indented));
+					dynamic b = new Tuple<long, int, int>(Envelope_id, p.type, p.user_id);
+					WFEventManager.Event(this, Events.SetCheckedBTEst, JsonConvert.SerializeObject(b, Formatting.Indented));
 
 				}
 			}
@@ -824,7 +824,7 @@ namespace IxroVio.Data
 		}
 		public DateTime GetDropdate()
 		{
-			var dd = DefaultData.Instance.GetWfItemParams(Envelope_id).FirstOrDefault(i => i.envelope_id == Envelope_id && i.param == "drop_date");
+			var dd = DefaultData.Instance.GetWFitemParam(Envelope_id).FirstOrDefault(i => i.envelope_id == Envelope_id && i.param == "drop_date");
 			if (dd != null && DateTime.TryParse(dd.value, out DateTime dt))
 			{
 				return dt;

@@ -40,7 +40,7 @@ namespace IxroVio.Helpers
                 var arr = JToken.Parse(param);
                 foreach (var item in arr)
                 {
-                    total += Helpers.JSONHelper.GetDouble(item["price"]);
+                    total += JSONHelper.GetDouble(item["price"]);
                 }
                 if (withTax)
                 {
@@ -59,7 +59,7 @@ namespace IxroVio.Helpers
                 var arr = JToken.Parse(param);
                 foreach (var item in arr)
                 {
-                    total += Helpers.JSONHelper.GetDouble(item["price"]);
+                    total += JSONHelper.GetDouble(item["price"]);
                 }
                 if (withTax)
                 {
@@ -105,7 +105,7 @@ namespace IxroVio.Helpers
             var l3 = l2.Where(i => i.labor_type.ToUpper().Trim() == value.labor_type.ToUpper().Trim()).ToList();
             foreach (var esl in l3.ToList())
             {
-                if (esl.status == (int)PayRollStatus.PAID)
+                if (esl.status == (int)PayRollStatus.PAYED)
                 {
                     less_hours += esl.hours;
                 }
@@ -311,9 +311,9 @@ namespace IxroVio.Helpers
                 var data = JObject.Parse(value);
                 foreach(var l in data["List"])
                 {
-                    if(Helpers.JSONHelper.GetString(l["LaborType"]).ToUpper().Trim() == lab.ToUpper().Trim())
+                    if(JSONHelper.GetString(l["LaborType"]).ToUpper().Trim() == lab.ToUpper().Trim())
                     {
-                        ret = Helpers.JSONHelper.GetDouble(l["LaborRate"]);
+                        ret = JSONHelper.GetDouble(l["LaborRate"]);
                         break;
                     }
                 }

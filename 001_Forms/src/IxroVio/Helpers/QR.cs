@@ -16,9 +16,9 @@ namespace IxroVio.Helpers
             Bitmap qrBit = null;
             try
             {
-                var writer = new BarcodeWriter
+                var writer = new BarcodeWriter<Bitmap>
                 {
-                    Format = BarcodeFormat.QR_CODE
+                    Format = BarcodeFormat.QR_CODE, Renderer = new BitmapRenderer()
                 };
                 writer.Options.Height = 400;
                 writer.Options.Width = 400;

@@ -2,7 +2,6 @@ using IxroVio.Connection;
 using IxroVio.Connection.PartSystems;
 using IxroVio.EvenManager;
 using IxroVio.Helpers;
-using GMap.NET;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

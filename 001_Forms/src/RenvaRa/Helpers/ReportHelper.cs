@@ -1,5 +1,6 @@
 using IxroVio.Data;
 using IxroVio.Data.Reports;
+using DataInfo = IxroVio.Data.DataInfo;
 using System;
 using System.Collections.Generic;
 using System.Linq;

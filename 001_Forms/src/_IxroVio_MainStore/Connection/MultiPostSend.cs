@@ -1,4 +1,3 @@
-using Accord.Video.FFMPEG;
 using IxroVio.Data;
 using IxroVio.Forms;
 using System;
@@ -23,7 +22,7 @@ namespace IxroVio.Connection
         public byte[] fileresp;
         public string tempFname = "temp";
         public string act = "no action";
-        public void AddParam(string name,string value,MultiParamType type,byte[] cont = null)
+        public void AddParam(string name,string value,MultiParamType type = MultiParamType.Field,byte[] cont = null)
         {
             try
             {

@@ -1,4 +1,3 @@
-using IxroVio.Resources;
 using System;
 using System.Windows;
 

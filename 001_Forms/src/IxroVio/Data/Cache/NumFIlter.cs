@@ -1,4 +1,3 @@
-using IxroVio.Resources;
 
 namespace IxroVio.Data
 {

@@ -1,4 +1,3 @@
-using DocumentFormat.OpenXml.Text;
 using IxroVio.Helpers;
 using Newtonsoft.Json.Linq;
 

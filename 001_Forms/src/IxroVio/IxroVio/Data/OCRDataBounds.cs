@@ -1,5 +1,4 @@
 using IxroVio.Helpers;
-using IxroVio.Helpers.ToStringConverters;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

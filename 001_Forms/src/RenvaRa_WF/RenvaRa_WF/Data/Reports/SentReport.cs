@@ -1,4 +1,3 @@
-using IxroVio.Models;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

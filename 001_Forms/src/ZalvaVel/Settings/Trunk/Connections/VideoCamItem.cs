@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Threading;
 using System.IO;
 using System.Windows.Media.Imaging;
-using Accord.Video;
 
 namespace Connections
 {

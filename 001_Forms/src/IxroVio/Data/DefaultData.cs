@@ -1,0 +1,354 @@
+using IxroVio.Data.DataInfo;
+using IxroVio.Data.EstimateRules;
+using IxroVio.Data.PAYROLL;
+using IxroVio.Data.Reports;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace IxroVio.Data
+{
+    /// <summary>
+    /// The in-memory cache of what DataReader loads from the server (cases, details, params, parts,
+    /// invoices, payrolls, users, ...) and the server addresses and local folders.
+    /// </summary>
+    public class DefaultData
+    {
+        public static DefaultData _instance;
+        public static DefaultData Instance
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    _instance = new DefaultData();
+                }
+                return _instance;
+            }
+            set
+            {
+                _instance = value;
+            }
+        }
+
+        /// <summary>
+        /// The back-end server; after sign-in SessionInfo.Instance.GetActiveIp().URL
+        /// </summary>
+        public string URI = "http://127.0.0.1:18080";
+        /// <summary>
+        /// The shared service server
+        /// </summary>
+        public string SURI = "http://127.0.0.1:18080/";
+        public string cFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "IxroVio");
+        public string cFolderLog => Path.Combine(cFolder, "Log");
+
+        public List<WFItem> items = new List<WFItem>();
+        public List<WFItem> workItems = new List<WFItem>();
+        public List<WFItemParam> items_params = new List<WFItemParam>();
+        public List<StatUSHistory> h_stat = new List<StatUSHistory>();
+        public List<StatUSHistory> knw_stat = new List<StatUSHistory>();
+        public List<DetailItem> all_details = new List<DetailItem>();
+        public List<DetailItemParam> details_params = new List<DetailItemParam>();
+        public List<CustomDetail> CustomDetails = new List<CustomDetail>();
+        public List<WHPart> parts_list = new List<WHPart>();
+        public List<WHPartParam> parts_param_list = new List<WHPartParam>();
+        public List<WHMaterialItem> wh_materials = new List<WHMaterialItem>();
+        public List<StaitmenInfo> StaitList = new List<StaitmenInfo>();
+        public List<StaitmentItem> StaitListItems = new List<StaitmentItem>();
+        public List<CaseNotes> CaseNotes = new List<CaseNotes>();
+        public List<DMessage> DMeassages = new List<DMessage>();
+        public List<EstMEssage> est_messages = new List<EstMEssage>();
+        public List<IReportException> ReportExceptions = new List<IReportException>();
+        public List<PayRollException> pex_items = new List<PayRollException>();
+        public List<PayRollItem> payroll_items = new List<PayRollItem>();
+        public List<WHInvoice> whInvoices = new List<WHInvoice>();
+        public List<InvoicePic> InvPiclist = new List<InvoicePic>();
+        public List<EstCasePayment> payments = new List<EstCasePayment>();
+        public List<RentalCar> rentals = new List<RentalCar>();
+        public List<UsersParam> users_params = new List<UsersParam>();
+        public List<EstLineRule> EstLineRules = new List<EstLineRule>();
+        public List<EstLineRuleTpl> EstLineRuleTpls = new List<EstLineRuleTpl>();
+        public List<Persons> users = new List<Persons>();
+        public List<Persons> estim = new List<Persons>();
+        public List<Persons> bodytech = new List<Persons>();
+        public List<Persons> painters = new List<Persons>();
+        public List<Persons> auditors = new List<Persons>();
+        public List<InsuranceInfo> Insurances = new List<InsuranceInfo>();
+        public List<OperationTypes> OperationTypes = new List<OperationTypes>();
+        public List<ZeroLaborException> ZeroLaborExceptions = new List<ZeroLaborException>();
+        public List<int> CompleteStatuses = new List<int>();
+        public ListStat StatList = new ListStat();
+
+        public LaborPayment DefaultLaborPay => WFSettings.Instance.DefaultLaborPay;
+
+        public bool GetItem(long envelope_id, out WFItem item, bool work = false, bool load_details = true)
+        {
+            item = items.FirstOrDefault(i => i.Envelope_id == envelope_id);
+            if (item == null && work)
+            {
+                item = workItems.FirstOrDefault(i => i.Envelope_id == envelope_id);
+            }
+            if (item != null && load_details && item.det_list.Count == 0)
+            {
+                item.det_list = GetDetails(envelope_id);
+            }
+            return item != null;
+        }
+
+        public List<DetailItem> GetDetails(long envelope_id)
+        {
+            var list = all_details.Where(i => i.envelope_id == envelope_id).ToList();
+            foreach (var d in list)
+            {
+                d.param = details_params.Where(i => i.envelope_id == envelope_id && i.db_reference == d.db_reference).ToList();
+            }
+            return list;
+        }
+
+        public List<WFItemParam> GetWFitemParam(long envelope_id)
+        {
+            return items_params.Where(i => i.envelope_id == envelope_id).ToList();
+        }
+
+        public void SetCaseParam(long envelope_id, string param, string value)
+        {
+            var p = items_params.FirstOrDefault(i => i.envelope_id == envelope_id && i.param == param);
+            if (p == null)
+            {
+                items_params.Add(new WFItemParam() { envelope_id = envelope_id, param = param, value = value });
+            }
+            else
+            {
+                p.value = value;
+            }
+        }
+
+        public List<WHPart> GetParts(long envelope_id)
+        {
+            return parts_list.Where(i => i.envelope_id == envelope_id).ToList();
+        }
+
+        public List<StaitmentItem> GetStaits(long envelope_id)
+        {
+            return StaitListItems.Where(i => i.envelope_id == envelope_id).ToList();
+        }
+
+        public List<CaseNotes> GetCaseNotes(long envelope_id)
+        {
+            return CaseNotes.Where(i => i.envelope_id == envelope_id).ToList();
+        }
+
+        /// <summary>
+        /// Marks (or unmarks) a detail line as assigned to a user
+        /// </summary>
+        public void SetAssignUserTODetail(long envelope_id, int user_id, int db_reference, bool isChecked)
+        {
+            var p = details_params.FirstOrDefault(i => i.envelope_id == envelope_id && i.db_reference == db_reference && i.param == "assigned_user");
+            if (!isChecked)
+            {
+                if (p != null && p.value == user_id.ToString())
+                {
+                    details_params.Remove(p);
+                }
+                return;
+            }
+            if (p == null)
+            {
+                details_params.Add(new DetailItemParam() { envelope_id = envelope_id, db_reference = db_reference, param = "assigned_user", value = user_id.ToString() });
+            }
+            else
+            {
+                p.value = user_id.ToString();
+            }
+        }
+
+        public void DeleteEstLine(long envelope_id, int db_reference, int est_type)
+        {
+            all_details.RemoveAll(i => i.envelope_id == envelope_id && i.db_reference == db_reference && i.est_type == est_type);
+        }
+
+        public void SetEstSystem(long envelope_id, string system)
+        {
+            if (GetItem(envelope_id, out WFItem item, true, false))
+            {
+                item.EstSystem = system;
+            }
+        }
+
+        /// <summary>
+        /// Takes a case's full data (ReadAddItems) into the cache in place of what it held for that case
+        /// </summary>
+        public void AddCaseDet(long envelope_id, AddData data)
+        {
+            all_details.RemoveAll(i => i.envelope_id == envelope_id);
+            all_details.AddRange(data.dlist);
+            details_params.RemoveAll(i => i.envelope_id == envelope_id);
+            details_params.AddRange(data.dplist);
+            items_params.RemoveAll(i => i.envelope_id == envelope_id);
+            items_params.AddRange(data.case_params);
+            parts_list.RemoveAll(i => i.envelope_id == envelope_id);
+            parts_list.AddRange(data.parts);
+            whInvoices.RemoveAll(i => i.envelope_id == envelope_id);
+            whInvoices.AddRange(data.invoices);
+            payments.RemoveAll(i => i.envelope_id == envelope_id);
+            payments.AddRange(data.payments);
+            UpdatePayrolls(data.payroll);
+        }
+
+        public void SetPartParam()
+        {
+            foreach (var part in parts_list)
+            {
+                part.Param = parts_param_list.Where(i => i.part_id == part.id).ToList();
+            }
+        }
+
+        public void UpdateWhParts(List<WHMaterialItem> list)
+        {
+            wh_materials = list;
+        }
+
+        /// <summary>
+        /// Store materials whose part number is the OEM or the alternative number
+        /// </summary>
+        public int GetSimilarWHPart(string oem, out List<WHMaterialItem> found, string alt = "")
+        {
+            string o = (oem ?? "").Trim().ToUpper();
+            string a = (alt ?? "").Trim().ToUpper();
+            found = wh_materials.Where(i => !string.IsNullOrEmpty(i.ref_num)
+                && ((o != "" && i.ref_num.Trim().ToUpper() == o) || (a != "" && i.ref_num.Trim().ToUpper() == a))
+                && i.qty > 0).ToList();
+            return found.Count;
+        }
+
+        public bool CheckZeroLaborException(string description, string operation, int ins_id)
+        {
+            return ZeroLaborExceptions.Any(i => i.operation == operation
+                && (i.ins_id == -1 || i.ins_id == ins_id)
+                && !string.IsNullOrEmpty(i.name) && (description ?? "").ToUpper().Contains(i.name.ToUpper()));
+        }
+
+        /// <summary>
+        /// True when an invoice of the case was saved with a part price difference
+        /// </summary>
+        public bool GetPPDStatus(long envelope_id)
+        {
+            return whInvoices.Where(i => i.envelope_id == envelope_id)
+                .Any(i => i.Params.Any(p => p.param == "part_price_difference" && p.value.ToLower() == "true"));
+        }
+
+        public void SetInvParam(WHInvoiceParam param)
+        {
+            var inv = whInvoices.FirstOrDefault(i => i.id == param.invoice_id);
+            if (inv == null) return;
+            var p = inv.Params.FirstOrDefault(i => i.param == param.param);
+            if (p == null)
+            {
+                inv.Params.Add(param);
+            }
+            else
+            {
+                p.value = param.value;
+            }
+        }
+
+        public void DelInvParam(WHInvoiceParam param)
+        {
+            var inv = whInvoices.FirstOrDefault(i => i.id == param.invoice_id);
+            inv?.Params.RemoveAll(i => i.param == param.param);
+        }
+
+        public void UpdateInvPics(List<InvoicePic> list)
+        {
+            foreach (var pic in list)
+            {
+                InvPiclist.RemoveAll(i => i.id == pic.id);
+                InvPiclist.Add(pic);
+            }
+        }
+
+        public void AddPaymnet(EstCasePayment payment)
+        {
+            payments.RemoveAll(i => i.id == payment.id);
+            payments.Add(payment);
+        }
+
+        public void AddPayRollItem(PayRollItem item)
+        {
+            payroll_items.RemoveAll(i => i.id == item.id);
+            payroll_items.Add(item);
+        }
+
+        public void UpdatePayrolls(List<PayRollItem> list)
+        {
+            foreach (var item in list)
+            {
+                AddPayRollItem(item);
+            }
+        }
+
+        public void DelPex(PayRollException item)
+        {
+            pex_items.RemoveAll(i => i.id == item.id);
+        }
+
+        public void DelRepex(ReportExceptionItem item)
+        {
+            ReportExceptions.RemoveAll(i => i is ReportExceptionItem r && r.id == item.id);
+        }
+
+        public void SetUserParams(UsersParam p)
+        {
+            users_params.RemoveAll(i => i.user_id == p.user_id && i.param == p.param);
+            users_params.Add(p);
+        }
+
+        public async Task AddEstMessages(List<EstMEssage> list)
+        {
+            await Task.Run(() =>
+            {
+                lock (est_messages)
+                {
+                    foreach (var m in list)
+                    {
+                        est_messages.RemoveAll(i => i.id == m.id);
+                        est_messages.Add(m);
+                    }
+                }
+            });
+        }
+
+        /// <summary>
+        /// The case with the same claim number, 0 when none
+        /// </summary>
+        public long FindSaneClaim(string claim)
+        {
+            if (string.IsNullOrWhiteSpace(claim)) return 0;
+            var item = items.FirstOrDefault(i => (i.claim ?? "").Trim().ToUpper() == claim.Trim().ToUpper());
+            return item == null ? 0 : item.Envelope_id;
+        }
+
+        /// <summary>
+        /// The users who are none of the estimators, body techs, painters and auditors
+        /// </summary>
+        public List<Persons> GetOtherUser()
+        {
+            var grouped = estim.Concat(bodytech).Concat(painters).Concat(auditors).Select(i => i.user_id).ToList();
+            return users.Where(i => !grouped.Contains(i.user_id)).ToList();
+        }
+
+        public string GetNameOfUser(int user_id)
+        {
+            var p = users.FirstOrDefault(i => i.user_id == user_id);
+            return p == null ? "" : ((p.name ?? "") + " " + (p.lname ?? "")).Trim();
+        }
+
+        public string GetInsName(int ins_id)
+        {
+            var ins = Insurances.FirstOrDefault(i => i.id == ins_id);
+            return ins == null ? "" : ins.name;
+        }
+    }
+}

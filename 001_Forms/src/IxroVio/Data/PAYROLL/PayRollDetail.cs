@@ -1,0 +1,43 @@
+using IxroVio.Helpers;
+using Newtonsoft.Json.Linq;
+
+namespace IxroVio.Data.PAYROLL
+{
+    /// <summary>
+    /// An estimate line that a payroll line pays for
+    /// </summary>
+    public class PayRollDetail
+    {
+        public int id { get; set; }
+        public int roll_id { get; set; }
+        public long envelope_id { get; set; }
+        public int db_reference { get; set; }
+        public string line_description { get; set; } = "";
+        public string labor_type { get; set; } = "";
+        public decimal hours { get; set; }
+
+        public PayRollDetail()
+        {
+        }
+
+        public PayRollDetail(JToken j)
+        {
+            id = JSONHelper.GetInt(j["id"]);
+            roll_id = JSONHelper.GetInt(j["roll_id"]);
+            envelope_id = JSONHelper.GetLong(j["envelope_id"]);
+            db_reference = JSONHelper.GetInt(j["db_reference"]);
+            line_description = JSONHelper.GetString(j["line_description"]);
+            labor_type = JSONHelper.GetString(j["labor_type"]);
+            hours = JSONHelper.GetDecimal(j["hours"]);
+        }
+
+        public PayRollDetail(DetailItem d)
+        {
+            envelope_id = d.envelope_id;
+            db_reference = d.db_reference;
+            line_description = d.line_description;
+            labor_type = (d.labor_type ?? "").Trim().ToUpper();
+            hours = d.mod_db_hours > 0 ? d.mod_db_hours : d.db_hours;
+        }
+    }
+}
