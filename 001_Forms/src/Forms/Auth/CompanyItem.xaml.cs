@@ -1,4 +1,3 @@
-using IxroVio.Api.Models.ModelsCust;
 using Newtonsoft.Json;
 using System.Windows;
 using System.Windows.Controls;

@@ -18,6 +18,74 @@ namespace IxroVio.Data
     /// </summary>
     public partial class DataReader
     {
+        /// <summary>
+        /// Signs in at the server: SessionInfo gets the user and the companies they may work in, each
+        /// with its server. Returns null, else what went wrong
+        /// </summary>
+        public static async Task<string> SignIn(string login, string pass)
+        {
+            try
+            {
+                MultiPostSend p = new MultiPostSend();
+                p.AddParam("action", "login");
+                p.AddParam("login", login);
+                p.AddParam("password", pass);
+                JObject json = JObject.Parse(await p.GetResp(DefaultData._instance.URI + "/"));
+                if (JSONHelper.GetString(json["status"]) != "ok")
+                {
+                    return JSONHelper.GetString(json["error"]);
+                }
+                var res = json["result"];
+                var s = SessionInfo.Instance;
+                s.user_id = res["user_id"].Value<int>();
+                s.Name = JSONHelper.GetString(res["name"]);
+                s.login = login;
+                s.pass = pass;
+                s.Session = JSONHelper.GetString(res["session"]);
+                s.XUSERToken = JSONHelper.GetString(res["token"]);
+                s.companies.Clear();
+                foreach (var c in res["companies"])
+                {
+                    var company = new UserCompanyData()
+                    {
+                        company_id = c["company_id"].Value<int>(),
+                        company_type = c["company_type"].Value<int>(),
+                        userRoles = c["roles"].ToObject<List<int>>(),
+                        XSERVERToken = JSONHelper.GetString(c["stoken"])
+                    };
+                    company.ipList.Add(new DCListItem()
+                    {
+                        company = JSONHelper.GetString(c["company"]),
+                        company_id = company.company_id,
+                        stoken = company.XSERVERToken,
+                        ip = JSONHelper.GetString(c["ip"]),
+                        port = c["port"].Value<int>(),
+                        isChecked = true
+                    });
+                    s.companies.Add(company);
+                }
+                return null;
+            }
+            catch (Exception e)
+            {
+                Logger.LightSave(e);
+                return e.Message;
+            }
+        }
+
+        /// <summary>
+        /// Makes one of the signed-in user's companies the active one: its roles, and its server as URI
+        /// </summary>
+        public static void SetCompany(int company_id)
+        {
+            var s = SessionInfo.Instance;
+            var c = s.GetCompany(company_id);
+            s.company_id = c.company_id;
+            s.company_type = c.company_type;
+            s.roles = c.userRoles;
+            DefaultData.Instance.URI = s.GetActiveIp().URL;
+        }
+
         public static List<Persons> GetBtEst(JToken j) => JSONHelper.GetBtEst(j);
 
         public static Task<List<WFItem>> ReadOneItem(long env_id) => OldReadItemsEdit(env_id);

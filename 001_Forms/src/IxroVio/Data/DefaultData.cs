@@ -125,6 +125,29 @@ namespace IxroVio.Data
             }
         }
 
+        public bool GetCaseParam(long envelope_id, string param, out string value)
+        {
+            var p = items_params.FirstOrDefault(i => i.envelope_id == envelope_id && i.param == param);
+            value = p == null ? "" : p.value;
+            return p != null;
+        }
+
+        /// <summary>
+        /// Marks a part line as cut in (or not) in the cache, as DataReader.SetCutInParam does on the server
+        /// </summary>
+        public Task SetCutIn(DetailItem det, bool cut_in)
+        {
+            var p = det.param.FirstOrDefault(i => i.param == "cut_in");
+            if (p == null)
+            {
+                p = new DetailItemParam() { envelope_id = det.envelope_id, db_reference = det.db_reference, param = "cut_in" };
+                det.param.Add(p);
+                details_params.Add(p);
+            }
+            p.value = cut_in.ToString();
+            return Task.CompletedTask;
+        }
+
         public List<WHPart> GetParts(long envelope_id)
         {
             return parts_list.Where(i => i.envelope_id == envelope_id).ToList();
@@ -337,6 +360,14 @@ namespace IxroVio.Data
         {
             var grouped = estim.Concat(bodytech).Concat(painters).Concat(auditors).Select(i => i.user_id).ToList();
             return users.Where(i => !grouped.Contains(i.user_id)).ToList();
+        }
+
+        /// <summary>
+        /// The company's users; only_active leaves out the disabled ones
+        /// </summary>
+        public List<Persons> GetUsers(bool only_active)
+        {
+            return users.Where(i => !only_active || !i.disabled).ToList();
         }
 
         public string GetNameOfUser(int user_id)

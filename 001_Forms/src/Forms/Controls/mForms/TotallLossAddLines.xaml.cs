@@ -1,7 +1,4 @@
 using IxroVio.Data;
-using IxroVio.Forms.Controls.Subscribe;
-using IxroVio.Forms.Device;
-using IxroVio.Forms.Modals;
 using IxroVio.Helpers;
 using Microsoft.Win32;
 using Newtonsoft.Json;

@@ -1,9 +1,5 @@
 #pragma warning disable CS0105
-using IxroVio.Forms.Controls.Forms.Notes;
 using IxroVio.Forms.Controls.mForms.Notes;
-using IxroVio.Infrastructure;
-using IxroVio.Service;
-using IxroVio.ServicesWork;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,0 +1,26 @@
+using System.Windows;
+using System.Windows.Media;
+
+namespace IxroVio.Helpers
+{
+    public static class ControlHelper
+    {
+        public static SolidColorBrush ToBrush(string HexColorString)
+        {
+            return Data.Extensions.ToBrushColor(HexColorString);
+        }
+
+        /// <summary>
+        /// The int in the Tag of a list's item (a Label or ComboBoxItem), 0 when it has none
+        /// </summary>
+        public static int GetIntTag(object item)
+        {
+            int tag = 0;
+            if (item is FrameworkElement fe && fe.Tag != null)
+            {
+                int.TryParse(fe.Tag.ToString(), out tag);
+            }
+            return tag;
+        }
+    }
+}

@@ -1,0 +1,77 @@
+using IxroVio.Data;
+using IxroVio.Forms;
+using IxroVio.Forms.Auth;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+
+namespace IxroVio
+{
+    /// <summary>
+    /// The main window: the menu of MenuButtons, the company choice after sign-in, and the area screens
+    /// </summary>
+    public partial class MainWindow : Window
+    {
+        public static bool msg_show_now = false;
+        public static bool sms_show_now = false;
+        public static bool call_show_now = false;
+
+        public MainWindow()
+        {
+            InitializeComponent();
+            foreach (MenuButtons mb in Enum.GetValues(typeof(MenuButtons)))
+            {
+                Button btn = new Button { Content = mb.ToString(), Tag = mb, Height = 36, Margin = new Thickness(4, 4, 4, 0) };
+                btn.Click += MenuBtn_Click;
+                MenuPanel.Children.Add(btn);
+            }
+            MenuPanel.IsEnabled = false;
+            ShowCompanies();
+        }
+
+        /// <summary>
+        /// Lights the place of new calls or SMS while they wait to be shown
+        /// </summary>
+        public static void SetColorBoolPlace(Panel place, bool show_now)
+        {
+            place.Background = show_now ? new SolidColorBrush(Color.FromRgb(0xE0, 0x43, 0x43)) : Brushes.Transparent;
+        }
+
+        private void ShowCompanies()
+        {
+            CompanyPanel.Children.Clear();
+            foreach (var c in SessionInfo.Instance.companies)
+            {
+                string name = c.ipList.Count > 0 ? c.ipList[0].company : c.company_id.ToString();
+                CompanyPanel.Children.Add(new CompanyItem(c.company_id, name) { cSet = SetCompany });
+            }
+            CompanyPanel.Visibility = Visibility.Visible;
+            if (CompanyPanel.Children.Count == 1)
+            {
+                ((CompanyItem)CompanyPanel.Children[0]).ForceClick();
+            }
+        }
+
+        private async void SetCompany(object sender, object data)
+        {
+            DataReader.SetCompany((int)data);
+            CompanyPanel.Visibility = Visibility.Collapsed;
+            lbUser.Content = SessionInfo.Instance.Name + " - " + ((CompanyItem)sender).CName.Content;
+            await DataReader.ReadCompanyParams();
+            await DataReader.ReadStatusConfig();
+            await DataReader.ReadItems();
+            MenuPanel.IsEnabled = true;
+        }
+
+        private void MenuBtn_Click(object sender, RoutedEventArgs e)
+        {
+            switch ((MenuButtons)((Button)sender).Tag)
+            {
+                // each area's first screen opens here as that area comes into the build
+                default:
+                    break;
+            }
+        }
+    }
+}
