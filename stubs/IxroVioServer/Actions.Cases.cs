@@ -21,31 +21,45 @@ namespace IxroVioServer
             RegisterWarehouse();
             RegisterPayroll();
             RegisterMisc();
+            RegisterLoad();
         }
 
         void RegisterCases()
         {
-            // sign-in stand-in: the user and company come from the store (seeded from settings.json)
+            // sign-in stand-in: a user of the store (the ones mob_readconf lists) with that login and password;
+            // the answer carries what SessionInfo holds: the user, roles, role actions, tokens and the companies
+            // with their servers (ipList, this server) and server tokens
             Map("login", r =>
             {
-                if (r["login"] != Json.Str(settings["login"]) || r["password"] != Json.Str(settings["password"]))
-                    return Err("Wrong login or password");
-                var user = db.Find("users", "login", r["login"]) ?? db.All("users").OfType<JObject>().First();
-                var companies = new JArray(db.All("companies").OfType<JObject>().Select(c => new JObject
+                var user = db.Where("users", u => r["login"] != "" && Json.Str(u["login"]) == r["login"] && Json.Str(u["password"]) == r["password"]).FirstOrDefault();
+                if (user == null || Json.Bool(user["disabled"])) return Err("Wrong login or password");
+                var companies = new JArray(db.All("companies").OfType<JObject>().Select(c =>
                 {
-                    ["company_id"] = c["company_id"],
-                    ["company"] = c["company"],
-                    ["company_type"] = c["company_type"],
-                    ["roles"] = user["roles"]?.DeepClone() ?? new JArray(),
-                    ["stoken"] = Token(),
-                    ["ip"] = "127.0.0.1",
-                    ["port"] = port,
+                    string stoken = Token();
+                    return new JObject
+                    {
+                        ["company_id"] = c["company_id"],
+                        ["company_type"] = c["company_type"],
+                        ["userRoles"] = user["roles"].DeepClone(),
+                        ["XSERVERToken"] = stoken,
+                        ["ipList"] = new JArray(new JObject
+                        {
+                            ["url"] = $"http://127.0.0.1:{port}", ["company"] = c["company"], ["company_id"] = c["company_id"],
+                            ["stoken"] = stoken, ["ip"] = "127.0.0.1", ["port"] = port, ["isChecked"] = true,
+                        }),
+                    };
                 }));
+                var own = db.Find("companies", "company_id", Json.Long(user["company_id"])) ?? db.All("companies").OfType<JObject>().First();
                 return Ok(new JObject
                 {
                     ["user_id"] = user["user_id"],
                     ["name"] = user["name"],
                     ["login"] = user["login"],
+                    ["company_id"] = own["company_id"],
+                    ["company_type"] = own["company_type"],
+                    ["roles"] = user["roles"].DeepClone(),
+                    ["role_acts"] = user["role_acts"].DeepClone(),
+                    ["def_ins"] = Json.Long(user["def_ins"]),
                     ["session"] = Token(),
                     ["token"] = Token(),
                     ["companies"] = companies,
@@ -82,11 +96,7 @@ namespace IxroVioServer
                 IEnumerable<JObject> list = db.All("cases").OfType<JObject>();
                 if (r.L("one_item") > 0) list = list.Where(c => Json.Long(c["envelope_id"]) == r.L("one_item"));
                 else if (r.Has("ids")) { var ids = Json.Csv(r["ids"]); list = list.Where(c => ids.Contains(Json.Str(c["envelope_id"]))); }
-                else if (r.L("days") > 0)
-                {
-                    var since = DateTime.Now.AddDays(-r.L("days"));
-                    list = list.Where(c => !Json.Bool(c["case_closed"]) || Json.ParseDate(c["transmit_date"]) >= since);
-                }
+                else if (r.L("days") > 0) list = CasesInDays(r.L("days"));
                 return Ok(new JObject { ["data"] = new JArray(list.Select(CaseOut)) });
             });
             // AddNewCase: ["result"]["envelope_id"]
@@ -105,6 +115,7 @@ namespace IxroVioServer
                 var c = Case(r.L("envelope_id"));
                 if (c == null) return Err("case not found");
                 EditCase(c, r);
+                Queue(0, r.L("envelope_id"), "");
                 return Ok(true);
             });
             // GetOwnCaseData: top-level vehicle{...}, contact{...}, est_id; a missing case => error (empty EditData)
@@ -159,6 +170,8 @@ namespace IxroVioServer
                 if (Case(to) == null || Case(from) == null || to == from) return Ok(false);
                 foreach (var coll in CaseColls) foreach (var rec in db.Where(coll, x => Json.Long(x["envelope_id"]) == from)) rec["envelope_id"] = to;
                 db.Remove("cases", c => Json.Long(c["envelope_id"]) == from);
+                Queue(3, from, "");
+                Queue(0, to, "");
                 return Ok(true);
             });
             // CopyCaseData: copy (or, with *_move, move) a case's records of each kind to another case
@@ -228,7 +241,7 @@ namespace IxroVioServer
             var c = Case(r.L("envelope_id"));
             if (c == null) return Err("case not found");
             change(c);
-            db.Dirty = true;
+            Queue(0, r.L("envelope_id"), "");
             return Ok(true);
         }
 
@@ -296,6 +309,7 @@ namespace IxroVioServer
             foreach (var l in CaseLists) c[l] = "";
             db.Add("cases", c);
             AddStatusHistory(c, 0, Json.Long(c["wf_status"]), r.L("case_owner_id"), "case created");
+            Queue(4, env, "");
             return c;
         }
 

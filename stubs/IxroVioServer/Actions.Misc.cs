@@ -17,12 +17,18 @@ namespace IxroVioServer
                 if (Json.TryParse(r["note"]) is not JObject n) return Err("no note");
                 if (Json.ParseDate(n["date"]) <= new DateTime(1900, 1, 1)) n["date"] = Json.Now();
                 if (Json.Long(n["user_id"]) == 0) n["user_id"] = r.L("act_user");
-                return Ok(db.Upsert("notes", n)["id"]);
+                var note = db.Upsert("notes", n);
+                Queue(7, Json.Long(note["envelope_id"]), $"id={note["id"]};");
+                return Ok(note["id"]);
             });
             Map("del_notes", r =>
             {
                 long id = Json.Long((Json.TryParse(r["note"]) as JObject)?["id"]);
-                return Ok(db.Remove("notes", n => Json.Long(n["id"]) == id) > 0 ? id : 0);
+                var note = db.Find("notes", "id", id);
+                if (note == null) return Ok(0);
+                db.Remove("notes", n => n == note);
+                Queue(8, Json.Long(note["envelope_id"]), $"id={id};");
+                return Ok(id);
             });
 
             // customer messages: ReadMessges (zipped): ["result"] list; SendDialogMsg: ["result"] bool, ["mid"], ["err"]
@@ -114,8 +120,8 @@ namespace IxroVioServer
 
             // estimate line rules: GetEstLineRules (zipped): ["result"] list; SaveEstLineRule, SaveEstLineRuleTpl: ["result"]["id"]
             Map("get_line_rules", r => Ok(new JArray(db.All("line_rules"))));
-            Map("save_line_rules", r => SaveOrDelete("line_rules", r, Numbers(r.Fields("del"), "id", "val", "type")));
-            Map("save_line_rule_tpl", r => SaveOrDelete("line_rule_tpls", r, Numbers(r.Fields("del"), "id", "qty", "hours", "price")));
+            Map("save_line_rules", r => { Queue(13, 0, ""); return SaveOrDelete("line_rules", r, Numbers(r.Fields("del"), "id", "val", "type")); });
+            Map("save_line_rule_tpl", r => { Queue(13, 0, ""); return SaveOrDelete("line_rule_tpls", r, Numbers(r.Fields("del"), "id", "qty", "hours", "price")); });
 
             // ReadObjHisory: ["result"]["data"] the changes of one object (grp 3: invoices)
             Map("get_obj_history", r => Ok(new JObject { ["data"] = new JArray(db.Where("obj_history", h => Json.Long(h["type"]) == r.L("grp") && Json.Str(h["obj_id"]) == r["id"])) }));

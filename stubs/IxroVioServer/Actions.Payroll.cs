@@ -170,6 +170,7 @@ namespace IxroVioServer
                 ds.Add(x);
             }
             item["Details"] = ds;
+            Queue(2, Json.Long(item["envelope_id"]), $"id={item["id"]};");
             return item;
         }
 

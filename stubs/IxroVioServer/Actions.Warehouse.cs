@@ -99,6 +99,7 @@ namespace IxroVioServer
                 }
                 inv["Items"] = items;
                 AddObjHistory(3, Json.Long(inv["id"]), r.L("act_user"), r);
+                Queue(1, Json.Long(inv["envelope_id"]), $"id={inv["id"]};");
                 return Ok(StatementsOf(inv, new JObject { ["data"] = inv["id"] }));
             });
             // DeleteInvoice: ["result"]["data"] bool, ["st"], ["staitments"]
@@ -109,6 +110,7 @@ namespace IxroVioServer
                 db.Remove("invoices", i => i == inv);
                 db.Remove("invoice_params", p => Json.Long(p["invoice_id"]) == r.L("id"));
                 AddObjHistory(3, r.L("id"), r.L("user_id"), r);
+                Queue(5, Json.Long(inv["envelope_id"]), $"id={inv["id"]};");
                 return Ok(StatementsOf(inv, new JObject { ["data"] = true }));
             });
             // ReadAllInvoices (all / by_dates sdate..edate): ["result"]["data"]; ReadOneInvoice: ["result"]["data"] [one] or []
@@ -194,7 +196,7 @@ namespace IxroVioServer
             });
 
             // GetSubletVendors -> SubletVendor.ParseJson(answer): ["result"]["vendors"] (with their params),
-            // ["result"]["sublets"] (each with its "vendors"), ["result"]["params"]
+            // ["result"]["sublets"] (each with its "vendors" ids), ["result"]["params"]
             Map("get_sublet_vendors", r =>
             {
                 var links = db.All("sublet_vendor_links").OfType<JObject>().ToList();
@@ -210,7 +212,7 @@ namespace IxroVioServer
                     {
                         var o = (JObject)s.DeepClone();
                         var ids = links.Where(l => Json.Long(l["sublet_id"]) == Json.Long(s["sublet_id"])).Select(l => Json.Long(l["vendor_id"])).ToList();
-                        o["vendors"] = new JArray(db.Where("sublet_vendors", v => ids.Contains(Json.Long(v["vendor_id"]))));
+                        o["vendors"] = new JArray(ids);
                         return o;
                     })),
                     ["params"] = new JArray(db.All("vendor_params")),

@@ -71,6 +71,7 @@ namespace IxroVioServer
         readonly int port;
         readonly Store db;
         readonly JObject settings;
+        readonly Dictionary<string, string> over;
         readonly object gate = new();
         readonly Dictionary<string, Func<Req, JObject>> actions = new();
 
@@ -80,6 +81,7 @@ namespace IxroVioServer
             this.port = port;
             db = new Store(dataDir);
             settings = LoadSettings(over);
+            this.over = over;
             RegisterAll();
             lock (gate) { Seed(); db.Save(); }
         }
@@ -247,6 +249,8 @@ namespace IxroVioServer
             JObject s = File.Exists(f) ? (JObject)Json.Parse(File.ReadAllText(f)) : null;
             if (s == null)
             {
+                // role ids as the client names them: 2 admin, 8 estimator, 23 owner, 30 bookkeeper
+                JArray roles(params int[] ids) => new JArray(ids.Select(i => new JObject { ["role_id"] = i }));
                 s = new JObject
                 {
                     ["login"] = "admin",
@@ -254,13 +258,18 @@ namespace IxroVioServer
                     ["user_name"] = "Administrator",
                     ["company"] = "Body Shop",
                     ["company_type"] = 0,
-                    ["roles"] = new JArray(1, 2),
-                    // first-start seed of the company's case statuses (buckets); edit the store to change them
+                    ["roles"] = new JArray(2, 8),
+                    // role actions (1 case tabs, 2 all buckets, 3 customer messages, 4 add/delete payments)
+                    ["role_acts"] = new JArray(1, 2, 3, 4),
+                    // the staff lists the user is on (1 estimators, 2 body techs, 3 painters, 4 auditors)
+                    ["staff"] = new JArray(1),
+                    // first-start seed of the company's case statuses (buckets), the roles that see and move
+                    // them, and which count as complete; edit the store to change them
                     ["statuses"] = new JArray(
-                        new JObject { ["status_id"] = 1, ["index"] = 1, ["Name"] = "New", ["group"] = 0 },
-                        new JObject { ["status_id"] = 2, ["index"] = 2, ["Name"] = "Estimate", ["group"] = 0 },
-                        new JObject { ["status_id"] = 3, ["index"] = 3, ["Name"] = "In Repair", ["group"] = 1 },
-                        new JObject { ["status_id"] = 4, ["index"] = 4, ["Name"] = "Ready", ["group"] = 2 })
+                        new JObject { ["status_id"] = 1, ["index"] = 1, ["Name"] = "New", ["group"] = 0, ["view_list"] = roles(2, 8), ["move_list"] = roles(2, 8) },
+                        new JObject { ["status_id"] = 2, ["index"] = 2, ["Name"] = "Estimate", ["group"] = 0, ["view_list"] = roles(2, 8), ["move_list"] = roles(2, 8) },
+                        new JObject { ["status_id"] = 3, ["index"] = 3, ["Name"] = "In Repair", ["group"] = 1, ["view_list"] = roles(2, 8), ["move_list"] = roles(2, 8) },
+                        new JObject { ["status_id"] = 4, ["index"] = 4, ["Name"] = "Ready", ["group"] = 2, ["view_list"] = roles(2, 8), ["move_list"] = roles(2, 8), ["complete"] = true })
                 };
                 File.WriteAllText(f, s.ToString());
             }
@@ -268,18 +277,28 @@ namespace IxroVioServer
             return s;
         }
 
-        // first start: one user and one company from the settings
+        // first start: the users (settings "users", else one from login/password/user_name/roles) and one company
         void Seed()
         {
             if (!db.All("users").Any())
-                db.Add("users", new JObject
+            {
+                var users = settings["users"] as JArray ?? new JArray(new JObject
                 {
-                    ["user_id"] = 1,
-                    ["name"] = Json.Str(settings["user_name"]),
-                    ["login"] = Json.Str(settings["login"]),
-                    ["company_id"] = 1,
-                    ["roles"] = settings["roles"]?.DeepClone() ?? new JArray(),
+                    ["name"] = settings["user_name"], ["login"] = settings["login"], ["password"] = settings["password"],
+                    ["roles"] = settings["roles"], ["role_acts"] = settings["role_acts"], ["staff"] = settings["staff"],
                 });
+                foreach (var u in users.OfType<JObject>())
+                {
+                    var rec = (JObject)u.DeepClone();
+                    rec["user_id"] = Json.Long(u["user_id"]) > 0 ? Json.Long(u["user_id"]) : db.NextId("users");
+                    rec["company_id"] = Json.Long(u["company_id"]) > 0 ? Json.Long(u["company_id"]) : 1;
+                    foreach (var k in new[] { "roles", "role_acts", "staff" }) if (rec[k] is not JArray) rec[k] = new JArray();
+                    db.Add("users", rec);
+                }
+            }
+            // --login / --password set the first user's
+            var first = db.All("users").OfType<JObject>().First();
+            foreach (var k in new[] { "login", "password" }) if (over.ContainsKey(k)) { first[k] = over[k]; db.Dirty = true; }
             if (!db.All("companies").Any())
                 db.Add("companies", new JObject
                 {
@@ -288,7 +307,7 @@ namespace IxroVioServer
                     ["company_type"] = Json.Long(settings["company_type"]),
                 });
             // company configuration that no action writes, seeded from settings.json where it has it
-            foreach (var coll in new[] { "statuses", "status_params", "note_types", "staitments", "prec_list", "sms_templates" })
+            foreach (var coll in new[] { "statuses", "status_params", "note_types", "staitments", "prec_list", "sms_templates", "insurances", "operation_types", "zero_labor" })
                 if (!db.All(coll).Any() && settings[coll] is JArray seed)
                     foreach (var s in seed.OfType<JObject>()) db.Add(coll, (JObject)s.DeepClone());
         }
