@@ -43,8 +43,10 @@ namespace IxroVio.Data
         public bool PlaySound { get; set; }
         public int StartDelay { get; set; }
         public string AppFolder { get; set; }
-        public Thickness Thinklles { get; set; }
-        public Thickness FixedThinklles { get; set; }
+        // kept boxed, default 0,0,1000,800, so that the settings (and MultiPostSend, which reads dfc) load without WPF
+        private object thinklles, fixedThinklles;
+        public Thickness Thinklles { get => thinklles is Thickness t ? t : new Thickness(0, 0, 1000, 800); set => thinklles = value; }
+        public Thickness FixedThinklles { get => fixedThinklles is Thickness t ? t : new Thickness(0, 0, 1000, 800); set => fixedThinklles = value; }
         public bool UseFixedThinklles { get; set; }
         public bool CardWideImg { get; set; }
 
@@ -188,20 +190,6 @@ namespace IxroVio.Data
         {
 
             AsteriskInfo = new AsteriskData();
-            Thinklles = new Thickness()
-            {
-                Left = 0,
-                Top = 0,
-                Right = 1000,
-                Bottom = 800,
-            };
-            FixedThinklles = new Thickness()
-            {
-                Left = 0,
-                Top = 0,
-                Right = 1000,
-                Bottom = 800,
-            };
             AppFolder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
             PlaySound = true;
