@@ -69,31 +69,13 @@ namespace IxroVio.Tests
             }
         }
 
-        // sign-in as the start will do it: post `login`, keep the answer in SessionInfo, use the company's server
+        // sign-in as the start does it: DataReader.SignIn fills SessionInfo, SetCompany points URI at the company's server
         private void SignIn(string login, string pass)
         {
-            var p = new MultiPostSend();
-            p.AddParam("action", "login");
-            p.AddParam("login", login);
-            p.AddParam("password", pass);
-            var res = JObject.Parse(p.GetClearResp(DefaultData.Instance.URI + "/").GetAwaiter().GetResult());
-            if ((string)res["status"] != "ok") throw new InvalidOperationException("sign-in failed: " + res);
-            var r = res["result"];
-            var s = SessionInfo.Instance;
-            s.user_id = (int)r["user_id"];
-            s.Name = (string)r["name"];
-            s.login = login;
-            s.pass = pass;
-            s.company_id = (int)r["company_id"];
-            s.company_type = (int)r["company_type"];
-            s.roles = r["roles"].ToObject<System.Collections.Generic.List<int>>();
-            s.role_acts = r["role_acts"].ToObject<System.Collections.Generic.List<int>>();
-            s.def_ins = (int)r["def_ins"];
-            s.Session = (string)r["session"];
-            s.XUSERToken = (string)r["token"];
-            s.companies = r["companies"].ToObject<System.Collections.Generic.List<UserCompanyData>>();
-            DefaultData.Instance.URI = s.GetActiveIp().URL;
-            DefaultData.Instance.SURI = s.GetActiveIp().URL + "/";
+            string error = DataReader.SignIn(login, pass).GetAwaiter().GetResult();
+            if (error != null) throw new InvalidOperationException("sign-in failed: " + error);
+            DataReader.SetCompany(SessionInfo.Instance.companies[0].company_id);
+            DefaultData.Instance.SURI = DefaultData.Instance.URI + "/";
         }
 
         // a case on the server for a test to work on (the client's AddNewCase needs the WPF-bound WFItem)

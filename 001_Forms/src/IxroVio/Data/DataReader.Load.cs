@@ -43,27 +43,9 @@ namespace IxroVio.Data
                 s.pass = pass;
                 s.Session = JSONHelper.GetString(res["session"]);
                 s.XUSERToken = JSONHelper.GetString(res["token"]);
-                s.companies.Clear();
-                foreach (var c in res["companies"])
-                {
-                    var company = new UserCompanyData()
-                    {
-                        company_id = c["company_id"].Value<int>(),
-                        company_type = c["company_type"].Value<int>(),
-                        userRoles = c["roles"].ToObject<List<int>>(),
-                        XSERVERToken = JSONHelper.GetString(c["stoken"])
-                    };
-                    company.ipList.Add(new DCListItem()
-                    {
-                        company = JSONHelper.GetString(c["company"]),
-                        company_id = company.company_id,
-                        stoken = company.XSERVERToken,
-                        ip = JSONHelper.GetString(c["ip"]),
-                        port = c["port"].Value<int>(),
-                        isChecked = true
-                    });
-                    s.companies.Add(company);
-                }
+                s.role_acts = res["role_acts"].ToObject<List<int>>();
+                s.def_ins = res["def_ins"].Value<int>();
+                s.companies = res["companies"].ToObject<List<UserCompanyData>>();
                 return null;
             }
             catch (Exception e)
