@@ -69,6 +69,10 @@ namespace IxroVio
             switch ((MenuButtons)((Button)sender).Tag)
             {
                 // each area's first screen opens here as that area comes into the build
+                case MenuButtons.Workflow:
+                    MainGrid.Children.Clear();
+                    MainGrid.Children.Add(new WFlow());
+                    break;
                 default:
                     break;
             }

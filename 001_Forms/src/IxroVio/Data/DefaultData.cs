@@ -381,5 +381,88 @@ namespace IxroVio.Data
             var ins = Insurances.FirstOrDefault(i => i.id == ins_id);
             return ins == null ? "" : ins.name;
         }
+
+        /// <summary>
+        /// The hours of the estimate lines assigned to each user (detail param assigned_user) on the cases of the board
+        /// </summary>
+        public Dictionary<int, double> AssignedHours
+        {
+            get
+            {
+                var open = items.Select(i => i.Envelope_id).ToHashSet();
+                var res = new Dictionary<int, double>();
+                foreach (var p in details_params.Where(i => i.param == "assigned_user" && open.Contains(i.envelope_id)))
+                {
+                    var det = all_details.FirstOrDefault(d => d.envelope_id == p.envelope_id && d.db_reference == p.db_reference);
+                    if (det == null || !int.TryParse(p.value, out int uid))
+                        continue;
+                    res[uid] = (res.TryGetValue(uid, out double h) ? h : 0) + Convert.ToDouble(det.mod_db_hours);
+                }
+                return res;
+            }
+        }
+
+        /// <summary>
+        /// When the user last opened the messages; every unread count shown drops to none
+        /// </summary>
+        public DateTime MsgReadDate = DateTime.MinValue;
+        public void SetReadedMsg()
+        {
+            MsgReadDate = DateTime.Now;
+            EvenManager.WFEventManager.Event(this, EvenManager.Events.SetUnreadMSG, 0);
+        }
+
+        /// <summary>
+        /// Moves a case to a status: the cached case and its status history here, the case on the server
+        /// (an edit of wf_status by the user, which the server keeps in the history too)
+        /// </summary>
+        public Task<bool> SetStatus(int status, long envelope_id, int pid = -1, string comment = "")
+        {
+            int from = 0;
+            if (GetItem(envelope_id, out WFItem item, true, false))
+            {
+                from = item.Status;
+                item.Status = status;
+            }
+            h_stat.Add(new StatUSHistory(0, envelope_id, DateTime.Now, SessionInfo.Instance.user_id, from, status, comment, 0, pid));
+            var edit = new EditData();
+            edit.SetField("wf_status", status.ToString());
+            edit.SetField("act_user", SessionInfo.Instance.user_id.ToString());
+            return DataReader.SaveEditData(envelope_id, edit);
+        }
+
+        /// <summary>
+        /// The case's date of the last move is now
+        /// </summary>
+        public void Setdate(long envelope_id)
+        {
+            if (GetItem(envelope_id, out WFItem item, true, false))
+            {
+                item.transmit_date = DateTime.Now;
+            }
+        }
+
+        /// <summary>
+        /// Puts a person (estimator, body tech, painter, ... by type) on a case and saves the case's list of that type
+        /// </summary>
+        public Task<bool> SetPerson(Persons p, long envelope_id)
+        {
+            if (!GetItem(envelope_id, out WFItem item, true, false))
+                return Task.FromResult(false);
+            if (!item.BtEstList.Any(i => i.user_id == p.user_id && i.type == p.type))
+                item.BtEstList.Add(p);
+            return DataReader.SetBtEst(p.type, item, p.user_id, 1);
+        }
+
+        /// <summary>
+        /// Takes a person off a case and saves the case's list of that type
+        /// </summary>
+        public Task<bool> DelPerson(Persons p, long envelope_id)
+        {
+            if (!GetItem(envelope_id, out WFItem item, true, false))
+                return Task.FromResult(false);
+            item.BtEstList.RemoveAll(i => i.user_id == p.user_id && i.type == p.type);
+            return DataReader.SetBtEst(p.type, item, p.user_id, 0);
+        }
     }
 }

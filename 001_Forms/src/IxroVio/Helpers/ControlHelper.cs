@@ -22,5 +22,24 @@ namespace IxroVio.Helpers
             }
             return tag;
         }
+
+        /// <summary>
+        /// The nearest element above the given one (visual tree, else logical tree) whose class is named
+        /// parentTypeName, null when there is none
+        /// </summary>
+        public static DependencyObject GetParrentObj(DependencyObject child, string parentTypeName)
+        {
+            DependencyObject cur = child;
+            while (cur != null)
+            {
+                DependencyObject parent = cur is Visual ? VisualTreeHelper.GetParent(cur) : null;
+                if (parent == null)
+                    parent = LogicalTreeHelper.GetParent(cur);
+                if (parent != null && parent.GetType().Name == parentTypeName)
+                    return parent;
+                cur = parent;
+            }
+            return null;
+        }
     }
 }
