@@ -206,7 +206,6 @@ namespace IxroVioServer
             // ["result"] {connected.Result, need_relogin, token_expire, refresh_code_expire}; GetQBOnlineAuth ["result"] bool
             Map("qb_online_ping", r => Ok(new JObject { ["connected"] = new JObject { ["Result"] = false }, ["need_relogin"] = true, ["token_expire"] = 0, ["refresh_code_expire"] = 0 }));
             Map("get_qb_online_token", r => Ok(false));
-            Map("send_qb_online_request", r => Err("QuickBooks Online is not connected"));
             // GetPayPalPayments: ["result"] PayPalData list of the period, as the store holds them
             Map("get_paypal_payments", r =>
             {

@@ -74,6 +74,8 @@ namespace QBProxyApp
                     msg.XML = QBReader.IsConnect(msg.appId, msg.appName).ToString();
                     WriteResponse(msg);
                 }
+                if (msg.type == 3) // ConnectionEnd: each request opens its own session, nothing stays open; answered so the sender stops waiting
+                    WriteResponse(msg);
                 if (msg.type == 2)
                 {
                     Console.WriteLine("PROCESS MSG: " + msg.XML);

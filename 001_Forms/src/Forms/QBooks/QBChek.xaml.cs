@@ -1,6 +1,5 @@
 using IxroVio.Data;
 using IxroVio.Data.QBData;
-using IxroVio.Data.Reps;
 using IxroVio.Forms.Controls;
 using IxroVio.QBooksConnect;
 using System;

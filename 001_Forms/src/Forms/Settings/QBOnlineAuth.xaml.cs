@@ -1,6 +1,5 @@
 using IxroVio.Data;
 using IxroVio.Forms.Controls;
-using IxroVio.Forms.Maintenance.SubForms;
 using IxroVio.Helpers;
 using System;
 using System.Diagnostics;

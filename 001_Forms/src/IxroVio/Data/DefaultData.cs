@@ -381,5 +381,68 @@ namespace IxroVio.Data
             var ins = Insurances.FirstOrDefault(i => i.id == ins_id);
             return ins == null ? "" : ins.name;
         }
+
+        // QuickBooks (Desktop or Online) lists, read once by the QuickBooks windows and kept for the next ones
+        public List<QBData.QBCustomers> listCustomers = new List<QBData.QBCustomers>();
+        public List<QBData.QBInvoice> listQBInvoices = new List<QBData.QBInvoice>();
+        public List<QBData.QBVendors> listVendors = new List<QBData.QBVendors>();
+        public List<QBData.QBPaymentMethod> paymentMethods = new List<QBData.QBPaymentMethod>();
+        public List<QBData.QBSaleReps> QBReps = new List<QBData.QBSaleReps>();
+        public List<QBData.QBAccounts> QBAccounts = new List<QBData.QBAccounts>();
+        public List<string> acclist = new List<string>();
+        public string[] terms;
+        public string[] taxs;
+        public string[] QBitems;
+        public string[] QBVias;
+
+        /// <summary>
+        /// The index in items of the QuickBooks item saved for an invoice line (WFSettings.QBItemsList), -1 when none
+        /// </summary>
+        public static int GetQBItem(int line, string[] items)
+        {
+            if (items == null || !WFSettings.Instance.QBItemsList.TryGetValue(line, out string item))
+                return -1;
+            return Array.IndexOf(items, item);
+        }
+
+        /// <summary>
+        /// The invoice line (QBDataSngl) whose description holds the name and whose saved QuickBooks item is in items, -1 when none
+        /// </summary>
+        public static int GetItemLikeName(string name, string[] items)
+        {
+            for (int line = 1; line <= 13; line++)
+            {
+                if (QBDataSngl.Instance.GetLine(line).LDesc.ToUpper().Contains(name.ToUpper()) && GetQBItem(line, items) > -1)
+                    return line;
+            }
+            return -1;
+        }
+
+        /// <summary>
+        /// The case's QuickBooks invoice, in the cached case
+        /// </summary>
+        public void SetEnvInvNo(long envelope_id, string invoice_no)
+        {
+            if (GetItem(envelope_id, out WFItem item, true, false))
+                item.invoice_no = invoice_no;
+        }
+
+        public List<EstCasePayment> GetPayments(WFItem env)
+        {
+            return payments.Where(i => i.envelope_id == env.Envelope_id).ToList();
+        }
+
+        /// <summary>
+        /// The towing amount paid by a check, kept in the cached case's params
+        /// </summary>
+        public void SetCaseTow(long envelope_id, string param, string value) => SetCaseParam(envelope_id, param, value);
+
+        /// <summary>
+        /// The owner and vehicle of a cached case, "" when it is not loaded
+        /// </summary>
+        public string GetCaseName(long envelope_id)
+        {
+            return GetItem(envelope_id, out WFItem item, true, false) ? (item.OwnerName + " " + item.GetYMM()).Trim() : "";
+        }
     }
 }

@@ -129,5 +129,21 @@ namespace IxroVio.Data
             double.TryParse(amount, NumberStyles.Any, CultureInfo.InvariantCulture, out double a);
             return GetCompanyTax(a);
         }
+
+        /// <summary>
+        /// The QuickBooks Online tax code chosen for each invoice line description (company param qb_tax_items)
+        /// </summary>
+        public Dictionary<string, string> GetCompanyTaxQBItems()
+        {
+            GetCompanyParams("qb_tax_items", out string json);
+            try
+            {
+                return Newtonsoft.Json.JsonConvert.DeserializeObject<Dictionary<string, string>>(json ?? "") ?? new Dictionary<string, string>();
+            }
+            catch (Newtonsoft.Json.JsonException)
+            {
+                return new Dictionary<string, string>();
+            }
+        }
     }
 }

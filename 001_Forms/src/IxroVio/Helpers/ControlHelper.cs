@@ -22,5 +22,15 @@ namespace IxroVio.Helpers
             }
             return tag;
         }
+
+        /// <summary>
+        /// The string in the Tag of a control or list item ("" when it has none); a plain list item (a string) is its own value
+        /// </summary>
+        public static string GetStringTag(object item)
+        {
+            if (item is FrameworkElement fe)
+                return fe.Tag != null ? fe.Tag.ToString() : "";
+            return item != null ? item.ToString() : "";
+        }
     }
 }

@@ -55,7 +55,7 @@ namespace IxroVio.QBooksConnect
             try
             {
                 System.IO.FileInfo inf = new System.IO.FileInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
-                System.Diagnostics.Process.Start(System.IO.Path.Combine(inf.DirectoryName, ProcessName));
+                System.Diagnostics.Process.Start(System.IO.Path.Combine(inf.DirectoryName, ProcessName), "\"" + Data.DefaultData.Instance.cFolder + "\"");
             }
             catch (Exception ex)
             {

@@ -1279,7 +1279,7 @@ namespace IxroVio.Forms.QBooks
 				if (r > WFSettings.Instance.QBMaxDiference)
 				{
 					var m = Controls.WMessageBox.Show("The amount of the original invoice varies by more than $" + WFSettings.Instance.QBMaxDiference.ToString() + " (" + r.ToString("F2") + " last : " + l.ToString("F2") + "$ new : " + t.ToString("F2") + "). Do you to change Invoice?", true, true, false);
-					if (m == Controls.DialogAnswer.NO)
+					if (m == IxroVio.Data.DialogResult.Cancel)
 					{
 						Edit.Visibility = Visibility.Visible;
 						return;

@@ -1506,7 +1506,7 @@ namespace IxroVio.Forms.QBooks.QBOnline
 
                 double diff = Math.Abs(oldtotal - newtotal);
                 if (diff > WFSettings.Instance.QBMaxDiference)
-                    if (WMessageBox.Show("The amount of the original invoice varies by more than $" + WFSettings.Instance.QBMaxDiference + " (" + diff.ToString("F2") + " last : " + oldtotal.ToString("F2") + "$ new : " + newtotal.ToString("F2") + "). Do you to change Invoice?", true, true) == WMessageBoxResult.No)
+                    if (WMessageBox.Show("The amount of the original invoice varies by more than $" + WFSettings.Instance.QBMaxDiference + " (" + diff.ToString("F2") + " last : " + oldtotal.ToString("F2") + "$ new : " + newtotal.ToString("F2") + "). Do you to change Invoice?", true, true) == IxroVio.Data.DialogResult.Cancel)
                     {
                         Edit.Visibility = Visibility.Visible;
                         return;

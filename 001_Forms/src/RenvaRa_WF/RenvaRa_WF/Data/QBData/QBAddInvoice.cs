@@ -5,6 +5,7 @@ namespace IxroVio.Data.QBData
 {
     public class QBADdInvoice : InvoiceData
     {
+        public override InvoiceData QBnew() => new QBADdInvoice();
         public double CalcSumm()
         {
             double summ = 0;

@@ -1,5 +1,4 @@
 using IxroVio.Data;
-using IxroVio.Data.Base;
 using IxroVio.Forms.Controls;
 using System;
 using System.Collections.Generic;
