@@ -2,6 +2,7 @@
 // 127.0.0.1 and answers the multipart `action` posts that the client's DataReader sends (to URI + "/"
 // and to SURI: every path is served alike), from the store it keeps in the data folder.
 //   dotnet run --project stubs/IxroVioServer -- --port 18080 --data /tmp/ixdata [--login admin --password admin]
+//     [--socket-port 13087 --aster-port 5038] (the event socket and the Asterisk manager stand-ins, Actions.Messages.cs)
 // GET /dl/{type}/{envelope}/{reference}/{file} and /audio/{envelope}/{file} serve the uploaded files.
 using System.Net;
 using System.Text;
@@ -13,7 +14,7 @@ namespace IxroVioServer
     {
         public static int Main(string[] args)
         {
-            int port = 18080;
+            int port = 18080, socketPort = 13087, asterPort = 5038;
             string data = Path.Combine(Directory.GetCurrentDirectory(), "ixdata");
             var over = new Dictionary<string, string>();
             for (int i = 0; i + 1 < args.Length; i += 2)
@@ -24,11 +25,14 @@ namespace IxroVioServer
                     case "--data": data = args[i + 1]; break;
                     case "--login": over["login"] = args[i + 1]; break;
                     case "--password": over["password"] = args[i + 1]; break;
+                    case "--socket-port": socketPort = int.Parse(args[i + 1]); break;
+                    case "--aster-port": asterPort = int.Parse(args[i + 1]); break;
                     default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
                 }
             }
             Directory.CreateDirectory(data);
             var server = new Server(data, port, over);
+            server.StartSockets(socketPort, asterPort);
             var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
             listener.Start();

@@ -22,6 +22,18 @@ namespace IxroVio.Tests
         private readonly StringBuilder output = new StringBuilder();
         public string DataDir { get; } = Directory.CreateTempSubdirectory("ixroviosrv").FullName;
         public int Port { get; }
+        // the event socket and Asterisk manager stand-ins of the same program
+        public int SocketPort { get; } = FreePort();
+        public int AsterPort { get; } = FreePort();
+
+        private static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int p = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return p;
+        }
 
         public ServerFixture()
         {
@@ -34,7 +46,7 @@ namespace IxroVio.Tests
             free.Stop();
 
             var psi = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var arg in new[] { dll, "--port", Port.ToString(), "--data", DataDir })
+            foreach (var arg in new[] { dll, "--port", Port.ToString(), "--data", DataDir, "--socket-port", SocketPort.ToString(), "--aster-port", AsterPort.ToString() })
                 psi.ArgumentList.Add(arg);
             server = Process.Start(psi);
             server.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };

@@ -1,7 +1,12 @@
+using IxroVio.Connection;
 using IxroVio.Data;
+using IxroVio.EvenManager;
 using IxroVio.Forms;
 using IxroVio.Forms.Auth;
+using IxroVio.Properties;
 using System;
+using System.IO;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -16,6 +21,10 @@ namespace IxroVio
         public static bool msg_show_now = false;
         public static bool sms_show_now = false;
         public static bool call_show_now = false;
+        // the local message store (Settings.UseDB), the event socket and the Asterisk manager connection
+        public static IStrategy strategy;
+        public static SocketConnect socket;
+        public static AsterManager aster;
 
         public MainWindow()
         {
@@ -62,6 +71,19 @@ namespace IxroVio
             await DataReader.ReadStatusConfig();
             await DataReader.ReadItems();
             MenuPanel.IsEnabled = true;
+            socket = new SocketConnect();
+            _ = Task.Run(socket.Start);
+            aster = new AsterManager();
+            aster.Start();
+            WFEventManager.Instance.RiseAction += (s, ev, d) => { if (ev == Events.AsterStartCall) aster.Aster.SendCallFromExt(d); };
+            if (Settings.Default.UseDB)
+            {
+                string db = Path.Combine(DefaultData.Instance.cFolder, "DataBase", "DBMessage_" + SessionInfo.Instance.user_id + ".sqlite");
+                bool made = !File.Exists(db);
+                strategy = new MessageStrategy();
+                strategy.InitDB(db);
+                if (made) await strategy.CreatedDBforMessages(0);
+            }
         }
 
         private void MenuBtn_Click(object sender, RoutedEventArgs e)
@@ -69,6 +91,10 @@ namespace IxroVio
             switch ((MenuButtons)((Button)sender).Tag)
             {
                 // each area's first screen opens here as that area comes into the build
+                case MenuButtons.Feed:
+                    MainGrid.Children.Clear();
+                    MainGrid.Children.Add(new Forms.FeedForm.FeedFlow());
+                    break;
                 default:
                     break;
             }

@@ -6,7 +6,6 @@ using IxroVio.Forms.Controls;
 using IxroVio.Data;
 using IxroVio.Helpers;
 using System.Timers;
-using IxroVio.Data.Environment;
 
 namespace IxroVio.Forms.FeedForm
 {

@@ -1,5 +1,4 @@
 using IxroVio.Data;
-using IxroVio.Data.Environment;
 using IxroVio.EvenManager;
 using IxroVio.Forms.Controls;
 using IxroVio.Helpers;

@@ -1,6 +1,5 @@
 using IxroVio.Data;
 using IxroVio.Forms.Controls;
-using IxroVio.Forms.NewEnvForm;
 using IxroVio.Helpers;
 using IxroVio.Properties;
 using System.Windows;

@@ -381,5 +381,25 @@ namespace IxroVio.Data
             var ins = Insurances.FirstOrDefault(i => i.id == ins_id);
             return ins == null ? "" : ins.name;
         }
-    }
+    
+        /// <summary>
+        /// The fields a customer message template can fill from the case ({Owner Name}, ...), and the company's own templates by name
+        /// </summary>
+        public static Dictionary<string, string> DefaultTemplate = new Dictionary<string, string>();
+        public static Dictionary<string, string> CustomTemplate = new Dictionary<string, string>();
+
+        /// <summary>
+        /// Moves a case to a status: here at once, on the server through edit_case (wf_status)
+        /// </summary>
+        public void SetStatus(int status, long envelope_id)
+        {
+            if (GetItem(envelope_id, out WFItem item, false, false))
+            {
+                item.Status = status;
+            }
+            var data = new EditData();
+            data.SetField("wf_status", status.ToString());
+            _ = DataReader.SaveEditData(envelope_id, data);
+        }
+}
 }

@@ -22,5 +22,46 @@ namespace IxroVio.Helpers
             }
             return tag;
         }
-    }
+    
+        /// <summary>
+        /// The nearest parent (visual, else logical) of an element whose type is named typeName; null when there is none
+        /// </summary>
+        public static object GetParrentObj(DependencyObject obj, string typeName)
+        {
+            DependencyObject cur = obj;
+            while (cur != null)
+            {
+                DependencyObject parent = (cur is Visual) ? VisualTreeHelper.GetParent(cur) : null;
+                if (parent == null && cur is FrameworkElement fe)
+                {
+                    parent = fe.Parent;
+                }
+                if (parent != null && parent.GetType().Name == typeName)
+                {
+                    return parent;
+                }
+                cur = parent;
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// Takes an element out of the panel or content control that holds it
+        /// </summary>
+        public static void RemoveFromParent(FrameworkElement element)
+        {
+            switch (element.Parent)
+            {
+                case System.Windows.Controls.Panel panel:
+                    panel.Children.Remove(element);
+                    break;
+                case System.Windows.Controls.ContentControl cc:
+                    cc.Content = null;
+                    break;
+                case System.Windows.Controls.Decorator d:
+                    d.Child = null;
+                    break;
+            }
+        }
+}
 }

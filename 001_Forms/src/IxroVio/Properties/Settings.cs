@@ -41,5 +41,13 @@ namespace IxroVio.Properties
             get { return (string)this["Password"]; }
             set { this["Password"] = value; }
         }
+
+        [UserScopedSetting]
+        [DefaultSettingValue("True")]
+        public bool UseDB
+        {
+            get { return (bool)this["UseDB"]; }
+            set { this["UseDB"] = value; }
+        }
     }
 }

@@ -64,7 +64,7 @@ namespace IxroVio.Connection
 
                 }
                 catch (Exception e)
-                { }
+                { bytesRead = 0; }
 
                 var response = Encoding.ASCII.GetString(Buffer, 0, bytesRead);
 

@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using IxroVio.Ctrls.Sounds;
 using IxroVio.Data;
 using IxroVio.EvenManager;
 using IxroVio.Helpers;
@@ -13,7 +12,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Timers;
 using System.Windows;
-using IxroVio.Windows;
 
 namespace IxroVio.Connection
 {
