@@ -69,9 +69,9 @@ namespace IxroVio.Forms.Controls
                 {
                     foreach (var child2 in ((mForms.NewBTEstList)child).wList.Children)
                     {
-                        if (child2 is mForms.PersonItem)
+                        if (child2 is PersonItem)
                         {
-                            mForms.PersonItem p = (mForms.PersonItem)child2;
+                            PersonItem p = (PersonItem)child2;
 
                             if (p.person != null)
                             {

@@ -527,5 +527,11 @@ namespace IxroVio.Data
         {
             return GetItem(envelope_id, out WFItem item, true, false) ? (item.OwnerName + " " + item.GetYMM()).Trim() : "";
         }
+
+        /// <summary>
+        /// The fields a customer message template can fill from the case ({Owner Name}, ...), and the company's own templates by name
+        /// </summary>
+        public static Dictionary<string, string> DefaultTemplate = new Dictionary<string, string>();
+        public static Dictionary<string, string> CustomTemplate = new Dictionary<string, string>();
     }
 }

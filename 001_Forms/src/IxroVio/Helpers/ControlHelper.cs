@@ -27,7 +27,7 @@ namespace IxroVio.Helpers
         /// The nearest element above the given one (visual tree, else logical tree) whose class is named
         /// parentTypeName, null when there is none
         /// </summary>
-        public static DependencyObject GetParrentObj(DependencyObject child, string parentTypeName)
+        public static FrameworkElement GetParrentObj(DependencyObject child, string parentTypeName)
         {
             DependencyObject cur = child;
             while (cur != null)
@@ -36,7 +36,7 @@ namespace IxroVio.Helpers
                 if (parent == null)
                     parent = LogicalTreeHelper.GetParent(cur);
                 if (parent != null && parent.GetType().Name == parentTypeName)
-                    return parent;
+                    return parent as FrameworkElement;
                 cur = parent;
             }
             return null;
@@ -50,6 +50,25 @@ namespace IxroVio.Helpers
             if (item is FrameworkElement fe)
                 return fe.Tag != null ? fe.Tag.ToString() : "";
             return item != null ? item.ToString() : "";
+        }
+
+        /// <summary>
+        /// Takes an element out of the panel or content control that holds it
+        /// </summary>
+        public static void RemoveFromParent(FrameworkElement element)
+        {
+            switch (element.Parent)
+            {
+                case System.Windows.Controls.Panel panel:
+                    panel.Children.Remove(element);
+                    break;
+                case System.Windows.Controls.ContentControl cc:
+                    cc.Content = null;
+                    break;
+                case System.Windows.Controls.Decorator d:
+                    d.Child = null;
+                    break;
+            }
         }
     }
 }
