@@ -381,5 +381,79 @@ namespace IxroVio.Data
             var ins = Insurances.FirstOrDefault(i => i.id == ins_id);
             return ins == null ? "" : ins.name;
         }
+
+        // the schedule: a case's drop-off / pick-up date and its duration are case params, kept here and on the server
+
+        /// <summary>
+        /// The case param of a scheduled date: type 0 drop off, 1 pick up
+        /// </summary>
+        public static string ScheduleParam(int type) => type == 1 ? "sc_pick_up_date" : "sc_drop_off_date";
+
+        public static Task<bool> SetScheduleDate(long envelope_id, DateTime date, int type)
+        {
+            string value = date.ToString();
+            Instance.SetCaseParam(envelope_id, ScheduleParam(type), value);
+            return DataReader.SetCaseParam(envelope_id, ScheduleParam(type), value);
+        }
+
+        /// <summary>
+        /// How long the case's appointment takes, in minutes
+        /// </summary>
+        public static Task<bool> SetScheduleDur(long envelope_id, int minutes)
+        {
+            Instance.SetCaseParam(envelope_id, "sc_duration", minutes.ToString());
+            return DataReader.SetCaseParam(envelope_id, "sc_duration", minutes.ToString());
+        }
+
+        /// <summary>
+        /// Takes the case off the schedule: its drop-off and pick-up dates and duration, here and on the server
+        /// </summary>
+        public static async Task<bool> UnscheduleCase(long envelope_id)
+        {
+            bool ok = true;
+            foreach (string param in new[] { ScheduleParam(0), ScheduleParam(1), "sc_duration" })
+            {
+                Instance.items_params.RemoveAll(i => i.envelope_id == envelope_id && i.param == param);
+                ok &= await DataReader.DeleteCaseParam(envelope_id, param);
+            }
+            return ok;
+        }
+
+        /// <summary>
+        /// The case's drop-off date, else its pick-up date; now when it is not scheduled
+        /// </summary>
+        public bool GetScheduleDate(WFItem env, out DateTime date)
+        {
+            date = DateTime.Now;
+            for (int type = 0; type < 2; type++)
+            {
+                if (GetCaseParam(env.Envelope_id, ScheduleParam(type), out string v) && DateTime.TryParse(v, out DateTime d))
+                {
+                    date = d;
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        public bool GetIntParam(long envelope_id, string param, out int value)
+        {
+            value = 0;
+            return GetCaseParam(envelope_id, param, out string v) && int.TryParse(v, out value);
+        }
+
+        /// <summary>
+        /// A role's name as the status config names it (the roles that see or move a bucket), else as UserRole does
+        /// </summary>
+        public static string GetRoleName(int role)
+        {
+            foreach (StatusItem s in StatusConfig.Instance.List)
+            {
+                var r = s.view_list.Concat(s.move_list).FirstOrDefault(i => i.role_id == role && !string.IsNullOrEmpty(i.role_name));
+                if (r != null)
+                    return r.role_name;
+            }
+            return Enum.IsDefined(typeof(UserRole), role) ? ((UserRole)role).ToString() : role.ToString();
+        }
     }
 }

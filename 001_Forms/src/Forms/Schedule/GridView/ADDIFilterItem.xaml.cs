@@ -1,9 +1,7 @@
 using IxroVio.Data;
 using IxroVio.EvenManager;
-using IxroVio.Exceptions;
 using IxroVio.Forms.Controls;
 using IxroVio.Helpers;
-using IxroVio.Helpers.Lexer;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;

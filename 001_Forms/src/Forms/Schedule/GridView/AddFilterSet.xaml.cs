@@ -1,8 +1,5 @@
 using IxroVio.Data;
-using IxroVio.Data.Models;
 using IxroVio.Forms.Controls;
-using IxroVio.Helpers.Lexer;
-using IxroVio.Services;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

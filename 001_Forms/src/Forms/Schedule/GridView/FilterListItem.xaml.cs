@@ -1,6 +1,5 @@
 using IxroVio.Data;
 using IxroVio.Forms.Controls;
-using IxroVio.Helpers.Lexer;
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,7 +1,6 @@
 using IxroVio.Data;
 using IxroVio.EvenManager;
 using IxroVio.Forms.Controls;
-using IxroVio.Helpers.Lexer;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
@@ -36,7 +35,7 @@ namespace IxroVio.Forms.Schedule.GridView
                 Type = FilterPadType.Choose;
             }
             SetData();
-            dict = DefaultData.Instance.GetDFLTDict();
+            dict = FieldDictionary.GetDFLTList();
         }
 
         private void SetData()

@@ -1,7 +1,6 @@
 using IxroVio.Data;
 using IxroVio.EvenManager;
 using IxroVio.Forms.Controls;
-using IxroVio.Helpers.Lexer;
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;

@@ -1,8 +1,6 @@
 using IxroVio.Data;
 using IxroVio.EvenManager;
 using IxroVio.Forms.Controls;
-using IxroVio.Helpers.Lexer;
-using IxroVio.Services;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -10,7 +10,6 @@ using IxroVio.Data.EventData;
 using IxroVio.Helpers;
 using System.Globalization;
 using StringVars = IxroVio.Data.StringVars;
-using IxroVio.Forms.Main;
 using IxroVio.Forms.CaseControls.MiniForms;
 using IxroVio.Forms.Controls;
 
@@ -198,7 +197,7 @@ namespace IxroVio.Forms.Schedule.miniforms
                     {
                         if (this.env.Status != x.status_id)
                         {
-                            if(WMessageBox.Show(StringVars.SURE_APPOINTMENT, true, true) == System.Windows.Forms.DialogResult.OK)
+                            if(WMessageBox.Show(StringVars.SURE_APPOINTMENT, true, true) == Data.DialogResult.OK)
                             {
                                 WFEventManager.Event(null, Events.MoveToClicked, null);
                                 _ = Task.Run(() =>

@@ -4,6 +4,7 @@ using System.Windows.Input;
 using GMap.NET;
 using IxroVio.Data;
 using IxroVio.EvenManager;
+using GMapData = IxroVio.Data.GMapData;
 
 namespace IxroVio.Forms.Schedule
 {
