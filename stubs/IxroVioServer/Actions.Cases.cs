@@ -24,6 +24,7 @@ namespace IxroVioServer
             RegisterLoad();
             RegisterQuickBooks();
             RegisterMessages();
+            RegisterSchedule();
         }
 
         void RegisterCases()
