@@ -22,6 +22,7 @@ namespace IxroVioServer
             RegisterPayroll();
             RegisterMisc();
             RegisterLoad();
+            RegisterCase();
         }
 
         void RegisterCases()

@@ -16,13 +16,13 @@ namespace IxroVio.Forms.CaseControls
             Counts.Content = cnt;
             if(owns)
             {
-                Brd.Background = Controls.Extensions.ToBrush("#F3AD2E");
+                Brd.Background = Forms.Extensions.ToBrush("#F3AD2E");
             }
             if (cnt == 0)
             {
-                Brd.Background = Controls.Extensions.ToBrush("#5B5B5B");
-                Name.Foreground = Controls.Extensions.ToBrush("#8D8D8D");
-                Counts.Foreground = Controls.Extensions.ToBrush("#8D8D8D");
+                Brd.Background = Forms.Extensions.ToBrush("#5B5B5B");
+                Name.Foreground = Forms.Extensions.ToBrush("#8D8D8D");
+                Counts.Foreground = Forms.Extensions.ToBrush("#8D8D8D");
             }
         }
     }

@@ -160,6 +160,7 @@ namespace IxroVio.Data
                 data.auditors = res["auditors"].ToObject<List<Persons>>();
                 data.Insurances = res["insurances"].ToObject<List<InsuranceInfo>>();
                 data.OperationTypes = res["operation_types"].ToObject<List<OperationTypes>>();
+                data.LaborTypes = res["labor_types"]?.ToObject<List<LaborTypes>>() ?? new List<LaborTypes>();
                 data.CompleteStatuses = res["complete_statuses"].ToObject<List<int>>();
                 data.ZeroLaborExceptions = res["zero_labor"].ToObject<List<ZeroLaborException>>();
                 var stat = new ListStat();

@@ -464,5 +464,88 @@ namespace IxroVio.Data
             item.BtEstList.RemoveAll(i => i.user_id == p.user_id && i.type == p.type);
             return DataReader.SetBtEst(p.type, item, p.user_id, 0);
         }
+
+        /// <summary>
+        /// The company's labor types (LAB, LAR, LAM, ...) as ReadConf loads them
+        /// </summary>
+        public List<LaborTypes> LaborTypes = new List<LaborTypes>();
+
+        /// <summary>
+        /// The company's users that are disabled
+        /// </summary>
+        public List<Persons> disabled_users => users.Where(i => i.disabled).ToList();
+
+        /// <summary>
+        /// Sets a param of an estimate line in the cache, as DataReader.SetDetParam does on the server
+        /// </summary>
+        public void SetDetParam(long envelope_id, int db_reference, string param, string value)
+        {
+            var p = details_params.FirstOrDefault(i => i.envelope_id == envelope_id && i.db_reference == db_reference && i.param == param);
+            if (p == null)
+                details_params.Add(new DetailItemParam() { envelope_id = envelope_id, db_reference = db_reference, param = param, value = value });
+            else
+                p.value = value;
+        }
+
+        /// <summary>
+        /// Takes a param of an estimate line out of the cache, as DataReader.DeleteDetParam does on the server
+        /// </summary>
+        public void DeleteDetParam(long envelope_id, int db_reference, string param)
+        {
+            details_params.RemoveAll(i => i.envelope_id == envelope_id && i.db_reference == db_reference && i.param == param);
+        }
+
+        /// <summary>
+        /// Takes a param of a case out of the cache, as DataReader.DeleteCaseParam does on the server
+        /// </summary>
+        public void DeleteCaseParam(long envelope_id, string param)
+        {
+            items_params.RemoveAll(i => i.envelope_id == envelope_id && i.param == param);
+        }
+
+        /// <summary>
+        /// Puts the fields of a case edit (edit_case) into the cached case
+        /// </summary>
+        public void SaveEditData(long envelope_id, EditData edit)
+        {
+            if (!GetItem(envelope_id, out WFItem item, true, false))
+                return;
+            foreach (var f in edit.ListFields)
+            {
+                var v = f.Value ?? "";
+                var name = (item.OwnerName ?? "").Split(new[] { ' ' }, 2);
+                switch (f.Key)
+                {
+                    case "fname": item.OwnerName = (v + " " + (name.Length > 1 ? name[1] : "")).Trim(); break;
+                    case "lname": item.OwnerName = (name[0] + " " + v).Trim(); break;
+                    case "phone": item.OwnerPhone = v; break;
+                    case "address": item.OwnerAddress = v; break;
+                    case "year": if (int.TryParse(v, out int y)) item.Year = y; break;
+                    case "make": item.Make = v; break;
+                    case "model": item.Model = v; break;
+                    case "vin": item.Vin = v; break;
+                    case "claim": item.claim = v; break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A param of a user (set_user_param), false when the user has none
+        /// </summary>
+        public bool GetUserParam(int user_id, string param, out string value)
+        {
+            var p = users_params.FirstOrDefault(i => i.user_id == user_id && i.param == param);
+            value = p == null ? "" : p.value;
+            return p != null;
+        }
+
+        /// <summary>
+        /// The name of a role as the status configuration names it (the roles that see or move the statuses)
+        /// </summary>
+        public static string GetRoleName(int role)
+        {
+            var r = StatusConfig.Instance.List.SelectMany(i => i.view_list.Concat(i.move_list)).FirstOrDefault(i => i.role_id == role);
+            return r == null ? "" : r.role_name;
+        }
     }
 }

@@ -21,7 +21,7 @@ namespace IxroVio.EvenManager
             }
         }
 
-        public static void Event(object sender, Events ev, object data)
+        public static void Event(object sender, Events ev, object data = null)
         {
             Instance.RiseAction?.Invoke(sender, ev, data);
         }

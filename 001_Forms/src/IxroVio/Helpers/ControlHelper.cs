@@ -41,5 +41,34 @@ namespace IxroVio.Helpers
             }
             return null;
         }
+
+        /// <summary>
+        /// The string in the Tag of a list's item (a Label or ComboBoxItem), "" when it has none
+        /// </summary>
+        public static string GetStringTag(object item)
+        {
+            if (item is FrameworkElement fe && fe.Tag != null)
+                return fe.Tag.ToString();
+            return "";
+        }
+
+        /// <summary>
+        /// Takes the element out of the panel (or content/decorator) that holds it
+        /// </summary>
+        public static void RemoveFromParent(FrameworkElement child)
+        {
+            switch (child?.Parent)
+            {
+                case System.Windows.Controls.Panel panel:
+                    panel.Children.Remove(child);
+                    break;
+                case System.Windows.Controls.ContentControl cc when cc.Content == child:
+                    cc.Content = null;
+                    break;
+                case System.Windows.Controls.Decorator d when d.Child == child:
+                    d.Child = null;
+                    break;
+            }
+        }
     }
 }

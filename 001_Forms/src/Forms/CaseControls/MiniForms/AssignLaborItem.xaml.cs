@@ -45,7 +45,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
 
                 foreach (var p in re_types)
                 {
-                    if (p.Type == PEXTypes.DONOT_ASSIGN || p.Type == PEXTypes.ASSIGN_TO)
+                    if (p.Type == PEXTypes.NO_ASSIGN || p.Type == PEXTypes.ASSIGN_TO)
                         this.non_assgn_exc = true;
                 }
             }

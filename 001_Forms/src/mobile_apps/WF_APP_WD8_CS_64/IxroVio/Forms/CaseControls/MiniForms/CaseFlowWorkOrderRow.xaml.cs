@@ -2,8 +2,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using IxroVio.Data;
-using IxroVio.Forms.Boxes;
-using MessageBox = IxroVio.Forms.Boxes.MessageBox;
 
 namespace IxroVio.Forms.CaseControls.MiniForms {
 	/// <summary>

@@ -2,12 +2,9 @@ using System.CodeDom.Compiler;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
-using ES_APP.Data;
 using IxroVio.Data;
-using IxroVio.Forms.CaseControls.FrontSearch;
 using IxroVio.Forms.Controls;
 using IxroVio.ViewModels;
-using MessageBox = IxroVio.Forms.Boxes.MessageBox;
 
 namespace IxroVio.Forms.CaseControls.MiniForms {
     /// <summary>
