@@ -25,6 +25,7 @@ namespace IxroVioServer
             RegisterQuickBooks();
             RegisterMessages();
             RegisterSchedule();
+            RegisterCase();
         }
 
         void RegisterCases()
