@@ -23,6 +23,7 @@ namespace IxroVioServer
             RegisterMisc();
             RegisterLoad();
             RegisterQuickBooks();
+            RegisterToolsSettings();
         }
 
         void RegisterCases()

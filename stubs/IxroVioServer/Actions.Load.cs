@@ -24,6 +24,8 @@ namespace IxroVioServer
                     ["auditors"] = staff(4, 0),
                     ["insurances"] = new JArray(db.All("insurances")),
                     ["operation_types"] = new JArray(db.All("operation_types")),
+                    ["labor_types"] = new JArray(db.All("labor_types")),
+                    ["check_lists"] = new JArray(db.All("check_lists")),
                     ["complete_statuses"] = new JArray(db.Where("statuses", s => Json.Bool(s["complete"])).Select(s => Json.Long(s["status_id"]))),
                     ["zero_labor"] = new JArray(db.All("zero_labor")),
                     ["statuses"] = new JArray(db.All("statuses").OfType<JObject>().OrderBy(s => Json.Long(s["index"])).Select(s =>

@@ -307,7 +307,7 @@ namespace IxroVioServer
                     ["company_type"] = Json.Long(settings["company_type"]),
                 });
             // company configuration that no action writes, seeded from settings.json where it has it
-            foreach (var coll in new[] { "statuses", "status_params", "note_types", "staitments", "prec_list", "sms_templates", "insurances", "operation_types", "zero_labor" })
+            foreach (var coll in new[] { "statuses", "status_params", "note_types", "staitments", "prec_list", "sms_templates", "insurances", "operation_types", "labor_types", "zero_labor" })
                 if (!db.All(coll).Any() && settings[coll] is JArray seed)
                     foreach (var s in seed.OfType<JObject>()) db.Add(coll, (JObject)s.DeepClone());
         }

@@ -73,6 +73,14 @@ namespace IxroVio
                     MainGrid.Children.Clear();
                     MainGrid.Children.Add(new WFlow());
                     break;
+                case MenuButtons.Settings:
+                    MainGrid.Children.Clear();
+                    MainGrid.Children.Add(new Forms.Settings.SettingsPage());
+                    break;
+                case MenuButtons.MenuTools:
+                    MainGrid.Children.Clear();
+                    MainGrid.Children.Add(new Forms.Tools.VendorsTool());
+                    break;
                 default:
                     break;
             }

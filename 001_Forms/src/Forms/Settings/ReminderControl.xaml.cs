@@ -18,7 +18,7 @@ namespace IxroVio.Forms.Settings
             InitializeComponent();
 
             item = _item;
-            if (item.Type == IxroVio.Data.DataInfo.ReminderType.ECD)
+            if (item.Type == IxroVio.Data.DataInfo.ReminderType.FilterECD)
             {
                 Name.Content = $"ECD ({item.Data.ToString()})";
             }

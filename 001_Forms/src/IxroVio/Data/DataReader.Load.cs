@@ -7,6 +7,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -160,6 +161,8 @@ namespace IxroVio.Data
                 data.auditors = res["auditors"].ToObject<List<Persons>>();
                 data.Insurances = res["insurances"].ToObject<List<InsuranceInfo>>();
                 data.OperationTypes = res["operation_types"].ToObject<List<OperationTypes>>();
+                data.LaborTypes = res["labor_types"]?.ToObject<List<LaborTypes>>() ?? new List<LaborTypes>();
+                data.CaseCheckList = res["check_lists"]?.Select(j => new CheckList.CaseCheckList(j)).ToList() ?? new List<CheckList.CaseCheckList>();
                 data.CompleteStatuses = res["complete_statuses"].ToObject<List<int>>();
                 data.ZeroLaborExceptions = res["zero_labor"].ToObject<List<ZeroLaborException>>();
                 var stat = new ListStat();

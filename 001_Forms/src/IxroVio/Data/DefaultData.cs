@@ -527,5 +527,40 @@ namespace IxroVio.Data
         {
             return GetItem(envelope_id, out WFItem item, true, false) ? (item.OwnerName + " " + item.GetYMM()).Trim() : "";
         }
+
+        /// <summary>
+        /// The company's labor types (LAB, LAR, LAM, ...) as ReadConf loads them
+        /// </summary>
+        public List<LaborTypes> LaborTypes = new List<LaborTypes>();
+
+        /// <summary>
+        /// The company's case check lists (ReadConf, kept by DataReader.SetCheckList)
+        /// </summary>
+        public List<CheckList.CaseCheckList> CaseCheckList = new List<CheckList.CaseCheckList>();
+
+        /// <summary>
+        /// The company's phone book (DataReader.GetPhones)
+        /// </summary>
+        public static List<PhoneBook> Phones = new List<PhoneBook>();
+
+        /// <summary>
+        /// Takes a reminder (AddReminder) out of the settings' reminders
+        /// </summary>
+        public static void RemoveReminder(ReminderItem item)
+        {
+            WFSettings.Instance.Reminders.Remove(item);
+        }
+
+        /// <summary>
+        /// Puts a saved vendor's fields into the cached vendor of that id (or adds it)
+        /// </summary>
+        public void SaveVendor(SubletVendorItem vendor)
+        {
+            var v = SubletVendor.Instance.all_vendor_list.FirstOrDefault(i => i.vendor_id == vendor.vendor_id);
+            if (v == null)
+                SubletVendor.Instance.AddVendor(vendor);
+            else if (v != vendor)
+                v.Update(vendor);
+        }
     }
 }

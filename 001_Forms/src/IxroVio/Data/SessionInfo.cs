@@ -145,5 +145,11 @@ namespace IxroVio.Data
                 return new Dictionary<string, string>();
             }
         }
+
+        /// <summary>
+        /// The labor rates of each insurance, in the company params
+        /// </summary>
+        [JsonIgnore]
+        public LaborRateSetting laborRateSetting = new LaborRateSetting();
     }
 }

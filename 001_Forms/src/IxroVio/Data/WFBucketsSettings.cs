@@ -16,6 +16,7 @@ namespace IxroVio.Data
                 if (_ins == null)
                 {
                     _ins = new WFBucketsSettings();
+                    _ins.ReadFile();
                 }
                 return _ins;
             }

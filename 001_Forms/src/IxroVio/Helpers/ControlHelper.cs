@@ -13,7 +13,7 @@ namespace IxroVio.Helpers
         /// <summary>
         /// The int in the Tag of a list's item (a Label or ComboBoxItem), 0 when it has none
         /// </summary>
-        public static int GetIntTag(object item)
+        public static int GetIntTag(this object item)
         {
             int tag = 0;
             if (item is FrameworkElement fe && fe.Tag != null)
@@ -50,6 +50,25 @@ namespace IxroVio.Helpers
             if (item is FrameworkElement fe)
                 return fe.Tag != null ? fe.Tag.ToString() : "";
             return item != null ? item.ToString() : "";
+        }
+
+        /// <summary>
+        /// Takes the element out of the panel (or content/decorator) that holds it
+        /// </summary>
+        public static void RemoveFromParent(FrameworkElement child)
+        {
+            switch (child?.Parent)
+            {
+                case System.Windows.Controls.Panel panel:
+                    panel.Children.Remove(child);
+                    break;
+                case System.Windows.Controls.ContentControl cc when cc.Content == child:
+                    cc.Content = null;
+                    break;
+                case System.Windows.Controls.Decorator d when d.Child == child:
+                    d.Child = null;
+                    break;
+            }
         }
     }
 }

@@ -1,6 +1,5 @@
 using IxroVio.Data;
 using IxroVio.Data.CheckList;
-using IxroVio.Data.Common.Management;
 using System;
 using System.Collections.Generic;
 using System.Windows;

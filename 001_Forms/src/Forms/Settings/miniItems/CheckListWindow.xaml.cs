@@ -111,8 +111,8 @@ namespace IxroVio.Forms.Settings.miniItems
         {
             switch (CList.Type)
             {
-                case CaseCheckListType.SO:
-                case CaseCheckListType.WO:
+                case CaseCheckListType.FromBucket:
+                case CaseCheckListType.ToBucket:
                     SetBuckets();
                     break;
             }

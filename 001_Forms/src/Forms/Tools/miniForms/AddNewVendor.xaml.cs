@@ -85,8 +85,8 @@ namespace IxroVio.Forms.Tools.miniForms
             {
                 if (Helpers.CaseHelper.CheckExistVendor(nname, Data.DataInfo.SubletVendor.Instance.all_vendor_list, out eVend))
                 {
-                    WMessageBoxResult bres = Controls.WMessageBox.Show("Vendor like this already exist: " + eVend + " do you want to add new", false, true, false);
-                    if (bres == WMessageBoxResult.Cancel)
+                    Data.DialogResult bres = Controls.WMessageBox.Show("Vendor like this already exist: " + eVend + " do you want to add new", false, true, false);
+                    if (bres == Data.DialogResult.Cancel)
                     {
                         _event.RiseAction -= _event_RiseAction;
                         if (!this.noDialog) DialogResult = false;

@@ -120,7 +120,7 @@ namespace IxroVio.Forms.Tools.miniForms
                     Label l = (Label)sender;
                     Dictionary<string, int> data = (Dictionary<string, int>)l.Tag;
                     var d = WMessageBox.Show("Are your sure want to delete this vendor?", true, true, false);
-                    if (d == MessageBoxResult.None) { return; }
+                    if (d == DialogResult.Cancel) { return; }
                     int id;
                     data.TryGetValue("vendor_id", out id);
                     int sid;
@@ -137,7 +137,7 @@ namespace IxroVio.Forms.Tools.miniForms
         private async void Button_Click_1(object sender, RoutedEventArgs e)
         {
             var d = WMessageBox.Show("Are your sure want to delete this sublet labor?", true, true, false);
-            if (d == MessageBoxResult.None)
+            if (d == DialogResult.Cancel)
             {
                 return;
             }

@@ -73,5 +73,25 @@ namespace IxroVio.Data.DataInfo
             var vendor = all_vendor_list.FirstOrDefault(i => i.vendor_id == vendor_id);
             return vendor == null ? "" : vendor.name;
         }
+
+        /// <summary>
+        /// True when a sublet of that name (any case) is there
+        /// </summary>
+        public bool CheckSubletExist(string name)
+        {
+            return all_sublet.Any(i => string.Equals((i.sublet ?? "").Trim(), (name ?? "").Trim(), System.StringComparison.OrdinalIgnoreCase));
+        }
+
+        public void AddSublet(SubletItem item)
+        {
+            all_sublet.RemoveAll(i => i.sublet_id == item.sublet_id);
+            all_sublet.Add(item);
+        }
+
+        public void AddVendor(SubletVendorItem vendor)
+        {
+            all_vendor_list.RemoveAll(i => i.vendor_id == vendor.vendor_id);
+            all_vendor_list.Add(vendor);
+        }
     }
 }

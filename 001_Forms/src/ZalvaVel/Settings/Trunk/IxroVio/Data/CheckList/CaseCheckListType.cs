@@ -1,5 +1,3 @@
-using IxroVio.Forms.AdminPanel;
-
 namespace IxroVio.Data.CheckList
 {
     public enum CaseCheckListType
