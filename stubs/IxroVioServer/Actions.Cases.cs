@@ -26,6 +26,7 @@ namespace IxroVioServer
             RegisterMessages();
             RegisterSchedule();
             RegisterCase();
+            RegisterToolsSettings();
         }
 
         void RegisterCases()

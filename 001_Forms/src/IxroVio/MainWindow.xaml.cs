@@ -100,6 +100,15 @@ namespace IxroVio
                     MainGrid.Children.Clear();
                     MainGrid.Children.Add(new Forms.FeedForm.FeedFlow());
                     break;
+
+                case MenuButtons.Settings:
+                    MainGrid.Children.Clear();
+                    MainGrid.Children.Add(new Forms.Settings.SettingsPage());
+                    break;
+                case MenuButtons.MenuTools:
+                    MainGrid.Children.Clear();
+                    MainGrid.Children.Add(new Forms.Tools.VendorsTool());
+                    break;
                 default:
                     break;
             }

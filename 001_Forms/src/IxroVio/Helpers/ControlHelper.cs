@@ -13,7 +13,7 @@ namespace IxroVio.Helpers
         /// <summary>
         /// The int in the Tag of a list's item (a Label or ComboBoxItem), 0 when it has none
         /// </summary>
-        public static int GetIntTag(object item)
+        public static int GetIntTag(this object item)
         {
             int tag = 0;
             if (item is FrameworkElement fe && fe.Tag != null)
