@@ -9,14 +9,13 @@ using System.Linq;
 using System.IO;
 using System.Threading.Tasks;
 using System.Windows.Forms;
+using DataInfo = IxroVio.Data.DataInfo;
 
 namespace IxroVio.Helpers
 {
-    public class PrintClass
+    public partial class PrintClass
     {
 
-        public static string path;
-        public static string separator;
         public static async Task GetTempatePhoneBook(string path)
         {
             try
@@ -49,7 +48,7 @@ namespace IxroVio.Helpers
                     sl.AddWorksheet("Vendor");
 
                     int iInd = 1;
-                    foreach (var item in DataInfo.Vendors)
+                    foreach (var item in DataInfo.PhoneBookContact.Vendors)
                     {
                         sl.SetCellValue(iInd, 1, item.id);
                         sl.SetCellValue(iInd, 2, item.company);
@@ -80,7 +79,7 @@ namespace IxroVio.Helpers
 
                     iInd = 1;
                     sl.AddWorksheet("Insurance");
-                    foreach (var item in DataInfo.Insurances)
+                    foreach (var item in DataInfo.PhoneBookContact.Insurances)
                     {
                         sl.SetCellValue(iInd, 1, item.id);
                         sl.SetCellValue(iInd, 2, item.company);

@@ -267,7 +267,7 @@ namespace IxroVio.Forms.Statistic
             SetLoader(1);
             try
             {                
-                Excel.Application APP = await Task.Run(() => { return (Excel.Application) Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"))); });
+                Excel.Application APP = await Task.Run(() => { return new Excel.Application(); });
 
                 Excel.Workbook WB = await Task.Run(() => { return (Excel.Workbook) APP.Workbooks.Add(1); });
                 APP.StandardFont = FontForExcel.font;

@@ -1,15 +1,7 @@
 using Accord.Video.FFMPEG;
 using AForge.Video.DirectShow;
-using IxroVio.Classes;
-using IxroVio.Classes.Documents;
-using IxroVio.Classes.ExcelReports;
-using IxroVio.Classes.MR;
-using IxroVio.Data.MessageServices;
-using IxroVio.Data.Objects.MR;
 using IxroVio.Data.Reports;
 using IxroVio.Forms.Controls;
-using IxroVio.Forms.Objects.Customer;
-using Microsoft.Office.Core;
 using Microsoft.Office.Interop.Excel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -23,7 +15,6 @@ using System.Speech.Synthesis;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using static IxroVio.Classes.Data;
 
 namespace IxroVio.Forms.Statistic
 {

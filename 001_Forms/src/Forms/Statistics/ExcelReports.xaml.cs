@@ -16,7 +16,6 @@ using System.Windows.Automation;
 using System.Windows.Automation.Peers;
 using System.Windows.Automation.Provider;
 using System.Data;
-using IxroVio.Controls;
 using System.Speech.Synthesis;
 using System.Media;
 using System.Runtime.CompilerServices;

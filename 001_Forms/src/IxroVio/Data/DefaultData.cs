@@ -527,5 +527,18 @@ namespace IxroVio.Data
         {
             return GetItem(envelope_id, out WFItem item, true, false) ? (item.OwnerName + " " + item.GetYMM()).Trim() : "";
         }
-    }
+            /// <summary>
+        /// The phone book: the company's contacts (PhoneBook entries)
+        /// </summary>
+        public static List<PhoneBook> Phones = new List<PhoneBook>();
+
+        /// <summary>
+        /// The id of the insurance of that name (case ignored), null when there is none
+        /// </summary>
+        public int? GetInsId(string name)
+        {
+            var ins = Insurances.FirstOrDefault(i => string.Equals((i.name ?? "").Trim(), (name ?? "").Trim(), StringComparison.OrdinalIgnoreCase));
+            return ins?.id;
+        }
+}
 }

@@ -59,5 +59,14 @@ namespace IxroVio.Data
         {
             return GetActionsId(status_id).Contains(action_id);
         }
-    }
+            /// <summary>
+        /// The name of the status; false (and "") when the company has no such status
+        /// </summary>
+        public bool GetNameStatus(int status_id, out string name)
+        {
+            var st = List.FirstOrDefault(i => i.status_id == status_id);
+            name = st == null ? "" : st.Name;
+            return st != null;
+        }
+}
 }

@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Media;
 
 namespace IxroVio.Helpers
@@ -51,5 +52,14 @@ namespace IxroVio.Helpers
                 return fe.Tag != null ? fe.Tag.ToString() : "";
             return item != null ? item.ToString() : "";
         }
-    }
+            /// <summary>
+        /// Takes the element out of the panel (or content control) that holds it
+        /// </summary>
+        public static void RemoveFromParent(FrameworkElement element)
+        {
+            if (element.Parent is Panel panel) panel.Children.Remove(element);
+            else if (element.Parent is ContentControl cc && cc.Content == element) cc.Content = null;
+            else if (element.Parent is Decorator d && d.Child == element) d.Child = null;
+        }
+}
 }

@@ -12,5 +12,16 @@ namespace IxroVio.Helpers
             if (date == DateTime.MinValue) return 0;
             return new DateTimeOffset(date).ToUnixTimeSeconds();
         }
-    }
+            /// <summary>
+        /// The DFR week that today falls in: from its day `startDay` to its day `endDay` (days of the week,
+        /// 0 Sunday .. 6 Saturday; a day before startDay belongs to the week before), and how many days it has
+        /// </summary>
+        public static void GetDFRCycleDates(int startDay, int endDay, out DateTime start, out DateTime end, out int days)
+        {
+            int back = ((int)DateTime.Today.DayOfWeek - startDay + 7) % 7;
+            start = DateTime.Today.AddDays(-back);
+            days = (endDay - startDay + 7) % 7 + 1;
+            end = start.AddDays(days).AddSeconds(-1);
+        }
+}
 }

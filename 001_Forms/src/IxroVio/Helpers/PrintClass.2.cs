@@ -6,7 +6,7 @@ using Excel = Microsoft.Office.Interop.Excel;
 
 namespace IxroVio.Helpers
 {
-    public class PrintClass
+    public partial class PrintClass
     {
         public static async Task PartsList(List<Data.DetailItem> det_list, string veh, List<Data.WHPart> parts, string est_name)
         {

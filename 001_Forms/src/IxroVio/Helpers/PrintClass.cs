@@ -13,7 +13,7 @@ namespace IxroVio.Helpers
     /// <summary>
     /// Класс для печати заказа на воротах в Excel
     /// </summary>
-    public class PrintClass
+    public partial class PrintClass
     {
         /// <summary>
         /// Печать заказа на воротах
@@ -23,7 +23,7 @@ namespace IxroVio.Helpers
         {
             try
             {
-                var APP = await Task.Run(() => (Excel.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"))));
+                var APP = await Task.Run(() => new Excel.Application());
                 Excel.Workbook WB = await Task.Run(() => APP.Workbooks.Add(1));
                 Excel.Worksheet SH;
                 APP.StandardFont = FontForExcel.font;

@@ -73,5 +73,13 @@ namespace IxroVio.Data.DataInfo
             var vendor = all_vendor_list.FirstOrDefault(i => i.vendor_id == vendor_id);
             return vendor == null ? "" : vendor.name;
         }
-    }
+            /// <summary>
+        /// The id of the vendor of that name (case ignored), null when there is none
+        /// </summary>
+        public int? GetVendorId(string name)
+        {
+            var vendor = all_vendor_list.FirstOrDefault(i => string.Equals((i.name ?? "").Trim(), (name ?? "").Trim(), System.StringComparison.OrdinalIgnoreCase));
+            return vendor?.vendor_id;
+        }
+}
 }

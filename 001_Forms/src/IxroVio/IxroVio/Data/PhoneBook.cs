@@ -1,6 +1,5 @@
 using IxroVio.Data.Abstract;
 using IxroVio.Helpers;
-using IxroVio.Helpers.ToStringConverters;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
