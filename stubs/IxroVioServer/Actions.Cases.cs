@@ -23,6 +23,7 @@ namespace IxroVioServer
             RegisterMisc();
             RegisterLoad();
             RegisterQuickBooks();
+            RegisterStatistics();
         }
 
         void RegisterCases()
