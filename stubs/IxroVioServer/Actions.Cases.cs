@@ -27,6 +27,7 @@ namespace IxroVioServer
             RegisterSchedule();
             RegisterCase();
             RegisterToolsSettings();
+            RegisterStatistics();
         }
 
         void RegisterCases()

@@ -711,5 +711,14 @@ namespace IxroVio.Data
             else if (v != vendor)
                 v.Update(vendor);
         }
+
+        /// <summary>
+        /// The id of the insurance of that name (case ignored), null when there is none
+        /// </summary>
+        public int? GetInsId(string name)
+        {
+            var ins = Insurances.FirstOrDefault(i => string.Equals((i.name ?? "").Trim(), (name ?? "").Trim(), StringComparison.OrdinalIgnoreCase));
+            return ins?.id;
+        }
     }
 }

@@ -93,5 +93,14 @@ namespace IxroVio.Data.DataInfo
             all_vendor_list.RemoveAll(i => i.vendor_id == vendor.vendor_id);
             all_vendor_list.Add(vendor);
         }
+
+        /// <summary>
+        /// The id of the vendor of that name (case ignored), null when there is none
+        /// </summary>
+        public int? GetVendorId(string name)
+        {
+            var vendor = all_vendor_list.FirstOrDefault(i => string.Equals((i.name ?? "").Trim(), (name ?? "").Trim(), System.StringComparison.OrdinalIgnoreCase));
+            return vendor?.vendor_id;
+        }
     }
 }
