@@ -22,6 +22,7 @@ namespace IxroVioServer
             RegisterPayroll();
             RegisterMisc();
             RegisterLoad();
+            RegisterWHouse();
         }
 
         void RegisterCases()

@@ -73,6 +73,10 @@ namespace IxroVio
                     MainGrid.Children.Clear();
                     MainGrid.Children.Add(new WFlow());
                     break;
+                case MenuButtons.WHOUSE:
+                    MainGrid.Children.Clear();
+                    MainGrid.Children.Add(new Forms.WHouse.WHInvoiceFlow());
+                    break;
                 default:
                     break;
             }

@@ -8,8 +8,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using static IxroVio.Data.Extensions;
-using static IxroVio.Data.Functions;
-using static IxroVio.Data.Vars;
 using static IxroVio.EvenManager.WFEventManager;
 using static IxroVio.Helpers.ControlHelper;
 

@@ -12,8 +12,6 @@ using IxroVio.Data;
 using IxroVio.EvenManager;
 using IxroVio.Forms.CaseControls.MiniForms;
 using IxroVio.Forms.Controls;
-using IxroVio.Forms.IIP;
-using IxroVio.Forms.PreviewForms;
 using IxroVio.Forms.WHouse.miniForms;
 
 namespace IxroVio.Forms.WHouse

@@ -464,5 +464,17 @@ namespace IxroVio.Data
             item.BtEstList.RemoveAll(i => i.user_id == p.user_id && i.type == p.type);
             return DataReader.SetBtEst(p.type, item, p.user_id, 0);
         }
+
+        // warehouse: the store places (shelves, racks and their places within) parts are put to
+        public List<EstStorePlace> StorePlaces = new List<EstStorePlace>();
+
+        /// <summary>
+        /// The description of a store place by its id ("" when there is no such place)
+        /// </summary>
+        public static string GetStorePlaceName(int id)
+        {
+            var place = Instance.StorePlaces.FirstOrDefault(i => i.id == id);
+            return place == null ? "" : place.description;
+        }
     }
 }

@@ -41,5 +41,16 @@ namespace IxroVio.Helpers
             }
             return null;
         }
+
+        /// <summary>
+        /// Takes an element out of the panel (or content control) that holds it
+        /// </summary>
+        public static void RemoveFromParent(FrameworkElement element)
+        {
+            if (element.Parent is System.Windows.Controls.Panel panel)
+                panel.Children.Remove(element);
+            else if (element.Parent is System.Windows.Controls.ContentControl cc && cc.Content == element)
+                cc.Content = null;
+        }
     }
 }

@@ -6,8 +6,6 @@ using System.Windows.Media;
 using IxroVio.Data;
 using IxroVio.EvenManager;
 using IxroVio.Helpers;
-using IxroVio.LogHelper;
-using IxroVio.Controllers;
 
 
 

@@ -1,10 +1,4 @@
-using IxroVio.Classes;
 using IxroVio.Data;
-using IxroVio.Forms.Devices.Device;
-using IxroVio.Forms.Orders.Production;
-using IxroVio.Forms.User;
-using IxroVio.Forms.WHouse.Stock;
-using IxroVio.Forms.WHouse.Stock.Logic;
 using System.Windows.Controls;
 using System.Windows.Input;
 

@@ -3,7 +3,6 @@ using IxroVio.EvenManager;
 using IxroVio.Forms.CaseControls;
 using IxroVio.Forms.CaseControls.MiniForms;
 using IxroVio.Forms.Controls;
-using IxroVio.GlobalData;
 using IxroVio.Helpers;
 using System;
 using System.Threading;

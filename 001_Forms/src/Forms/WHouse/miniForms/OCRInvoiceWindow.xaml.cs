@@ -1,7 +1,6 @@
 #pragma warning disable IDE0028 // Simplify collection initialization
 using IxroVio.Data;
 using IxroVio.Forms.Controls;
-using IxroVio.Forms.Main;
 using IxroVio.Forms.WHouse.Items;
 using IxroVio.EvenManager;
 using iTextSharp.text;

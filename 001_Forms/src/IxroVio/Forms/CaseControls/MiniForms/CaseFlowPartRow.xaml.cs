@@ -1,12 +1,7 @@
-using IxroVio.Core;
 using IxroVio.Data;
 using IxroVio.Data.DataInfo;
 using IxroVio.Data.Reports;
-using IxroVio.Forms.CaseControls.Parts;
-using IxroVio.Forms.CaseControls.Parts.Windows;
-using IxroVio.Forms.CaseControls.Windows;
 using IxroVio.Forms.Controls;
-using IxroVio.Forms.Windows.AddWindows;
 using IxroVio.Helpers;
 using Microsoft.Win32;
 using System;

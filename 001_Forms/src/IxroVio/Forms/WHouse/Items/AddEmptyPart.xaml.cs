@@ -1,6 +1,5 @@
 using IxroVio.Data;
 using IxroVio.Data.DataInfo;
-using IxroVio.Data.Resorses;
 using IxroVio.Forms.Tools.miniForms;
 using System;
 using System.Text.RegularExpressions;

@@ -2,7 +2,6 @@ using IxroVio.Data;
 using IxroVio.Data.DataInfo;
 using IxroVio.Forms.Controls;
 using IxroVio.Forms.WHouse.miniForms;
-using IxroVio.Helps;
 using System;
 using System.Collections.Generic;
 using System.Linq;

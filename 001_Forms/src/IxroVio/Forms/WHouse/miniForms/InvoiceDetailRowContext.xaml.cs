@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using IxroVio.Forms.WHouse.miniForms.detRowContextLinks;
 
 using IxroVio.Helpers;
 

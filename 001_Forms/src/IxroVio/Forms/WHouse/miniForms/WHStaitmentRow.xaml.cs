@@ -1,6 +1,7 @@
 using IxroVio.Data;
 using IxroVio.Helpers;
 using System.Windows;
+using DataInfo = IxroVio.Data.DataInfo;
 
 namespace IxroVio.Forms.WHouse.miniForms
 {

@@ -8,7 +8,6 @@ using IxroVio.Data.PAYROLL;
 using System.Windows.Threading;
 using Newtonsoft.Json.Linq;
 using IxroVio.Forms.Controls;
-using IxroVio.Settings;
 using IxroVio.Helpers;
 
 namespace IxroVio.Forms.CaseControls.MiniForms

@@ -1,4 +1,3 @@
-using IxroVio.Data.PartsTrader;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using IxroVio.Data;
-using IxroVio.Data.Base;
 using IxroVio.Data.DataInfo;
 using IxroVio.Forms.Controls;
 using IxroVio.Forms.Controls.mForms;
