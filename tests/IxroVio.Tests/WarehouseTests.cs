@@ -99,5 +99,51 @@ namespace IxroVio.Tests
             Assert.DoesNotContain(list, i => i.id == late);
             Assert.Equal(150.5m, byVendor[7201].Sum(i => i.total));
         }
+
+        private static async Task<WHPart> SavedPart(long env, string oem)
+        {
+            var part = new WHPart { envelope_id = env, oem_number = oem, line_description = "Part " + oem, inv_no = "", comment = "" };
+            part.id = await DataReader.SavePart(part);
+            Assert.True(part.id > 0);
+            return part;
+        }
+
+        [Fact]
+        public async Task ReceiveDateSetOnPartsIsKeptAfterReload()
+        {
+            // SetEstRecievePartDate: the parts get the date, the cache and the server are updated
+            var a = await SavedPart(88001, "RD-1");
+            var b = await SavedPart(88001, "RD-2");
+            Assert.True(await DataReader.ReadPartsWH());
+            var when = new DateTime(2024, 9, 12);
+            var picked = new System.Collections.Generic.List<WHPart>
+            {
+                DefaultData.Instance.parts_list.Single(p => p.id == a.id),
+                DefaultData.Instance.parts_list.Single(p => p.id == b.id)
+            };
+            foreach (var p in picked) p.date_use = when;
+            DefaultData.Instance.UpdateUseDateWhParts(picked);
+            Assert.True(await DataReader.SaveWHPartList(picked));
+
+            Assert.True(await DataReader.ReadPartsWH());
+            Assert.All(DefaultData.Instance.parts_list.Where(p => p.id == a.id || p.id == b.id), p => Assert.Equal(when, p.date_use.Date));
+        }
+
+        [Fact]
+        public async Task DeletedPartLeavesServerAndCache()
+        {
+            // ListPartItems / CasePartItem delete: DataReader.DelWHPart, then DefaultData.DelWHPart
+            var keep = await SavedPart(88002, "DP-1");
+            var gone = await SavedPart(88002, "DP-2");
+            Assert.True(await DataReader.ReadPartsWH());
+
+            Assert.True(await DataReader.DelWHPart(gone));
+            DefaultData.Instance.DelWHPart(gone);
+            Assert.DoesNotContain(DefaultData.Instance.parts_list, p => p.id == gone.id);
+
+            Assert.True(await DataReader.ReadPartsWH());
+            Assert.DoesNotContain(DefaultData.Instance.parts_list, p => p.id == gone.id);
+            Assert.Contains(DefaultData.Instance.parts_list, p => p.id == keep.id);
+        }
     }
 }

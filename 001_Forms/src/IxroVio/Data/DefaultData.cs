@@ -476,5 +476,63 @@ namespace IxroVio.Data
             var place = Instance.StorePlaces.FirstOrDefault(i => i.id == id);
             return place == null ? "" : place.description;
         }
+
+        // warehouse: the invoice lines checked for return (PartInvToolItem), returned together by WHReturnInvoicesWindow
+        public List<WHInvoiceItem> return_whitems = new List<WHInvoiceItem>();
+
+        /// <summary>
+        /// The invoice lines checked for return; false when none is
+        /// </summary>
+        public bool GetReturnWHItems(out List<WHInvoiceItem> items)
+        {
+            items = return_whitems.ToList();
+            return items.Count > 0;
+        }
+
+        public void DelReturnWHItem(WHInvoiceItem item)
+        {
+            return_whitems.Remove(item);
+        }
+
+        /// <summary>
+        /// Takes a part (deleted on the server) and its params out of the cache
+        /// </summary>
+        public void DelWHPart(WHPart part)
+        {
+            parts_list.RemoveAll(i => i.id == part.id);
+            parts_param_list.RemoveAll(i => i.part_id == part.id);
+        }
+
+        /// <summary>
+        /// The cached parts get the use (receive) dates of the given ones
+        /// </summary>
+        public void UpdateUseDateWhParts(List<WHPart> parts)
+        {
+            foreach (var p in parts)
+            {
+                var mine = parts_list.FirstOrDefault(i => i.id == p.id);
+                if (mine != null)
+                    mine.date_use = p.date_use;
+            }
+        }
+
+        /// <summary>
+        /// A case as the part lists name it: RO, owner and vehicle ("" when the case is not loaded)
+        /// </summary>
+        public string GetCaseName(long envelope_id)
+        {
+            if (!GetItem(envelope_id, out WFItem item, false, false))
+                return "";
+            return (item.env_no + " " + item.OwnerName + " " + item.GetYMM()).Trim();
+        }
+
+        /// <summary>
+        /// The vendor of a loaded invoice, 0 when it is not loaded
+        /// </summary>
+        public int GEtVendorOfInv(long invoice_id)
+        {
+            var inv = whInvoices.FirstOrDefault(i => i.id == invoice_id);
+            return inv == null ? 0 : inv.vendor_id;
+        }
     }
 }

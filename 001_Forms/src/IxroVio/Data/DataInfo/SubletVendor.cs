@@ -73,5 +73,13 @@ namespace IxroVio.Data.DataInfo
             var vendor = all_vendor_list.FirstOrDefault(i => i.vendor_id == vendor_id);
             return vendor == null ? "" : vendor.name;
         }
+
+        /// <summary>
+        /// The vendor with that id, null when there is none
+        /// </summary>
+        public SubletVendorItem GetVendor(int vendor_id)
+        {
+            return all_vendor_list.FirstOrDefault(i => i.vendor_id == vendor_id);
+        }
     }
 }

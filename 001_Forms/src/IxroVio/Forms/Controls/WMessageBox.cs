@@ -36,7 +36,7 @@ namespace IxroVio.Forms.Controls
             Content = panel;
         }
 
-        public static Data.DialogResult Show(string message, bool topmost, bool ask = false, bool error = false)
+        public static Data.DialogResult Show(string message, bool topmost = true, bool ask = false, bool error = false)
         {
             Data.DialogResult res = Data.DialogResult.Cancel;
             var app = Application.Current;
