@@ -28,6 +28,7 @@ namespace IxroVioServer
             RegisterCase();
             RegisterToolsSettings();
             RegisterStatistics();
+            RegisterWHouse();
         }
 
         void RegisterCases()

@@ -109,6 +109,11 @@ namespace IxroVio
                     MainGrid.Children.Clear();
                     MainGrid.Children.Add(new Forms.Tools.VendorsTool());
                     break;
+
+                case MenuButtons.WHOUSE:
+                    MainGrid.Children.Clear();
+                    MainGrid.Children.Add(new Forms.WHouse.WHInvoiceFlow());
+                    break;
                 default:
                     break;
             }

@@ -102,5 +102,13 @@ namespace IxroVio.Data.DataInfo
             var vendor = all_vendor_list.FirstOrDefault(i => string.Equals((i.name ?? "").Trim(), (name ?? "").Trim(), System.StringComparison.OrdinalIgnoreCase));
             return vendor?.vendor_id;
         }
+
+        /// <summary>
+        /// The vendor with that id, null when there is none
+        /// </summary>
+        public SubletVendorItem GetVendor(int vendor_id)
+        {
+            return all_vendor_list.FirstOrDefault(i => i.vendor_id == vendor_id);
+        }
     }
 }
