@@ -29,6 +29,7 @@ namespace IxroVioServer
             RegisterToolsSettings();
             RegisterStatistics();
             RegisterWHouse();
+            RegisterPayrollArea();
         }
 
         void RegisterCases()

@@ -363,8 +363,7 @@ namespace IxroVio.Forms.WHouse
             {
                 var APP = await Task.Run(() =>
                 {
-                    Type t = Type.GetTypeFromCLSID(new Guid("00024500-0000-0000-C000-000000000046"));
-                    return (Microsoft.Office.Interop.Excel.Application)Activator.CreateInstance(t);
+                    return new Microsoft.Office.Interop.Excel.Application();
                 });
                 APP.StandardFont = FontForExcel.font;
 

@@ -782,5 +782,120 @@ namespace IxroVio.Data
             var inv = whInvoices.FirstOrDefault(i => i.id == invoice_id);
             return inv == null ? 0 : inv.vendor_id;
         }
+
+        // payroll: the pay rate of a user (user param "rate"), 0 when the user has none
+        public double GetRateUser(int user_id)
+        {
+            if (!GetUserParam(user_id, "rate", out string value))
+                return 0;
+            double.TryParse(value, System.Globalization.NumberStyles.Any, System.Globalization.CultureInfo.InvariantCulture, out double rate);
+            return rate;
+        }
+
+        /// <summary>
+        /// The loaded payroll lines dated within the two days (both whole days), the deleted ones left out
+        /// </summary>
+        public List<PayRollItem> GetPayrolls(DateTime d1, DateTime d2)
+        {
+            return payroll_items.Where(i => i.date >= d1.Date && i.date < d2.Date.AddDays(1) && i.status != (int)PayRollType.DELETED).ToList();
+        }
+
+        /// <summary>
+        /// The payroll lines still to make on every loaded case: the hours of the estimate lines assigned to each user
+        /// less what the user's saved lines of that labor type already hold
+        /// </summary>
+        public List<PayRollItem> GetEstimatePayRollItems()
+        {
+            var res = new List<PayRollItem>();
+            foreach (var env in items.ToList())
+            {
+                res.AddRange(GetEstimatePayRollItemsWFItem(env, payroll_items.Where(i => i.envelope_id == env.Envelope_id).ToList()));
+            }
+            return res;
+        }
+
+        public List<PayRollItem> GetEstimatePayRollItemsWFItem(WFItem env, List<PayRollItem> saved)
+        {
+            var res = new List<PayRollItem>();
+            var labors = Helpers.CaseHelper.GetNewPayRollLabors(GetDetails(env.Envelope_id));
+            foreach (var lab in labors)
+            {
+                if (lab.Key <= 0)
+                    continue;
+                double paid;
+                double hours = Helpers.PaymentHelper.GetPaymentHours(lab.Value.labor_type, env.Envelope_id, lab.Value.hours, saved, lab.Key, out paid);
+                if (hours == 0)
+                    continue;
+                double rate = GetRateUser(lab.Key);
+                res.Add(new PayRollItem()
+                {
+                    envelope_id = env.Envelope_id,
+                    user_id = lab.Key,
+                    labor_type = lab.Value.labor_type,
+                    hours = hours,
+                    rate = rate,
+                    amnt = hours * rate,
+                    status = (int)PayRollType.NEW,
+                    env_no = env.env_no,
+                    vehicle = env.GetYMMShort(),
+                    Details = lab.Value.det_list,
+                });
+            }
+            return res;
+        }
+
+        /// <summary>
+        /// The negative balances (users paid more than their lines give) as negative payroll lines of today
+        /// </summary>
+        public List<PayRollItem> GetOldNegativePayrolls(List<EstPayRollItem> list)
+        {
+            return list.Where(i => i.hours < 0).Select(i => new PayRollItem()
+            {
+                envelope_id = i.envelope_id,
+                user_id = i.user_id,
+                labor_type = i.labor_type,
+                hours = i.hours,
+                rate = i.rate,
+                amnt = i.amnt,
+                status = 3,
+                date = DateTime.Today,
+                env_no = i.env_no,
+                vehicle = i.vehicle,
+                comment = "balance of " + i.date.ToString("MM/dd/yyyy"),
+            }).ToList();
+        }
+
+        /// <summary>
+        /// The vehicle of a loaded case ("" when it is not loaded)
+        /// </summary>
+        public string GetCar(long envelope_id)
+        {
+            return GetItem(envelope_id, out WFItem item, true, false) ? item.GetYMMShort() : "";
+        }
+
+        /// <summary>
+        /// True when paying the hours would take the user's paid hours of that labor on the case (rest) past the
+        /// hours of the case's estimate lines assigned to the user (amount)
+        /// </summary>
+        public bool CheckOverPaid(long envelope_id, int user_id, string labor_type, double hours, out double amount, out double rest)
+        {
+            string lab = (labor_type ?? "").Trim().ToUpper();
+            amount = 0;
+            foreach (var d in GetDetails(envelope_id).Where(i => (i.labor_type ?? "").Trim().ToUpper() == lab))
+            {
+                if (d.GetIntParam("assigned_user", out int uid) && uid == user_id)
+                    amount += Convert.ToDouble(d.mod_db_hours > 0 ? d.mod_db_hours : d.db_hours);
+            }
+            rest = hours + payroll_items.Where(i => i.envelope_id == envelope_id && i.user_id == user_id
+                && (i.labor_type ?? "").Trim().ToUpper() == lab && i.status == (int)PayRollType.WORKED_PAID).Sum(i => i.hours);
+            amount = Math.Round(amount, 2);
+            rest = Math.Round(rest, 2);
+            return rest > amount;
+        }
+
+        public void DeletePayRoll(PayRollItem item)
+        {
+            payroll_items.RemoveAll(i => i.id == item.id);
+        }
     }
 }

@@ -151,5 +151,20 @@ namespace IxroVio.Data
         /// </summary>
         [JsonIgnore]
         public LaborRateSetting laborRateSetting = new LaborRateSetting();
+
+        // payroll: company params read as a flag ("true"/"1") and as a number
+        public bool GetBoolCompanyParams(string name)
+        {
+            if (!GetCompanyParams(name, out string value))
+                return false;
+            value = (value ?? "").Trim().ToLower();
+            return value == "true" || value == "1";
+        }
+
+        public bool GetDoubleCompanyParams(string name, out double value)
+        {
+            value = 0;
+            return GetCompanyParams(name, out string s) && double.TryParse(s, NumberStyles.Any, CultureInfo.InvariantCulture, out value);
+        }
     }
 }

@@ -69,5 +69,27 @@ namespace IxroVio.Data
             name = st == null ? "" : st.Name ?? "";
             return st != null;
         }
+
+        /// <summary>
+        /// A param of a status read as the given type (a double, int, decimal, bool, date or the text);
+        /// found is false when the status has no such param or its value is not of that type
+        /// </summary>
+        public object GetParam(int status_id, string param, ParamType type, out bool found)
+        {
+            var p = Params.FirstOrDefault(i => i.status_id == status_id && i.param == param);
+            string v = p == null ? "" : (p.value ?? "").Trim();
+            var inv = System.Globalization.CultureInfo.InvariantCulture;
+            var num = System.Globalization.NumberStyles.Any;
+            found = p != null;
+            switch (type)
+            {
+                case ParamType.DOUBLE: found &= double.TryParse(v, num, inv, out double d); return d;
+                case ParamType.INT: found &= int.TryParse(v, num, inv, out int n); return n;
+                case ParamType.DECIMAL: found &= decimal.TryParse(v, num, inv, out decimal m); return m;
+                case ParamType.BOOL: found &= bool.TryParse(v, out bool b); return b;
+                case ParamType.DATE: found &= System.DateTime.TryParse(v, inv, System.Globalization.DateTimeStyles.None, out System.DateTime t); return t;
+                default: return v;
+            }
+        }
 }
 }

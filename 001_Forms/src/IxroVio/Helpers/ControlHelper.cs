@@ -55,7 +55,7 @@ namespace IxroVio.Helpers
         /// <summary>
         /// Takes an element out of the panel or content control that holds it
         /// </summary>
-        public static void RemoveFromParent(FrameworkElement element)
+        public static void RemoveFromParent(this FrameworkElement element)
         {
             switch (element.Parent)
             {

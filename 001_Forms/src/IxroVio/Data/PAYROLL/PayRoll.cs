@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace IxroVio.Data.PAYROLL
 {
@@ -14,6 +15,17 @@ namespace IxroVio.Data.PAYROLL
         public DateTime date_create { get; set; } = DateTime.Now;
         public int status { get; set; }
         public string comment { get; set; } = "";
+        public DateTime date_update { get; set; } = DateTime.Now;
         public List<PayRollItem> List = new List<PayRollItem>();
+
+        public double GetHours()
+        {
+            return List.Sum(i => i.hours);
+        }
+
+        public double GetAmnt()
+        {
+            return List.Sum(i => i.amnt);
+        }
     }
 }

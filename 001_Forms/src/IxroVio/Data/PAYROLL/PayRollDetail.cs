@@ -15,6 +15,7 @@ namespace IxroVio.Data.PAYROLL
         public string line_description { get; set; } = "";
         public string labor_type { get; set; } = "";
         public decimal hours { get; set; }
+        public string operation { get; set; } = "";
 
         public PayRollDetail()
         {
@@ -29,6 +30,17 @@ namespace IxroVio.Data.PAYROLL
             line_description = JSONHelper.GetString(j["line_description"]);
             labor_type = JSONHelper.GetString(j["labor_type"]);
             hours = JSONHelper.GetDecimal(j["hours"]);
+            operation = JSONHelper.GetString(j["operation"]);
+        }
+
+        /// <summary>
+        /// A line of the given payroll line (its case and labor type)
+        /// </summary>
+        public PayRollDetail(PayRollItem item)
+        {
+            roll_id = item.id;
+            envelope_id = item.envelope_id;
+            labor_type = item.labor_type;
         }
 
         public PayRollDetail(DetailItem d)
@@ -38,6 +50,7 @@ namespace IxroVio.Data.PAYROLL
             line_description = d.line_description;
             labor_type = (d.labor_type ?? "").Trim().ToUpper();
             hours = d.mod_db_hours > 0 ? d.mod_db_hours : d.db_hours;
+            operation = d.operation_type;
         }
     }
 }

@@ -24,6 +24,12 @@ namespace IxroVio.Data.PAYROLL
         public int type { get; set; }
         public int is_fixed { get; set; }
         public string labor_type { get; set; } = "";
+        public int company_id { get; set; }
+        /// <summary>
+        /// The case's RO number and vehicle, as the server names the case of the line
+        /// </summary>
+        public string env_no { get; set; } = "";
+        public string vehicle { get; set; } = "";
         public List<PayRollDetail> Details = new List<PayRollDetail>();
 
         public PayRollItem()
@@ -46,6 +52,9 @@ namespace IxroVio.Data.PAYROLL
             type = JSONHelper.GetInt(j["type"]);
             is_fixed = JSONHelper.GetInt(j["is_fixed"]);
             labor_type = JSONHelper.GetString(j["labor_type"]);
+            company_id = JSONHelper.GetInt(j["company_id"]);
+            env_no = JSONHelper.GetString(j["env_no"]);
+            vehicle = JSONHelper.GetString(j["vehicle"]);
         }
 
         /// <summary>

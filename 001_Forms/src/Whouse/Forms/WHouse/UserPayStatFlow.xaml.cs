@@ -1,6 +1,5 @@
 using IxroVio.Data;
 using IxroVio.Forms.Controls;
-using IxroVio.Forms.WHouse.Inventory;
 using IxroVio.Forms.WHouse.miniForms;
 using IxroVio.Helpers;
 using System;
