@@ -782,5 +782,10 @@ namespace IxroVio.Data
             var inv = whInvoices.FirstOrDefault(i => i.id == invoice_id);
             return inv == null ? 0 : inv.vendor_id;
         }
+
+        /// <summary>
+        /// The folder where opened server files are written for the program that shows them
+        /// </summary>
+        public string cFolderTemp => Path.Combine(cFolder, "Temp");
     }
 }

@@ -1,6 +1,5 @@
 using IxroVio.Data;
 using IxroVio.EvenManager;
-using IxroVio.Forms.Controls.Subscribe;
 using System;
 using System.Linq;
 using System.Windows;

@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 
-using static IxroVio.Forms.FeedForm.FrameFeed;
 using Size = System.Windows.Size;
 
 namespace IxroVio.Forms.FileManager

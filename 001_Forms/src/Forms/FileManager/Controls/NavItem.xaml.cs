@@ -3,7 +3,6 @@ using IxroVio.Helpers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using static IxroVio.Forms.FeedForm.FrameFeed;
 using Size = System.Windows.Size;
 
 namespace IxroVio.Forms.FileManager

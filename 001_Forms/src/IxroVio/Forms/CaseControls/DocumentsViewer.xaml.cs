@@ -1,13 +1,5 @@
-using IxroVio.All;
-using IxroVio.All.AppService;
-using IxroVio.Object;
-using IxroVio.Object.DataStore;
 using IxroVio.Properties;
-using MO;
-using MO.Configuration;
-using MO.Entities;
 using Newtonsoft.Json.Linq;
-using Open.Serializer;
 using System;
 using System.Timers;
 using System.Windows;

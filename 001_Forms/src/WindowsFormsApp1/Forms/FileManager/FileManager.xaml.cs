@@ -136,7 +136,7 @@ namespace IxroVio.Forms.FileManager
 
             string cFolderTemp = Path.Combine(DefaultData.Instance.cFolderTemp, name);
             File.WriteAllBytes(cFolderTemp, file);
-            System.Diagnostics.Process.Start(cFolderTemp);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(cFolderTemp) { UseShellExecute = true });
         }
 
         private void SetNav(string name)
