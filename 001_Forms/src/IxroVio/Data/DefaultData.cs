@@ -897,5 +897,10 @@ namespace IxroVio.Data
         {
             payroll_items.RemoveAll(i => i.id == item.id);
         }
+
+        /// <summary>
+        /// The folder where opened server files are written for the program that shows them
+        /// </summary>
+        public string cFolderTemp => Path.Combine(cFolder, "Temp");
     }
 }
