@@ -1,7 +1,5 @@
 using IxroVio.Data;
 using IxroVio.EvenManager;
-using IxroVio.Managers.POMekFence;
-using IxroVio.Utility;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

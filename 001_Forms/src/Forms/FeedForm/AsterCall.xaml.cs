@@ -1,4 +1,3 @@
-using IxroVio.API;
 using IxroVio.Data;
 using IxroVio.Forms.Controls;
 using System.Windows;

@@ -9,7 +9,6 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using IxroVio.Data;
 using IxroVio.EvenManager;
-using IxroVio.Forms.Boxes;
 using IxroVio.Forms.Controls;
 
 namespace IxroVio.Forms.CaseControls.MiniForms {
