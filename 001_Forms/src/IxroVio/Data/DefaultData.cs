@@ -902,5 +902,23 @@ namespace IxroVio.Data
         /// The folder where opened server files are written for the program that shows them
         /// </summary>
         public string cFolderTemp => Path.Combine(cFolder, "Temp");
+
+        /// <summary>
+        /// The description of an operation code (as the company's operation types name it), else the code
+        /// </summary>
+        public static string GetOperTypeName(string code)
+        {
+            var t = Instance.OperationTypes.FirstOrDefault(i => i.code == code);
+            return t == null ? code : t.description;
+        }
+
+        /// <summary>
+        /// The description of a labor type code (LAB, LAR, ...), else the code
+        /// </summary>
+        public static string GetLaborTypeName(string code)
+        {
+            var t = Instance.LaborTypes.FirstOrDefault(i => i.code == code);
+            return t == null ? code : t.description;
+        }
     }
 }

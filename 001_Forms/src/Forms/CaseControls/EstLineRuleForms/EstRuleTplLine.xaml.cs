@@ -1,7 +1,6 @@
 using IxroVio.Data;
 using IxroVio.Data.EstimateRules;
 using IxroVio.EvenManager;
-using IxroVio.Forms.CaseControls.Models;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

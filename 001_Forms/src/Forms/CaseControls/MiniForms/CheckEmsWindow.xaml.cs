@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
-using IxroVio.Forms.Controls.Pages;
-using IxroVio.Forms.Controls.MainBlocks;
 using IxroVio.Data;
 using IxroVio.ViewModels;
 using System.Windows.Threading;

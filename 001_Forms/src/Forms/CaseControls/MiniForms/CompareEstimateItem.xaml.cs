@@ -1,8 +1,6 @@
 using System;
-using IxroVio.Forms.Controls.Pages;
 using IxroVio.Data;
 using IxroVio.Data.EMS;
-using IxroVio.Forms.Controls.MainBlocks;
 using IxroVio.ViewModels;
 using IxroVio.Forms.Controls;
 

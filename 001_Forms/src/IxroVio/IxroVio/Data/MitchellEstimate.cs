@@ -1,5 +1,3 @@
-using IxroVio.Helpers.ToStringConverters;
-using IxroVio.NetWork;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
