@@ -30,7 +30,21 @@ namespace IxroVioServer
             RegisterStatistics();
             RegisterWHouse();
             RegisterPayrollArea();
+            RegisterCaseWindow();
+            RegisterCaseRows();
+            RegisterPartInvoice();
+            RegisterInvoiceSearch();
+            RegisterCaseForms();
+            RegisterCaseExtras();
         }
+
+        // the case window's areas, each in its own Actions.<area>.cs
+        partial void RegisterCaseWindow();
+        partial void RegisterCaseRows();
+        partial void RegisterPartInvoice();
+        partial void RegisterInvoiceSearch();
+        partial void RegisterCaseForms();
+        partial void RegisterCaseExtras();
 
         void RegisterCases()
         {

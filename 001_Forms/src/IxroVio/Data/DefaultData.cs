@@ -14,7 +14,7 @@ namespace IxroVio.Data
     /// The in-memory cache of what DataReader loads from the server (cases, details, params, parts,
     /// invoices, payrolls, users, ...) and the server addresses and local folders.
     /// </summary>
-    public class DefaultData
+    public partial class DefaultData
     {
         public static DefaultData _instance;
         public static DefaultData Instance

@@ -11,7 +11,7 @@ namespace IxroVio.Data
     /// The signed-in user: who they are, their roles, the companies they may work in (with each company's
     /// server and server token) and the active company's params. Filled after sign-in and kept in sFile.
     /// </summary>
-    public class SessionInfo
+    public partial class SessionInfo
     {
         public static SessionInfo _instance;
         public static SessionInfo Instance

@@ -3,7 +3,7 @@ using System.Windows.Media;
 
 namespace IxroVio.Helpers
 {
-    public static class ControlHelper
+    public static partial class ControlHelper
     {
         public static SolidColorBrush ToBrush(string HexColorString)
         {

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace IxroVio.Helpers
 {
-    public static class HistoryHelper
+    public static partial class HistoryHelper
     {
         /// <summary>
         /// Seconds the case has been in its current status, from the last move into it in the status history
