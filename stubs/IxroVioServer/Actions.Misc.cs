@@ -224,8 +224,6 @@ namespace IxroVioServer
                 var text = string.Join("&", r.F.Where(kv => kv.Key != "action").Select(kv => kv.Key + "=" + kv.Value));
                 return Ok(Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant());
             });
-            // GetOCRData (both): text recognition is an outside service that cannot be had here
-            Map("get_ocr_data", r => Err("OCR service not available"));
             // EMS files: GetEmsFilescases: ["result"]["EMSList"] [{file: {owner, vehicle, details}}] as the store holds
             // them; LoadEms asks to load a file from a path, kept as a request (the server does not read EMS files)
             Map("check_ems_files", r => Ok(new JObject { ["EMSList"] = new JArray(db.All("ems_files")) }));

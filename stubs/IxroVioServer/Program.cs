@@ -105,6 +105,7 @@ namespace IxroVioServer
                     ServeFile(ctx, path);
                     return;
                 }
+                if (ctx.Request.HttpMethod == "GET" && path.StartsWith("/invoice_pic/")) { ServeInvoicePic(ctx, path); return; }
                 var req = ReadRequest(ctx.Request);
                 string action = req["action"];
                 JObject answer;

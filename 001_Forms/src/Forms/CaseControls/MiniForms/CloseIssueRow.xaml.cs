@@ -1,6 +1,4 @@
 using IxroVio.Data;
-using IxroVio.Forms.Controls.Pages;
-using IxroVio.Forms.Controls.MainBlocks;
 using IxroVio.ViewModels;
 using IxroVio.Forms.Controls;
 

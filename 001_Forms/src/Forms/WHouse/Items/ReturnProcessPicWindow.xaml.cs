@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 
-using IxroVio.LogHelper;
 using IxroVio.Helpers;
 using IxroVio.Data;
 using IxroVio.Forms.WHouse.miniForms;

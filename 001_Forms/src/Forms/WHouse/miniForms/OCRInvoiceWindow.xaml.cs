@@ -114,14 +114,14 @@ namespace IxroVio.Forms.WHouse.miniForms {
                 if (ocr == null) return;
                 foreach (var po in ocr.Words) {
                     await this.Dispatcher.BeginInvoke(new Action(() => {
-                        po.Polygon.Fill = col;
+                        ((Polygon)po.Polygon).Fill = col;
                     }));
                 }
                 if (data.Length < 3) return;
                 var ret = ocr.Words.FirstOrDefault(i => i.Word.Replace("-", " ").Trim().ToUpper().Contains(data.Replace("-", " ").Trim().ToUpper()));
                 if (ret != null)
                     await this.Dispatcher.BeginInvoke(new Action(() => {
-                        ret.Polygon.Fill = new SolidColorBrush(Color.FromArgb(150, 118, 241, 90));
+                        ((Polygon)ret.Polygon).Fill = new SolidColorBrush(Color.FromArgb(150, 118, 241, 90));
                     }));
             } catch { }
         }
@@ -138,8 +138,8 @@ namespace IxroVio.Forms.WHouse.miniForms {
                                 ret.Add(i);
                                 var pp = pos;
                                 Dispatcher.BeginInvoke(new Action(() => {
-                                    pp.Polygon.Fill = new SolidColorBrush(Color.FromArgb(150, 72, 102, 205));
-                                    pp.Polygon.Stroke = new SolidColorBrush(Color.FromArgb(150, 72, 102, 205));
+                                    ((Polygon)pp.Polygon).Fill = new SolidColorBrush(Color.FromArgb(150, 72, 102, 205));
+                                    ((Polygon)pp.Polygon).Stroke = new SolidColorBrush(Color.FromArgb(150, 72, 102, 205));
                                 }));
                             }
                         }
