@@ -371,7 +371,7 @@ namespace IxroVioServer
                 ["start_datetime"] = Json.Now(),
                 ["user_id"] = user,
                 ["comment"] = comment,
-                ["type"] = 0,
+                ["type"] = 1,
                 ["pid"] = 0,
                 ["data"] = "",
             });

@@ -5,7 +5,6 @@ using IxroVio.Data;
 using IxroVio.Data.EventData;
 using IxroVio.EvenManager;
 using IxroVio.Forms.Controls;
-using IxroVio.Forms.Main;
 using IxroVio.Helpers;
 using System.Windows;
 using System.Windows.Controls;
@@ -216,7 +215,7 @@ namespace IxroVio.Forms.Schedule.miniforms
                 if (DefaultData.Instance.GetItem(env_id, out var env))
                 {
                     await DefaultData.SetScheduleDur(env.Envelope_id, durd);
-                    await DefaultData.SetScheduleDate(env, dt1);
+                    await DefaultData.SetScheduleDate(env.Envelope_id, dt1, 0);
                     WFEventManager.Event(env, Events.ScheduleCase, dt1);
                 }
             }

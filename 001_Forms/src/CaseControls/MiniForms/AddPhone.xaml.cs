@@ -1,7 +1,7 @@
 using IxroVio.Data;
+using DataInfo = IxroVio.Data.DataInfo;
 using IxroVio.EvenManager;
 using IxroVio.Forms.Controls;
-using IxroVio.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;

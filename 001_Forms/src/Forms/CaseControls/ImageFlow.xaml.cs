@@ -1,4 +1,3 @@
-using IxroVio.Converters;
 using IxroVio.Data;
 using IxroVio.EvenManager;
 using IxroVio.Forms.CaseControls.MiniForms;

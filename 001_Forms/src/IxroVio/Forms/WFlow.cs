@@ -17,7 +17,7 @@ namespace IxroVio.Forms
     /// body techs and painters, and one column for each status that the user's roles see, holding a card
     /// (ListItem) for each case in that status, the last moved first
     /// </summary>
-    public class WFlow : UserControl, IDisposable
+    public partial class WFlow : UserControl, IDisposable
     {
         private readonly WFEventManager _event = WFEventManager.Instance;
         private readonly NewSchPad SEARCH = new NewSchPad();
@@ -40,6 +40,7 @@ namespace IxroVio.Forms
             root.Children.Add(hScroll);
             Grid.SetRowSpan(Loader, 2);
             root.Children.Add(Loader);
+            AddDFR(root);
             Content = root;
 
             var dt = DefaultData.Instance;
@@ -60,6 +61,9 @@ namespace IxroVio.Forms
             Unloaded += (s, e) => Dispose();
             Fill();
         }
+
+        // the DFR bar (WFlow.CaseForms.cs)
+        partial void AddDFR(Grid root);
 
         private void AddPersons(List<Persons> persons, Label button, string title)
         {

@@ -458,7 +458,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
                     {
                         var employe_name = DefaultData.Instance.GetNameOfUser(uid);
                         var mb = WMessageBox.Show(employe_name + " already has " + v.ToString("F2") + " hours assigned to (will be " + assigned.ToString("F2") + " hours). Are you sure you still want to assign " + employe_name + "?", true, true, false);
-                        if (mb == System.Windows.MessageBoxResult.None)
+                        if (mb == Data.DialogResult.Cancel)
                         {
                             Close(); return;
                         }

@@ -3,7 +3,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using static IxroVio.GlobalHandle;
 
 namespace IxroVio.Forms.CaseControls.MiniForms
 {

@@ -1,4 +1,5 @@
 using IxroVio.Data;
+using DataInfo = IxroVio.Data.DataInfo;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

@@ -1,7 +1,6 @@
 using IxroVio.Data;
 using IxroVio.Data.DataInfo;
 using IxroVio.Forms.Controls;
-using IxroVio.Forms.EstimateControls;
 using IxroVio.Helpers;
 using IxroVio.ViewModels;
 using Newtonsoft.Json;
