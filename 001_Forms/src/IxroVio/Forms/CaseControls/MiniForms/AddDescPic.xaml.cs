@@ -1,4 +1,3 @@
-using IxroVio.Data;
 using System.Windows;
 
 namespace IxroVio.Forms.CaseControls.MiniForms
@@ -9,7 +8,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
     /// </summary>
     public partial class AddDescPic : Window
     {
-        public DialogResult res = DialogResult.Cancel;
+        public Data.DialogResult res = Data.DialogResult.Cancel;
         public string text = "";
 
         public AddDescPic(string lab)
@@ -22,7 +21,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
         private void Ok_Click(object sender, RoutedEventArgs e)
         {
             text = DescText.Text.Trim();
-            res = DialogResult.OK;
+            res = Data.DialogResult.OK;
             Close();
         }
 
