@@ -538,7 +538,7 @@ namespace IxroVio.Forms
 
         private async void Load()
         {
-            if (Settings.Default.UseDB)
+            if (Properties.Settings.Default.UseDB)
             {
                 strategy = new Data.MessageHelper.StratWithSql();
             }
@@ -547,7 +547,7 @@ namespace IxroVio.Forms
                 strategy = new Data.MessageHelper.StratWithOutSql();
             }
 
-            if (Settings.Default.UseDB)
+            if (Properties.Settings.Default.UseDB)
             {
                 DbFullPath = DefaultData._instance.cFolder + "\\DataBase\\DBMessage_" +
                              SessionInfo._instance.user_id.ToString() + ".sqlite";

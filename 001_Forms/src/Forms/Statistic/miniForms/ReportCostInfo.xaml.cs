@@ -19,7 +19,7 @@ namespace IxroVio.Forms.Statistic.miniForms
             Name.Content = it.name;
             inv_id = it.obj_id;
             EditBtn.Visibility = Visibility.Hidden;
-            if (it.type == ReportType.PART_INVOICE)
+            if (it.type == ReportCostItemType.INVOICE_ITEM)
             {
                 EditBtn.Visibility = Visibility.Visible;
             }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace IxroVio.Data.DataInfo
 {
@@ -13,6 +14,15 @@ namespace IxroVio.Data.DataInfo
         {
             List = list;
             Loads.INS.LoadNTypes = true;
+        }
+
+        /// <summary>
+        /// The name of a note type (a note's type is the id of one), else the type's number
+        /// </summary>
+        public static string GetName(int type)
+        {
+            var t = List.FirstOrDefault(i => i.id == type);
+            return t != null && !string.IsNullOrEmpty(t.name) ? t.name : type.ToString();
         }
     }
 }

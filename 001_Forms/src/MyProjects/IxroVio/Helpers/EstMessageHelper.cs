@@ -1,6 +1,7 @@
 using IxroVio.Data;
 using IxroVio.Data.DataInfo;
 using IxroVio.Forms.CaseControls;
+using IxroVio.Forms;
 using IxroVio.Forms.Controls;
 using IxroVio.Forms.EMessages;
 using IxroVio.Forms.MessagesHelper;
@@ -27,7 +28,7 @@ namespace IxroVio.Helpers
 
             foreach (var item in list)
             {
-                if (item.type == EstMessageType.NOTIF) notif.Add(item);
+                if (item.type == EstMessageType.NOTIFY) notif.Add(item);
                 if (item.type == EstMessageType.TASK) tasks.Add(item);
                 if (item.type == EstMessageType.DIALOG)
                 {
@@ -107,7 +108,7 @@ namespace IxroVio.Helpers
 
             foreach (var item in list)
             {
-                if(item.type==EstMessageType.NOTIF) notif.Add(item);
+                if(item.type==EstMessageType.NOTIFY) notif.Add(item);
                 if (item.type == EstMessageType.TASK) tasks.Add(item);
                 if(item.type==EstMessageType.DIALOG)
                 {

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using IxroVio.Data;
+using DataInfo = IxroVio.Data.DataInfo;
 
 namespace IxroVio.Forms.Controls.mForms.Notes {
     /// <summary>

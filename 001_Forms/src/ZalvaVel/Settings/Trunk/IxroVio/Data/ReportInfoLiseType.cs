@@ -5,5 +5,6 @@ namespace IxroVio.Data.Reports
         PARTSLINES = 0,
         LABORS = 1,
         INVOICEITEM = 2,
+        REPAIRORDER = 3,
     }
 }
