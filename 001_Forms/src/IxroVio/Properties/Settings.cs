@@ -49,5 +49,14 @@ namespace IxroVio.Properties
             get { return (bool)this["UseDB"]; }
             set { this["UseDB"] = value; }
         }
+
+        // the warehouse place the last new part was stored in (AddWHMaterialItem offers it for the next one)
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string StoredPlace
+        {
+            get { return (string)this["StoredPlace"]; }
+            set { this["StoredPlace"] = value; }
+        }
     }
 }
