@@ -12,7 +12,8 @@ namespace IxroVioServer
         partial void RegisterCaseExtras()
         {
             // SaveEstMessage: an estimate message saved (id 0: new, dated now) or, with del, deleted;
-            // ["result"] the message as stored (del: its id)
+            // ["result"] the message as stored (del: its id). InBound is the reader's view: get_est_messages gives it
+            // (to the user_id), so it is not stored
             Map("save_est_message", r =>
             {
                 long id = r.L("id");
@@ -20,7 +21,7 @@ namespace IxroVioServer
                 if (id > 0 && db.Find("est_messages", "id", id) == null) return Err("message not found");
                 var fields = new JObject
                 {
-                    ["id"] = id, ["envelope_id"] = r.L("envelope_id"), ["InBound"] = r.B("InBound"), ["sender_id"] = r.L("sender_id"),
+                    ["id"] = id, ["envelope_id"] = r.L("envelope_id"), ["sender_id"] = r.L("sender_id"),
                     ["user_id"] = r.L("user_id"), ["status"] = r.L("status"), ["_type"] = r.L("_type"), ["_read_type"] = r.L("_read_type"),
                     ["message"] = r["message"], ["data"] = r["data"],
                 };

@@ -81,7 +81,7 @@ namespace IxroVioServer
                 var list = db.Where("est_messages", m => (Json.Long(m["user_id"]) == user || Json.Long(m["sender_id"]) == user)
                         && (all || (Json.Long(m["_type"]) == r.L("type") && (r.B("statuses") || Json.Long(m["status"]) > 0)))
                         && (from < 0 || Json.Long(m["id"]) > from) && (less < 0 || Json.Long(m["id"]) < less))
-                    .OrderByDescending(m => Json.Long(m["id"]));
+                    .OrderByDescending(m => Json.Long(m["id"])).Select(m => { var o = (JObject)m.DeepClone(); o["InBound"] = Json.Long(m["user_id"]) == user; return o; });
                 return Ok(new JArray(r.I("limit") > 0 ? list.Take(r.I("limit")) : list));
             });
         }
