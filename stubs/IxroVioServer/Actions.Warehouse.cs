@@ -82,12 +82,15 @@ namespace IxroVioServer
             // GetKeystone: ["result"]["data"] supplier invoices as the store holds them
             Map("get_keystone_inv", r => Ok(new JObject { ["data"] = new JArray(db.All("keystone_invoices")) }));
 
-            // SaveInvoice (both): ["result"]["data"] the id, ["result"]["st"] / ["staitments"] the vendor statements it falls in
+            // SaveInvoice (both): ["result"]["data"] the id (0 when locked), ["result"]["st"] / ["staitments"] the vendor statements it falls in
             Map("save_invoice", r =>
             {
                 var f = Numbers(r.Fields("items"), "id", "envelope_id", "company_id", "vendor_id", "parts", "freight", "tax", "restock", "total", "f_status", "type", "is_fixed", "who_pay", "pay_user", "user_id");
                 f["date_invoice"] = Json.Date(Json.ParseDate(r["date_invoice"]));
                 f["date_shipped"] = Json.Date(Json.ParseDate(r["date_shipped"]));
+                // a date inside a vendor statement is locked: nothing is saved, the statements are named (AddPartInvoice says so)
+                var locked = StatementsOf(f, new JObject { ["data"] = 0 });
+                if (Json.Bool(locked["st"])) return Ok(locked);
                 var inv = db.Upsert("invoices", f);
                 var items = new JArray();
                 foreach (var it in (Json.TryParse(r["items"]) as JArray ?? new JArray()).OfType<JObject>())
@@ -107,6 +110,9 @@ namespace IxroVioServer
             {
                 var inv = db.Find("invoices", "id", r.L("id"));
                 if (inv == null) return Ok(new JObject { ["data"] = false, ["st"] = false });
+                // an invoice inside a vendor statement is locked: not deleted, the statements are named
+                var locked = StatementsOf(inv, new JObject { ["data"] = false });
+                if (Json.Bool(locked["st"])) return Ok(locked);
                 db.Remove("invoices", i => i == inv);
                 db.Remove("invoice_params", p => Json.Long(p["invoice_id"]) == r.L("id"));
                 AddObjHistory(3, r.L("id"), r.L("user_id"), r);

@@ -37,6 +37,14 @@ namespace IxroVio.Data
         }
 
         /// <summary>
+        /// The insurance's rates as the JSON that CaseHelper.ParseEMSRate reads ({"List":[{LaborType, LaborRate}]}), "" when it has none
+        /// </summary>
+        public string GetJsonRates(int ins_id)
+        {
+            return GetLaborRateItem(ins_id, out LaborRateSettingItem item) ? JsonConvert.SerializeObject(item) : "";
+        }
+
+        /// <summary>
         /// Puts the insurance's rates in place of what it had and saves the company param
         /// </summary>
         public Task<bool> SaveItem(LaborRateSettingItem item)

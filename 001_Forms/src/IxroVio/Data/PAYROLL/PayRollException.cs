@@ -1,3 +1,4 @@
+using IxroVio.Data.Abstract;
 using IxroVio.Helpers;
 using Newtonsoft.Json.Linq;
 
@@ -5,9 +6,9 @@ namespace IxroVio.Data.PAYROLL
 {
     /// <summary>
     /// A payroll rule for estimate lines: lines that match it are not assigned, assigned to a user,
-    /// decreased or set to a value (type, see PEXTypes; settings in data as k=v;)
+    /// decreased or set to a value (type, see PEXTypes; settings in data as k=v;, read with GetIntData/GetDoubleData)
     /// </summary>
-    public class PayRollException
+    public class PayRollException : DataDictionaryClass
     {
         public int id { get; set; }
         public int company_id { get; set; }
@@ -17,7 +18,6 @@ namespace IxroVio.Data.PAYROLL
         public string description { get; set; } = "";
         public string labor { get; set; } = "";
         public string operation { get; set; } = "";
-        public string data { get; set; } = "";
 
         public PEXTypes Type => (PEXTypes)type;
 
@@ -36,6 +36,7 @@ namespace IxroVio.Data.PAYROLL
             labor = JSONHelper.GetString(j["labor"]);
             operation = JSONHelper.GetString(j["operation"]);
             data = JSONHelper.GetString(j["data"]);
+            ParseData();
         }
 
         public bool Check(string desc)

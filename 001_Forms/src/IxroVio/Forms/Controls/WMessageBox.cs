@@ -6,13 +6,13 @@ namespace IxroVio.Forms.Controls
 {
     /// <summary>
     /// The program's message box: the message with OK (and Cancel when ask), on top when topmost,
-    /// titled Error when error
+    /// titled Error when error; the two buttons may be given other texts (YES/NO)
     /// </summary>
     public class WMessageBox : Window
     {
         private Data.DialogResult result = Data.DialogResult.Cancel;
 
-        public WMessageBox(string message, bool topmost, bool ask, bool error)
+        public WMessageBox(string message, bool topmost, bool ask, bool error, string okText = "OK", string cancelText = "Cancel")
         {
             Title = error ? "Error" : "Message";
             Topmost = topmost;
@@ -23,12 +23,12 @@ namespace IxroVio.Forms.Controls
             var panel = new StackPanel() { Margin = new Thickness(16) };
             panel.Children.Add(new TextBlock() { Text = message, TextWrapping = TextWrapping.Wrap, MaxWidth = 420, Margin = new Thickness(0, 0, 0, 12) });
             var buttons = new StackPanel() { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
-            var ok = new Button() { Content = "OK", MinWidth = 70, IsDefault = true, Margin = new Thickness(4, 0, 0, 0) };
+            var ok = new Button() { Content = okText, MinWidth = 70, IsDefault = true, Margin = new Thickness(4, 0, 0, 0) };
             ok.Click += (s, e) => { result = Data.DialogResult.OK; Close(); };
             buttons.Children.Add(ok);
             if (ask)
             {
-                var cancel = new Button() { Content = "Cancel", MinWidth = 70, IsCancel = true, Margin = new Thickness(4, 0, 0, 0) };
+                var cancel = new Button() { Content = cancelText, MinWidth = 70, IsCancel = true, Margin = new Thickness(4, 0, 0, 0) };
                 cancel.Click += (s, e) => { result = Data.DialogResult.Cancel; Close(); };
                 buttons.Children.Add(cancel);
             }
@@ -36,7 +36,12 @@ namespace IxroVio.Forms.Controls
             Content = panel;
         }
 
-        public static Data.DialogResult Show(string message, bool topmost = false, bool ask = false, bool error = false)
+        public static Data.DialogResult Show(string message, bool topmost = false, bool showCancel = false, bool error = false)
+        {
+            return Show(message, topmost, showCancel, "OK", "Cancel", error);
+        }
+
+        public static Data.DialogResult Show(string message, bool topmost, bool showCancel, string okText, string cancelText, bool error = false)
         {
             Data.DialogResult res = Data.DialogResult.Cancel;
             var app = Application.Current;
@@ -46,7 +51,7 @@ namespace IxroVio.Forms.Controls
             }
             app.Dispatcher.Invoke(() =>
             {
-                var box = new WMessageBox(message, topmost, ask, error);
+                var box = new WMessageBox(message, topmost, showCancel, error, okText, cancelText);
                 box.ShowDialog();
                 res = box.result;
             });

@@ -6,6 +6,7 @@ using IxroVio.Data;
 using IxroVio.Forms.Controls;
 using IxroVio.Helpers;
 using IxroVio.Properties;
+using DataInfo = IxroVio.Data.DataInfo;
 
 using System.Windows;
 using System.Windows.Controls;

@@ -264,7 +264,7 @@ public partial class AssignCustomDetail : Window
     private void GetRate(string lab, out double rate)
     {
         rate = 0;
-        var ss = DefaultData.Instance.GetItemParamsNew(envelope_id);
+        var ss = DefaultData.Instance.GetWFitemParam(envelope_id);
         var ins = 0;
         if (DefaultData.Instance.GetItem(envelope_id , out var env, false))
             ins = env.insurance_id;

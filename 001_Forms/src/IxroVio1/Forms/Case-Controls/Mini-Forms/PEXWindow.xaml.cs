@@ -203,18 +203,18 @@ namespace IxroVio.Forms.CaseControls.MiniForms
             ValueList.Visibility = Visibility.Collapsed;
             switch (Type.SelectedItem.GetIntTag())
             {
-                case (int)PayRollException.Type.UserCorrection:
+                case (int)PEXTypes.KPI_LINE_BONUS:
                     UserList.Visibility = Visibility.Visible;
                     break;
-                case (int)PayRollException.Type.AddData:
-                case (int)PayRollException.Type.FlagPEX:
+                case (int)PEXTypes.KPI_WORKHOUR_LINE_BONUS:
+                case (int)PEXTypes.WORK_HOUR_BONUS:
                     ValueList.Visibility = Visibility.Visible;
                     if(item!=null)
                     {
                         Val.Text = item.GetDoubleData("value", out double doublev) ? doublev.ToString("F2") : "";
                     }
                     break;
-                case (int)PayRollException.Type.None:
+                case (int)PEXTypes.NO_ASSIGN:
                 default:
                     break;
             }
@@ -287,12 +287,12 @@ namespace IxroVio.Forms.CaseControls.MiniForms
         {
             switch (item.type)
             {
-                case (int)PayRollException.Type.UserCorrection:
+                case (int)PEXTypes.KPI_LINE_BONUS:
                     return "user_id=" + GetUserId();
-                case (int)PayRollException.Type.AddData:
-                case (int)PayRollException.Type.FlagPEX:
+                case (int)PEXTypes.KPI_WORKHOUR_LINE_BONUS:
+                case (int)PEXTypes.WORK_HOUR_BONUS:
                     return "value=" + GetDoubleVal();
-                case (int)PayRollException.Type.None:
+                case (int)PEXTypes.NO_ASSIGN:
                 default:
                     return "";
             }
