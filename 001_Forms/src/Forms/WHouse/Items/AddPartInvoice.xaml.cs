@@ -549,7 +549,7 @@ namespace IxroVio.Forms.WHouse.Items
             check_timer.Elapsed += CheckTimerTick;
             StartSavintTimer();
         }
-        public AddPartInvoice(WFItem env, DetailItem det = null, WHMaterialItem whpart = null)
+        public AddPartInvoice(WFItem env, DetailItem det, WHMaterialItem whpart = null)
         {
             InitializeComponent();
             this.env = env;
