@@ -127,6 +127,19 @@ namespace IxroVio.Tests
         }
 
         [Fact]
+        public async Task CustomLineRateFallsBackToTheInsurancesSavedRates()
+        {
+            // AssignCustomDetail.GetRate: without the case's payment_rate the rate is the insurance's saved one
+            var item = new LaborRateSettingItem { ins_id = 9977 };
+            item.List.Add(new LaborRateSettingItemRate { LaborType = "LAB", LaborRate = 55.5 });
+            await SessionInfo.Instance.laborRateSetting.SaveItem(item);
+
+            Assert.Equal(55.5, CaseHelper.ParseEMSRate("lab", SessionInfo.Instance.laborRateSetting.GetJsonRates(9977)));
+            Assert.Equal(0, CaseHelper.ParseEMSRate("PAI", SessionInfo.Instance.laborRateSetting.GetJsonRates(9977)));
+            Assert.Equal("", SessionInfo.Instance.laborRateSetting.GetJsonRates(9978));
+        }
+
+        [Fact]
         public void NewInvoicePicturesAreNumberedAfterTheHighestImageParam()
         {
             var pars = new List<WHInvoiceParam> { new WHInvoiceParam { param = "image_1" }, new WHInvoiceParam { param = "image_4" } };
