@@ -20,7 +20,10 @@ namespace IxroVio.Helpers
                 return v;
             }
             foreach (var inv in invoices)
+            {
+                inv.case_status = case_statuses.TryGetValue(inv.envelope_id, out string s) ? s : "";
                 Of(inv.vendor_id).inv.Add(inv);
+            }
             foreach (var part in parts)
             {
                 if (!case_statuses.TryGetValue(part.envelope_id, out string status))

@@ -117,7 +117,7 @@ namespace IxroVio.Forms.WHouse.miniForms
             WFEventManager.Event(this, Events.SetReturnSlipPic, pic);
         }
 
-        public async void SetImage()
+        public async System.Threading.Tasks.Task SetImage()
         {
             if (isIMage)
             {

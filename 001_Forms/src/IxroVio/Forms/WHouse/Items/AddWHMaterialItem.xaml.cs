@@ -112,10 +112,10 @@ namespace IxroVio.Forms.WHouse.Items
             item.SetValue(WHMaterialItemVars.IS_PART, _isPart ? "true" : "false");
             try
             {
-                if (isNewPart && Settings.Default.StoredPlace != "")
+                if (isNewPart && Properties.Settings.Default.StoredPlace != "")
                 {
-                    storedPlace.Text = ParseStoreDesc(Settings.Default.StoredPlace);
-                    storedPlace.Tag = Settings.Default.StoredPlace;
+                    storedPlace.Text = ParseStoreDesc(Properties.Settings.Default.StoredPlace);
+                    storedPlace.Tag = Properties.Settings.Default.StoredPlace;
                 }
             }
             catch (Exception) { }
@@ -186,8 +186,8 @@ namespace IxroVio.Forms.WHouse.Items
 				{
                     if (isNewPart)
 					{
-                        Settings.Default.StoredPlace = storedPlace.Tag.ToString();
-                        Settings.Default.Save();
+                        Properties.Settings.Default.StoredPlace = storedPlace.Tag.ToString();
+                        Properties.Settings.Default.Save();
                     }
 
                     item.SetValue(WHMaterialItemVars.OEM_NUM, OEM.Text);
