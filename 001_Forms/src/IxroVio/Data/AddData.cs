@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace IxroVio.Data
 {
-    public class AddData
+    public partial class AddData
     {
         #region declare vars
         public long env_id { get; set; }

@@ -9,7 +9,7 @@ namespace IxroVio.Data
     /// The labor rates of each insurance (LaborRatesParam), kept in the company param "labor_rates"
     /// as the JSON list of LaborRateSettingItem; ReadCompanyParams loads it with the other params.
     /// </summary>
-    public class LaborRateSetting
+    public partial class LaborRateSetting
     {
         public const string ParamName = "labor_rates";
 

@@ -45,7 +45,7 @@ namespace IxroVio.Helpers
         /// <summary>
         /// The string in the Tag of a control or list item ("" when it has none); a plain list item (a string) is its own value
         /// </summary>
-        public static string GetStringTag(object item)
+        public static string GetStringTag(this object item)
         {
             if (item is FrameworkElement fe)
                 return fe.Tag != null ? fe.Tag.ToString() : "";

@@ -11,7 +11,7 @@ namespace IxroVio.Data
     {
     }
 
-    public class WHInvoice
+    public partial class WHInvoice
     {
         public WHInvoice()
         {
@@ -263,7 +263,7 @@ namespace IxroVio.Data
         }
     }
 
-    public class WHInvoiceItem
+    public partial class WHInvoiceItem
     {
         public WHInvoiceItem()
         {

@@ -22,7 +22,7 @@ namespace IxroVio.Data {
     /// <summary>
     /// item param in warehouse
     /// </summary>
-    public class WHMaterialItem : DataDictionaryClass {
+    public partial class WHMaterialItem : DataDictionaryClass {
 
         public WHMaterialItem(){}
         public WHMaterialItem(Newtonsoft.Json.Linq.JToken j) {
@@ -119,7 +119,7 @@ namespace IxroVio.Data {
         public string value { get; set; }
     }
 
-    public class WHPart {
+    public partial class WHPart {
         public WHPart() {
             this.date_add = DateTime.Now;
             this.date_use = DateTime.MinValue;
