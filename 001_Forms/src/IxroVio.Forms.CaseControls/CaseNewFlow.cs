@@ -1,4 +1,3 @@
-using IxroVio.Core.OpenAI;
 using IxroVio.Data;
 using IxroVio.Data.PartsTrader;
 using IxroVio.Data.Reports;
@@ -6,17 +5,8 @@ using IxroVio.EvenManager;
 using IxroVio.Helpers;
 using DocumentFormat.OpenXml.InkML;
 using IxroVio.Forms.CaseControls.MiniForms;
-using CaseDetailItems.miniForms;
-using IxroVio.Forms.Admin;
-using IxroVio.Forms.Admin.DragDrop;
-using IxroVio.Forms.CaseControls.Check_In.Components;
 using IxroVio.Forms.CaseControls.PartsTrader;
-using IxroVio.Forms.CaseControls.Part_Tracker.Elements;
 using IxroVio.Forms.Controls;
-using IxroVio.Forms.Controls.CDet;
-using IxroVio.Forms.Controls.CDet.NewFlow;
-using IxroVio.Forms.Controls.CDet.Transactions;
-using IxroVio.Forms.Controls.CDet.Transactions.ItemsDetails;
 using IxroVio.Forms.Controls.mForms;
 using IxroVio.Forms.Statistic.miniForms;
 using IxroVio.Forms.WHouse.Items;
@@ -38,7 +28,7 @@ namespace IxroVio.Forms.CaseControls
     public partial class CaseNewFlow : ContentControl
     {
 
-        public void SetPads(int t)
+        public void SetPads(int t = 0)
         {
             this.CaseDetTable.Visibility = Visibility.Hidden;
             this.CasePartTable.Visibility = Visibility.Hidden;

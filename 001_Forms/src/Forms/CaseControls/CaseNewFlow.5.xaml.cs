@@ -14,7 +14,6 @@ using System.Windows.Media.Animation;
 using DocumentFormat.OpenXml.Packaging;
 using IxroVio.Data;
 using IxroVio.Forms.CaseControls.MiniForms;
-using IxroVio.Forms.CaseControls.MiniForms.Mitchell;
 using IxroVio.Forms.Controls;
 using IxroVio.Forms.WHouse.Items;
 using IxroVio.Helpers;
@@ -24,8 +23,6 @@ using System.Windows.Media.Effects;
 using Forms = System.Windows.Forms;
 using AutoUpdaterDotNET;
 using Image = System.Drawing.Image;
-using IxroVio.Net;
-using IxroVio.Forms.CaseControls.MiniForms.Parts_Orders;
 
 namespace IxroVio.Forms.CaseControls
 {

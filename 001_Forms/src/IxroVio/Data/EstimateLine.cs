@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using IxroVio.Data.EstimateRules;
+using IxroVio.Data.PAYROLL;
 
 namespace IxroVio.Data
 {
@@ -35,6 +38,88 @@ namespace IxroVio.Data
     public class CaseEstimate
     {
         public List<EstimateLine> lines = new List<EstimateLine>();
+
+        /// <summary>
+        /// The templates of the line rules whose trigger lines the estimate has (every line of and_list, one of or_list;
+        /// lists of descriptions split by ';' or ',') and whose line it has not yet
+        /// </summary>
+        public static List<EstLineRuleTpl> RuleLinesToAdd(List<DetailItem> lines, List<EstLineRuleTpl> tpls)
+        {
+            Func<string, bool> has = t => lines.Any(d => (d.line_description ?? "").ToUpper().Contains(t));
+            Func<string, List<string>> split = l => (l ?? "").Split(';', ',').Select(t => t.Trim().ToUpper()).Where(t => t != "").ToList();
+            return tpls.Where(tpl =>
+            {
+                var or = split(tpl.or_list);
+                var and = split(tpl.and_list);
+                if (or.Count == 0 && and.Count == 0)
+                    return false;
+                if (lines.Any(d => (d.line_description ?? "").Trim().ToUpper() == (tpl.desc ?? "").Trim().ToUpper()))
+                    return false;
+                return (or.Count == 0 || or.Any(has)) && and.All(has);
+            }).ToList();
+        }
+    }
+
+    /// <summary>
+    /// The labor hours of a case's estimate as the case window's payroll tab totals them
+    /// </summary>
+    public static class EstimateTotals
+    {
+        /// <summary>
+        /// Adds to alllab (per user: [0] estimate hours, [2] paid, [5] negative) and byltype (per user and labor type,
+        /// the same keys) the hours of the lines assigned to each user (assigned_user; the leftover user takes the
+        /// leftover hours off the line); ltypetotal gets per labor type [0] the estimate's hours and [1] 0 for the paid ones.
+        /// A line's hours: its custom hours, else the (modified) hours of a line with labor.
+        /// </summary>
+        public static Dictionary<int, Dictionary<int, double>> GetTotalLines(IEnumerable<DetailItem> lines, Dictionary<int, Dictionary<int, double>> alllab,
+            out Dictionary<string, Dictionary<int, double>> ltypetotal, ref Dictionary<int, Dictionary<string, Dictionary<int, double>>> byltype)
+        {
+            ltypetotal = new Dictionary<string, Dictionary<int, double>>();
+            foreach (var d in lines)
+            {
+                if (string.IsNullOrEmpty(d.labor_type))
+                    continue;
+                double h = (double)d.GetExcAmntHours();
+                if (h == 0)
+                    continue;
+                if (!ltypetotal.ContainsKey(d.labor_type))
+                    ltypetotal.Add(d.labor_type, new Dictionary<int, double> { { 0, 0 }, { 1, 0 } });
+                ltypetotal[d.labor_type][0] += h;
+                double left = 0;
+                if (d.GetLeftOverUser(out int luid, out decimal lh))
+                {
+                    left = (double)lh;
+                    Add(alllab, byltype, luid, d.labor_type, 0, left);
+                }
+                if (d.GetIntParam("assigned_user", out int uid) && uid != 0)
+                    Add(alllab, byltype, uid, d.labor_type, 0, h - left);
+            }
+            return alllab;
+        }
+
+        /// <summary>
+        /// Puts the negative payroll items (taken-back hours) of each user under key 5 of byltype
+        /// </summary>
+        public static void SetNegativeByUser(Dictionary<int, Dictionary<string, Dictionary<int, double>>> byltype, List<PayRollItem> payrolls)
+        {
+            foreach (var p in payrolls.Where(i => i.hours < 0))
+                Add(null, byltype, p.user_id, p.labor_type, 5, p.hours);
+        }
+
+        static void Add(Dictionary<int, Dictionary<int, double>> alllab, Dictionary<int, Dictionary<string, Dictionary<int, double>>> byltype, int uid, string ltype, int key, double h)
+        {
+            if (alllab != null)
+            {
+                if (!alllab.ContainsKey(uid))
+                    alllab.Add(uid, new Dictionary<int, double> { { 0, 0 }, { 2, 0 }, { 5, 0 } });
+                alllab[uid][key] += h;
+            }
+            if (!byltype.ContainsKey(uid))
+                byltype.Add(uid, new Dictionary<string, Dictionary<int, double>>());
+            if (!byltype[uid].ContainsKey(ltype ?? ""))
+                byltype[uid].Add(ltype ?? "", new Dictionary<int, double> { { 0, 0 }, { 2, 0 }, { 5, 0 } });
+            byltype[uid][ltype ?? ""][key] += h;
+        }
     }
 
     /// <summary>

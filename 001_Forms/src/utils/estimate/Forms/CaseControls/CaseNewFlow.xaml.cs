@@ -11,11 +11,8 @@ using IxroVio.Forms.CaseControls.NewCaseFlow;
 using IxroVio.Forms.Controls;
 using IxroVio.Forms.WHouse.Items;
 using IxroVio.Helpers;
-using IxroVio.Data.WORK_ORDERS;
 using System.Threading.Tasks;
-using IxroVio.Forms.CaseControls.MenuItems;
 using Microsoft.Win32;
-using IxroVio.Forms.WareHouse.MenuItems;
 using IxroVio.Data.PAYROLL;
 
 namespace IxroVio.Forms.CaseControls
