@@ -63,7 +63,7 @@ namespace IxroVio.Forms.CaseControls
                             {
                                 if (name.purchase > 0 || name.recieved > 0)
                                 {
-                                    List<WHMaterialItem> sp = inv.materials.Where(m => (m.db_reference == d.db_reference && !string.IsNullOrEmpty(m.db_reference)) || (m.line_description == d.line_description && !string.IsNullOrEmpty(m.line_description))).ToList();
+                                    List<WHMaterialItem> sp = inv.materials.Where(m => (m.db_reference == d.db_reference.ToString() && !string.IsNullOrEmpty(m.db_reference)) || (m.line_description == d.line_description && !string.IsNullOrEmpty(m.line_description))).ToList();
                                     string colorp = spr ? "#585858" : "#4F4F4F";
                                     spr = spr ? false : true;
 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Newtonsoft.Json;
 
 namespace IxroVio.Data
 {
@@ -45,16 +46,19 @@ namespace IxroVio.Data
         /// <summary>
         /// The invoice's lines as warehouse material items (the case's part rows match them to its estimate lines)
         /// </summary>
+        [JsonIgnore]
         public List<WHMaterialItem> materials => Items.Select(i => new WHMaterialItem(this, i)).ToList();
     }
 
     public partial class WHInvoiceItem
     {
+        [JsonIgnore]
         public string line_desc => description;
 
         /// <summary>
         /// The line's OEM and alternative numbers, those it has
         /// </summary>
+        [JsonIgnore]
         public List<WHLineOem> oem_numbers
         {
             get
@@ -74,16 +78,21 @@ namespace IxroVio.Data
         /// <summary>
         /// The invoice's kind (WHInvoice.type) the material came in on
         /// </summary>
+        [JsonIgnore]
         public int type { get; set; }
         /// <summary>
         /// The quantity bought on the invoice (0 when the invoice is a return or a credit)
         /// </summary>
+        [JsonIgnore]
         public double purchase { get; set; }
         /// <summary>
         /// The quantity received (an open invoice's plain lines, no back order or short)
         /// </summary>
+        [JsonIgnore]
         public double recieved { get; set; }
+        [JsonIgnore]
         public string db_reference { get; set; } = "";
+        [JsonIgnore]
         public string line_description { get; set; } = "";
 
         public WHMaterialItem(WHInvoice inv, WHInvoiceItem it)
@@ -122,6 +131,7 @@ namespace IxroVio.Data
 
     public partial class WHPart
     {
+        [JsonIgnore]
         public string db_reference => db_ref != 0 ? db_ref.ToString() : "";
 
         /// <summary>
