@@ -98,7 +98,7 @@ namespace IxroVio.Forms.CaseControls
                     }
 
                     bool rate_issue = false;
-                    var rate = rates.GetRateDecimal(d.labor_type);
+                    var rate = rates != null ? rates.GetRateDecimal(d.labor_type) : 0;
                     if(d.labor_amount != 0 && d.mod_db_hours != 0 && rate != 0)
                     {
                         var ratecalc = d.labor_amount / d.mod_db_hours;
