@@ -29,7 +29,8 @@ namespace IxroVio.Forms.CaseControls
                 d.param = env_data.dplist.Where(i => i.db_reference == d.db_reference).ToList();
             add_info = env_data.addList;
             env.add_info = env_data.addList;
-            env.det_list = env_data.dlist;
+            if (env_data.dlist.Count > 0)
+                env.det_list = env_data.dlist;
             invlist = env_data.invoices;
             prlist = env_data.invoices.SelectMany(i => i.Items).ToList();
             NewOrder = GetOrder();
