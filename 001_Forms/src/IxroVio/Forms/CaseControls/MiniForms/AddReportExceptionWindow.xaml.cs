@@ -22,6 +22,11 @@ namespace IxroVio.Forms.CaseControls.MiniForms
             ExcName.Text = detail.line_description;
         }
 
+        // a report line's description (the statistics' case report rows)
+        public AddReportExceptionWindow(string line_description) : this(new DetailItem { line_description = line_description })
+        {
+        }
+
         private async void Save_Click(object sender, RoutedEventArgs e)
         {
             int type = ExcType.SelectedItem.GetIntTag();
