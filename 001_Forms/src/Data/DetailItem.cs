@@ -5,7 +5,7 @@ using System.Windows.Media;
 
 namespace IxroVio.Data
 {
-    public class DetailItem
+    public partial class DetailItem
     {
         public bool mod_hours_j { get; set; }
         public string operation_type { get; set; }

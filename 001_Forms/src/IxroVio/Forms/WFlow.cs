@@ -17,7 +17,7 @@ namespace IxroVio.Forms
     /// body techs and painters, and one column for each status that the user's roles see, holding a card
     /// (ListItem) for each case in that status, the last moved first
     /// </summary>
-    public class WFlow : UserControl, IDisposable
+    public partial class WFlow : UserControl, IDisposable
     {
         private readonly WFEventManager _event = WFEventManager.Instance;
         private readonly NewSchPad SEARCH = new NewSchPad();

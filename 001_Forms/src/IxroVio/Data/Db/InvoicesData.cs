@@ -11,7 +11,7 @@ namespace IxroVio.Data
     {
     }
 
-    public class WHInvoice
+    public partial class WHInvoice
     {
         public WHInvoice()
         {

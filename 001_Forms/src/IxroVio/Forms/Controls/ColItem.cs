@@ -10,7 +10,7 @@ namespace IxroVio.Forms.Controls
     /// and the call windows use. Picked (double click) in a merge list it asks to merge with this case
     /// (MergeWith), in a search it is the chosen case (ChooseCase).
     /// </summary>
-    public class ColItem : ListItem
+    public partial class ColItem : ListItem
     {
         public bool isMerging = false;
         public bool isSearching = false;

@@ -1,0 +1,77 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace IxroVio.Data
+{
+    /// <summary>
+    /// The case window's cache work: the case it opens, its priority, closing params, deletion, status history,
+    /// and the quantities QuickBooks sold/invoiced of its part lines
+    /// </summary>
+    public partial class DefaultData
+    {
+        /// <summary>
+        /// The parts of the cases' lines as QuickBooks holds them (in stock, sold, invoiced)
+        /// </summary>
+        public List<SalePart> sale_parts = new List<SalePart>();
+
+        /// <summary>
+        /// Puts a case just read from the server in the cache, in place of the cached one
+        /// </summary>
+        public void SetOneItem(WFItem env)
+        {
+            int i = items.FindIndex(x => x.Envelope_id == env.Envelope_id);
+            if (i >= 0)
+                items[i] = env;
+            else
+                items.Add(env);
+        }
+
+        /// <summary>
+        /// Sets the case's priority, here (the case and its param) and on the server
+        /// </summary>
+        public Task<bool> SetPriority(long envelope_id, int priority)
+        {
+            if (GetItem(envelope_id, out WFItem item, true, false))
+                item.case_priority = priority;
+            SetCaseParam(envelope_id, "case_priority", priority.ToString());
+            return DataReader.SetCasePriority(envelope_id, priority);
+        }
+
+        /// <summary>
+        /// A case param read as a bool; false when it is missing or not a bool
+        /// </summary>
+        public bool GetBoolCaseParam(long envelope_id, string param, out bool value)
+        {
+            value = false;
+            return GetCaseParam(envelope_id, param, out string v) && bool.TryParse(v, out value);
+        }
+
+        /// <summary>
+        /// Renews the board card data of the cached case (after its dates or params changed)
+        /// </summary>
+        public void UpdateItemsCollData(long envelope_id)
+        {
+            if (GetItem(envelope_id, out WFItem item, true, false) && item.colItemData != null)
+                item.colItemData.Update();
+        }
+
+        /// <summary>
+        /// Deletes the case: out of the cache here and on the server
+        /// </summary>
+        public Task<bool> DeleteCase(long envelope_id)
+        {
+            items.RemoveAll(i => i.Envelope_id == envelope_id);
+            items_params.RemoveAll(i => i.envelope_id == envelope_id);
+            return DataReader.DeleteCase(envelope_id);
+        }
+
+        /// <summary>
+        /// The case's status history, oldest first
+        /// </summary>
+        public List<StatUSHistory> GetStatusHistory(long envelope_id)
+        {
+            return h_stat.Where(h => h.envelope_id == envelope_id).OrderBy(h => h.start_datetime).ToList();
+        }
+    }
+}
