@@ -76,6 +76,7 @@ namespace IxroVio
             aster = new AsterManager();
             aster.Start();
             WFEventManager.Instance.RiseAction += (s, ev, d) => { if (ev == Events.AsterStartCall) aster.Aster.SendCallFromExt(d); };
+            WFEventManager.Instance.RiseAction += (s, ev, d) => { if (ev == Events.OpenResult) new Forms.CaseControls.CaseDetailWindow(Convert.ToInt64(d)).Show(); };
             if (Settings.Default.UseDB)
             {
                 string db = Path.Combine(DefaultData.Instance.cFolder, "DataBase", "DBMessage_" + SessionInfo.Instance.user_id + ".sqlite");

@@ -1,5 +1,4 @@
 using IxroVio.Data;
-using IxroVio.Data.Options;
 using IxroVio.EvenManager;
 using IxroVio.Forms.CaseControls.MiniForms;
 using IxroVio.Forms.Controls;

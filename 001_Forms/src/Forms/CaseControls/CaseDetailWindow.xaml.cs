@@ -3,7 +3,6 @@ using IxroVio.EvenManager;
 using IxroVio.Forms.CaseControls.MiniForms;
 using IxroVio.Forms.Controls;
 using IxroVio.Helpers;
-using IxroVio.Print;
 using IxroVio.Data.SLACK;
 using Newtonsoft.Json;
 using System;

@@ -6,20 +6,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
-using IxroVio.CenterForms.Purchase.VendorItem;
-using IxroVio.CentralForms.Appointments.Items;
 using IxroVio.Data;
-using IxroVio.Data.Alerts;
 using IxroVio.Data.DataInfo;
-using IxroVio.Data.Demands.USTEDES;
 using IxroVio.EvenManager;
 using IxroVio.Forms.CaseControls.MiniForms;
-using IxroVio.Forms.CentralForms.Messages.Chat;
-using IxroVio.Forms.CentralForms.Payments;
 using IxroVio.Forms.Controls;
-using IxroVio.Forms.Controls.BText;
-using IxroVio.Forms.Customers;
-using IxroVio.Forms.Messages;
 using IxroVio.Forms.WHouse.Items;
 using IxroVio.Helpers;
 using Newtonsoft.Json;
@@ -103,7 +94,7 @@ namespace IxroVio.Forms.CaseControls
         {
             if (AddPartInvoice.IsOpenWIndow())
             {
-                AddPartInvoice a = new AddPartInvoice(env);
+                AddPartInvoice a = new AddPartInvoice(env, false);
                 a.Show();
             }
             else
@@ -503,7 +494,7 @@ namespace IxroVio.Forms.CaseControls
                     DataReader.Updatetransmitt(env.Envelope_id, transmitt_date);
                     env.transmit_date = transmitt_date;
                     LBL_UPDATED.Text = transmitt_date.ToString("MMM  dd, yyyy");
-                    WFEventManager.Event(null, Events.CaseDeleted, JObject.Parse(JsonConvert.SerializeObject(new ad<long>(env.Envelope_id))));
+                    WFEventManager.Event(null, Events.CaseDeleted, JObject.Parse(JsonConvert.SerializeObject(new { Item = env.Envelope_id })));
                     FrameworkElement w = ControlHelper.GetParrentObj(this, "CaseDetailWindow");
                     if (w != null)
                     {

@@ -7,7 +7,6 @@ using IxroVio.Data;
 using IxroVio.EvenManager;
 using IxroVio.Forms.CaseControls.MiniForms;
 using IxroVio.Forms.Controls;
-using IxroVio.Forms.Mobile;
 using IxroVio.Forms.WHouse;
 using IxroVio.Forms.WHouse.Items;
 using IxroVio.Helpers;
@@ -202,9 +201,9 @@ namespace IxroVio.Forms.CaseControls
                                     fp.mBorder.Background = colorp.ToBrush();
                                     fp.SetRecieveSch(prlist);
                                     var spart = DefaultData.Instance.sale_parts.Where(x => x.e_id == env.Envelope_id && x.line_id == d.line_ref).FirstOrDefault();
-                                    (fp.mQty as ExtTextBox).Text = Math.Round(d.qty, 2).ToString();
+                                    (fp.mQty as ExtTextBox).Text = Math.Round((double)d.qty, 2).ToString();
                                     if (d.status_id == 35)
-                                        (fp.mStock as ExtTextBox).Text = Math.Round(d.qty, 2).ToString();
+                                        (fp.mStock as ExtTextBox).Text = Math.Round((double)d.qty, 2).ToString();
                                     else
                                         (fp.mStock as ExtTextBox).Text = Math.Round(((spart != null && spart.QBQty > 0) ? spart.QBQty : 0.0), 2).ToString();
                                     (fp.mSale as ExtTextBox).Text = Math.Round(((spart != null && spart.QBSale > 0) ? spart.QBSale : 0.0), 2).ToString();

@@ -67,6 +67,18 @@ namespace IxroVio.Data
         }
 
         /// <summary>
+        /// A part in stock (of no case, not used) with the OEM or the alternative number; false when none
+        /// </summary>
+        public bool GetSimilarWHPart(string oem, out WHPart found, string alt = "")
+        {
+            string o = (oem ?? "").Trim().ToUpper();
+            string a = (alt ?? "").Trim().ToUpper();
+            found = parts_list.FirstOrDefault(p => p.envelope_id == 0 && p.type == (int)WHPartType.AVAIL && !string.IsNullOrEmpty(p.oem_number)
+                && ((o != "" && p.oem_number.Trim().ToUpper() == o) || (a != "" && p.oem_number.Trim().ToUpper() == a)));
+            return found != null;
+        }
+
+        /// <summary>
         /// The case's status history, oldest first
         /// </summary>
         public List<StatUSHistory> GetStatusHistory(long envelope_id)
