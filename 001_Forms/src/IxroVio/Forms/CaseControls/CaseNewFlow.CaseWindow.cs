@@ -138,7 +138,8 @@ namespace IxroVio.Forms.CaseControls
         /// </summary>
         private async void Menu_Click(object sender, RoutedEventArgs e)
         {
-            int index = mButtonsList.Children.IndexOf((UIElement)sender);
+            // the two unnamed buttons after PartsnewBtn: the history, the customer's files
+            int after = mButtonsList.Children.IndexOf((UIElement)sender) - mButtonsList.Children.IndexOf(PartsnewBtn);
             var pics = new Dictionary<object, int> { { PrecBtn, 2 }, { SuppBtn, 3 }, { InvBtn, 4 }, { ComplBtn, 6 }, { DetBtn, 8 } };
             foreach (var b in mButtonsList.Children.OfType<Button>())
                 b.IsEnabled = b != sender;
@@ -152,9 +153,9 @@ namespace IxroVio.Forms.CaseControls
             }
             Dispose();
             MainScroll.Children.Clear();
-            if (index == mButtonsList.Children.Count - 3)
+            if (after == 1)
                 MainScroll.Children.Add(new HistoryGrid(env));
-            else if (index == mButtonsList.Children.Count - 2)
+            else if (after == 2)
                 ShowPicTab(10);
             else
             {
