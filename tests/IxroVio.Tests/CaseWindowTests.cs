@@ -8,7 +8,7 @@ using Xunit;
 namespace IxroVio.Tests
 {
     // The case window's jobs through the first commit's data layer: opening a case (CaseDetailWindow reads it and puts it
-    // in the cache, CaseNewFlow.LoadImData reads its records) and the case menu's server actions (close/reopen, priority,
+    // in the cache, renewing the server's copy on a reload; CaseNewFlow.LoadImData reads its records) and the case menu's server actions (close/reopen, priority,
     // customer messages, CSI request, transmit date, delete).
     [Collection("server")]
     public class CaseWindowTests
@@ -34,6 +34,7 @@ namespace IxroVio.Tests
 
             var item = Assert.Single(await DataReader.ReadOneItem(env));
             DefaultData.Instance.SetOneItem(item);
+            Assert.True(await DataReader.UpdateCaseCache(env));
             DefaultData.Instance.SetOneItem(Assert.Single(await DataReader.ReadOneItem(env)));
             var cached = Assert.Single(DefaultData.Instance.items, i => i.Envelope_id == env);
             Assert.NotSame(item, cached);
@@ -109,6 +110,17 @@ namespace IxroVio.Tests
             Assert.True(await DefaultData.Instance.DeleteCase(env));
             Assert.DoesNotContain(DefaultData.Instance.items, i => i.Envelope_id == env);
             Assert.Empty(await DataReader.ReadOneItem(env));
+        }
+
+        // the part rows' transmit (QR code for the mobile app): the chosen parts are kept under a guid; none are refused
+        [Fact]
+        public async Task PartsHandedToMobileAppGetGuid()
+        {
+            long env = server.NewCase("Mini", "Cooper");
+            var parts = new System.Collections.Generic.List<TMPart> { new TMPart { db_ref = "12", oem = "A-1", description = "Bumper", qty = "1", source = "0" } };
+            string guid = await DataReader.SetTransferPartsToCache(SessionInfo.Instance.user_id, env, "RO-7", parts);
+            Assert.True(Guid.TryParse(guid, out _));
+            Assert.Equal("", await DataReader.SetTransferPartsToCache(SessionInfo.Instance.user_id, env, "RO-7", new System.Collections.Generic.List<TMPart>()));
         }
 
         [Fact]
