@@ -34,11 +34,13 @@ namespace IxroVio.Tests
 
             var item = Assert.Single(await DataReader.ReadOneItem(env));
             DefaultData.Instance.SetOneItem(item);
+            var edit = new EditData();
+            edit.SetField("model", "Accord");
+            Assert.True(await DataReader.SaveEditData(env, edit));
             Assert.True(await DataReader.UpdateCaseCache(env));
             DefaultData.Instance.SetOneItem(Assert.Single(await DataReader.ReadOneItem(env)));
-            var cached = Assert.Single(DefaultData.Instance.items, i => i.Envelope_id == env);
-            Assert.NotSame(item, cached);
-            Assert.Equal("Civic", cached.Model);
+            Assert.Same(item, Assert.Single(DefaultData.Instance.items, i => i.Envelope_id == env));
+            Assert.Equal("Accord", item.Model);
 
             var data = await DataReader.ReadAddItems(env);
             Assert.Equal(env, data.env_id);

@@ -16,13 +16,14 @@ namespace IxroVio.Data
         public List<SalePart> sale_parts = new List<SalePart>();
 
         /// <summary>
-        /// Puts a case just read from the server in the cache, in place of the cached one
+        /// Puts a case just read from the server in the cache: the cached case (which the board's card shows) takes
+        /// its values, a case not cached yet is added
         /// </summary>
         public void SetOneItem(WFItem env)
         {
-            int i = items.FindIndex(x => x.Envelope_id == env.Envelope_id);
-            if (i >= 0)
-                items[i] = env;
+            var cached = items.FirstOrDefault(x => x.Envelope_id == env.Envelope_id);
+            if (cached != null)
+                cached.UpdateItem(env);
             else
                 items.Add(env);
         }
