@@ -14,7 +14,6 @@ using System.Windows.Media.Animation;
 using DocumentFormat.OpenXml.Packaging;
 using IxroVio.Data;
 using IxroVio.Forms.CaseControls.MiniForms;
-using IxroVio.Forms.CaseControls.MiniForms.Mitchell;
 using IxroVio.Forms.Controls;
 using IxroVio.Forms.WHouse.Items;
 using IxroVio.Helpers;
@@ -24,8 +23,6 @@ using System.Windows.Media.Effects;
 using Forms = System.Windows.Forms;
 using AutoUpdaterDotNET;
 using Image = System.Drawing.Image;
-using IxroVio.Net;
-using IxroVio.Forms.CaseControls.MiniForms.Parts_Orders;
 
 namespace IxroVio.Forms.CaseControls
 {
@@ -66,7 +63,7 @@ namespace IxroVio.Forms.CaseControls
                             {
                                 if (name.purchase > 0 || name.recieved > 0)
                                 {
-                                    List<WHMaterialItem> sp = inv.materials.Where(m => (m.db_reference == d.db_reference && !string.IsNullOrEmpty(m.db_reference)) || (m.line_description == d.line_description && !string.IsNullOrEmpty(m.line_description))).ToList();
+                                    List<WHMaterialItem> sp = inv.materials.Where(m => (m.db_reference == d.db_reference.ToString() && !string.IsNullOrEmpty(m.db_reference)) || (m.line_description == d.line_description && !string.IsNullOrEmpty(m.line_description))).ToList();
                                     string colorp = spr ? "#585858" : "#4F4F4F";
                                     spr = spr ? false : true;
 

@@ -9,7 +9,7 @@ namespace IxroVio.Data
     /// The labor rates of each insurance (LaborRatesParam), kept in the company param "labor_rates"
     /// as the JSON list of LaborRateSettingItem; ReadCompanyParams loads it with the other params.
     /// </summary>
-    public class LaborRateSetting
+    public partial class LaborRateSetting
     {
         public const string ParamName = "labor_rates";
 
@@ -34,6 +34,14 @@ namespace IxroVio.Data
         {
             item = Read().FirstOrDefault(i => i.ins_id == ins_id);
             return item != null;
+        }
+
+        /// <summary>
+        /// The insurance's rates as the JSON that CaseHelper.ParseEMSRate reads ({"List":[{LaborType, LaborRate}]}), "" when it has none
+        /// </summary>
+        public string GetJsonRates(int ins_id)
+        {
+            return GetLaborRateItem(ins_id, out LaborRateSettingItem item) ? JsonConvert.SerializeObject(item) : "";
         }
 
         /// <summary>

@@ -6,6 +6,7 @@ using IxroVio.Data;
 using IxroVio.Forms.Controls;
 using IxroVio.Helpers;
 using IxroVio.Properties;
+using DataInfo = IxroVio.Data.DataInfo;
 
 using System.Windows;
 using System.Windows.Controls;
@@ -111,10 +112,10 @@ namespace IxroVio.Forms.WHouse.Items
             item.SetValue(WHMaterialItemVars.IS_PART, _isPart ? "true" : "false");
             try
             {
-                if (isNewPart && Settings.Default.StoredPlace != "")
+                if (isNewPart && Properties.Settings.Default.StoredPlace != "")
                 {
-                    storedPlace.Text = ParseStoreDesc(Settings.Default.StoredPlace);
-                    storedPlace.Tag = Settings.Default.StoredPlace;
+                    storedPlace.Text = ParseStoreDesc(Properties.Settings.Default.StoredPlace);
+                    storedPlace.Tag = Properties.Settings.Default.StoredPlace;
                 }
             }
             catch (Exception) { }
@@ -185,8 +186,8 @@ namespace IxroVio.Forms.WHouse.Items
 				{
                     if (isNewPart)
 					{
-                        Settings.Default.StoredPlace = storedPlace.Tag.ToString();
-                        Settings.Default.Save();
+                        Properties.Settings.Default.StoredPlace = storedPlace.Tag.ToString();
+                        Properties.Settings.Default.Save();
                     }
 
                     item.SetValue(WHMaterialItemVars.OEM_NUM, OEM.Text);

@@ -11,11 +11,8 @@ using IxroVio.Forms.CaseControls.NewCaseFlow;
 using IxroVio.Forms.Controls;
 using IxroVio.Forms.WHouse.Items;
 using IxroVio.Helpers;
-using IxroVio.Data.WORK_ORDERS;
 using System.Threading.Tasks;
-using IxroVio.Forms.CaseControls.MenuItems;
 using Microsoft.Win32;
-using IxroVio.Forms.WareHouse.MenuItems;
 using IxroVio.Data.PAYROLL;
 
 namespace IxroVio.Forms.CaseControls
@@ -101,7 +98,7 @@ namespace IxroVio.Forms.CaseControls
                     }
 
                     bool rate_issue = false;
-                    var rate = rates.GetRateDecimal(d.labor_type);
+                    var rate = rates != null ? rates.GetRateDecimal(d.labor_type) : 0;
                     if(d.labor_amount != 0 && d.mod_db_hours != 0 && rate != 0)
                     {
                         var ratecalc = d.labor_amount / d.mod_db_hours;
