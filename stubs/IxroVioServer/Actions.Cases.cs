@@ -36,15 +36,27 @@ namespace IxroVioServer
             RegisterInvoiceSearch();
             RegisterCaseForms();
             RegisterCaseExtras();
+            RegisterWHScreen();
+            RegisterPayrollScreen();
+            RegisterNewCase();
+            RegisterListMetrics();
+            RegisterScheduleScreen();
+            RegisterMsgRules();
         }
 
-        // the case window's areas, each in its own Actions.<area>.cs
+        // the case window's areas and the screens after it, each in its own Actions.<area>.cs
         partial void RegisterCaseWindow();
         partial void RegisterCaseRows();
         partial void RegisterPartInvoice();
         partial void RegisterInvoiceSearch();
         partial void RegisterCaseForms();
         partial void RegisterCaseExtras();
+        partial void RegisterWHScreen();
+        partial void RegisterPayrollScreen();
+        partial void RegisterNewCase();
+        partial void RegisterListMetrics();
+        partial void RegisterScheduleScreen();
+        partial void RegisterMsgRules();
 
         void RegisterCases()
         {
