@@ -32,8 +32,8 @@ namespace IxroVioServer
             // GetPayRollItems / GetAllPayRollItems (zipped): top-level ["data"]["items"], each with its "Details"
             Map("get_payroll_items", r =>
             {
-                DateTime s = Json.ParseDate(r["sdate"]), e = Json.ParseDate(r["edate"]);
-                var items = db.Where("payroll_items", p => (!r.Has("sdate") || Json.ParseDate(p["date"]) >= s) && (!r.Has("edate") || Json.ParseDate(p["date"]) <= e));
+                DateTime s = Json.ParseDate(r["sdate"]), e = Json.ParseDate(r["edate"]).Date.AddDays(1);
+                var items = db.Where("payroll_items", p => (!r.Has("sdate") || Json.ParseDate(p["date"]) >= s) && (!r.Has("edate") || Json.ParseDate(p["date"]) < e));
                 return new JObject { ["status"] = "ok", ["data"] = new JObject { ["items"] = new JArray(items.Select(PayrollItemOut)) } };
             });
             // GetPayRoll: top-level ["data"]["items"] and ["data"]["payrolls"] of the period (yyyy-MM-dd)

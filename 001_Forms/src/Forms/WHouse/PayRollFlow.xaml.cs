@@ -572,6 +572,12 @@ namespace IxroVio.Forms.WHouse
             A.ShowDialog();
         }
 
+        private void AddRoll_Click(object sender, RoutedEventArgs e)
+        {
+            PayRollWindow A = new PayRollWindow();
+            A.ShowDialog();
+        }
+
         private void PayStatus_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (!Loaded) { return; }

@@ -651,6 +651,7 @@ namespace IxroVio.Forms.CaseControls
                 r.Visibility = r.detail != null && refs.Contains(r.detail.db_reference) ? Visibility.Visible : Visibility.Hidden;
             crst.Visibility = Visibility.Visible;
             SetTotalsHeader();
+            ComparePayRollRow(row);
         }
 
         /// <summary>

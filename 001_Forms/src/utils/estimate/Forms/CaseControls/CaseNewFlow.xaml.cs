@@ -360,6 +360,7 @@ namespace IxroVio.Forms.CaseControls
                 foreach (var prItem in DefaultData.Instance.GetEstimatePayRollItemsWFItem(env, authItems))
                 {
                     PayRollRow payrollrow = new PayRollRow(prItem, PayRollList.Children.Count);
+                    payrollrow.CompareBtn.Visibility = Visibility.Visible;
                     PayRollList.Children.Add(payrollrow);
 
                 }
