@@ -14,6 +14,8 @@ namespace IxroVio.Forms.CaseControls
         /// </summary>
         private void ComparePayRollRow(PayRollRow row)
         {
+            if (!PayRollList.Children.Contains(row))
+                return;
             var list = new List<PayRollItem> { row.item };
             list.AddRange(PayRollList.Children.OfType<PayRollRow>()
                 .Where(r => r != row && r.item != null && r.item.user_id == row.item.user_id && r.item.labor_type == row.item.labor_type)
