@@ -35,6 +35,10 @@ namespace IxroVio
                 btn.Click += MenuBtn_Click;
                 MenuPanel.Children.Add(btn);
             }
+            // a new case (NewCaseCreateWindow): no screen of the program carries a new-case control
+            Button newCase = new Button { Content = "New Case", Height = 36, Margin = new Thickness(4, 4, 4, 0) };
+            newCase.Click += (s, e) => new Forms.Schedule.miniforms.NewCaseCreateWindow().ShowDialog();
+            MenuPanel.Children.Add(newCase);
             MenuPanel.IsEnabled = false;
             ShowCompanies();
         }

@@ -206,6 +206,11 @@ namespace IxroVio.Forms
         {
             switch (ev)
             {
+                // a case made here (NewCaseCreateWindow) or by others, cases changed or one deleted (the event socket, the case window)
+                case Events.CaseAdded:
+                case Events.NewCaseAdded:
+                case Events.UpdateCases:
+                case Events.CaseDeleted:
                 case Events.ReloadFlow:
                     Dispatcher.BeginInvoke(new Action(Reload));
                     break;
