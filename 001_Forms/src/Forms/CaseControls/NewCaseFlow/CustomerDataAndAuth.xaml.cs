@@ -1,15 +1,6 @@
 using IxroVio;
-using IxroVio.Constants;
 using IxroVio.Data;
-using IxroVio.Forms.ActivityForms;
-using IxroVio.Forms.ActivityForms.AssSurvControl;
-using IxroVio.Forms.ActivityForms.QuestsControl;
-using IxroVio.Forms.ActivityForms.RepControl;
-using IxroVio.Forms.CaseControls.WFViewControls;
-using IxroVio.Forms.UserControlls;
-using IxroVio.Handlers;
 using IxroVio.Helpers;
-using IxroVio.Models;
 using System.Windows;
 using System.Windows.Controls;
 
