@@ -111,6 +111,13 @@ namespace IxroVio
                     MainGrid.Children.Add(new Forms.Tools.VendorsTool());
                     break;
 
+                case MenuButtons.SCHEDULE:
+                    MainGrid.Children.Clear();
+                    var sf = new Forms.Schedule.ScheduleFlow();
+                    sf.Loaded += (s, a) => { if (sf.Menu.Children.Count == 0) sf.Generate(); };
+                    MainGrid.Children.Add(sf);
+                    break;
+
                 case MenuButtons.WHOUSE:
                     MainGrid.Children.Clear();
                     MainGrid.Children.Add(new Forms.WHouse.WHInvoiceFlow());

@@ -77,6 +77,8 @@ namespace IxroVio.Forms.Schedule
 
         private void SetGridView()
         {
+            if (!isMapView && SMFlow != null)
+                SMFlow.ShowGridView();
         }
 
         private void ArrowClick(object data, bool rigth)

@@ -2,7 +2,7 @@ using System;
 
 namespace IxroVio.Helpers
 {
-    public static class DateHelper
+    public static partial class DateHelper
     {
         /// <summary>
         /// Seconds since 1970-01-01 UTC, as the server takes dates

@@ -11,6 +11,7 @@ using IxroVio.Data;
 using IxroVio.EvenManager;
 using GMap.NET;
 using GMap.NET.WindowsPresentation;
+using GMapData = IxroVio.Data.GMapData;
 
 namespace IxroVio.Forms.Schedule
 {

@@ -151,7 +151,7 @@ namespace IxroVio.Forms.Schedule.GridView
             {
                 item.Params = DefaultData.Instance.items_params.Where(i => i.envelope_id == item.Envelope_id).ToList();
 
-                var f = item.GetFields();
+                var f = GridClasses.GetFields(item);
 
                 if (CheckChooseFilters(f))
                 {

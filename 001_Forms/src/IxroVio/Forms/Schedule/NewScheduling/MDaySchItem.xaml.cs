@@ -29,7 +29,7 @@ namespace IxroVio.Forms.Schedule.NewScheduling
             if (date.Day == DateTime.Today.Day)
                 if (date.Month == DateTime.Today.Month)
                     if (date.Year == DateTime.Today.Year)
-                        brdr.Background = Extensions.ToBrushColor("#FF535050");
+                        brdr.Background = Data.Extensions.ToBrushColor("#FF535050");
         }
 
         public double GetHrs()

@@ -50,7 +50,7 @@ namespace IxroVio.Forms.Schedule.NewScheduling
                 List<Data.ScheduleItem> dd = items.Where(x => CompareDate(x.date, tmp_date)).ToList();
                 MDaySchItem sc = new MDaySchItem(tmp_date, dd);
                 if (tmp_date.Month != dstart.Month)
-                    sc.bgrnd.Background = Extensions.ToBrushColor("#FF272525");
+                    sc.bgrnd.Background = Data.Extensions.ToBrushColor("#FF272525");
 
                 DaysList.Children.Add(sc);
 
