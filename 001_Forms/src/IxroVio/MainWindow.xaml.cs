@@ -113,9 +113,9 @@ namespace IxroVio
 
                 case MenuButtons.SCHEDULE:
                     MainGrid.Children.Clear();
-                    var sf = new Forms.Schedule.ScheduleFlow();
-                    sf.Loaded += (s, a) => { if (sf.Menu.Children.Count == 0) sf.Generate(); };
-                    MainGrid.Children.Add(sf);
+                    var scheduleFlow = new Forms.Schedule.ScheduleFlow();
+                    scheduleFlow.Loaded += (s, a) => { if (scheduleFlow.Menu.Children.Count == 0) scheduleFlow.Generate(); };
+                    MainGrid.Children.Add(scheduleFlow);
                     break;
 
                 case MenuButtons.WHOUSE:

@@ -219,22 +219,21 @@ namespace IxroVio.Forms.Schedule
             return text.Contains(search.ToLower());
         }
 
+        /// <summary>
+        /// A day of the month clicked: its week; the menu's toggle is told the view is the week again
+        /// </summary>
         void ShowWeekOf(DateTime date)
         {
             day = date;
+            mode = ViewMode.Week;
             FrameworkElement p = this;
             while (p != null && !(p is ScheduleFlow))
                 p = p.Parent as FrameworkElement;
             SMenu sm = (p as ScheduleFlow)?.Menu.Children.OfType<SMenu>().FirstOrDefault();
-            if (sm != null && sm.MyChecked)
-            {
-                sm.SetToggleWeek(); // the menu shows WEEK and asks for it (ClickButton 10)
-            }
-            else
-            {
-                mode = ViewMode.Week;
-                Generate();
-            }
+            if (sm != null)
+                sm.MyChecked = false;
+            Generate();
+            SetFirstFound();
         }
 
         /// <summary>
