@@ -115,6 +115,13 @@ namespace IxroVio
                     MainGrid.Children.Add(new Forms.Tools.VendorsTool());
                     break;
 
+                case MenuButtons.SCHEDULE:
+                    MainGrid.Children.Clear();
+                    var scheduleFlow = new Forms.Schedule.ScheduleFlow();
+                    scheduleFlow.Loaded += (s, a) => { if (scheduleFlow.Menu.Children.Count == 0) scheduleFlow.Generate(); };
+                    MainGrid.Children.Add(scheduleFlow);
+                    break;
+
                 case MenuButtons.WHOUSE:
                     MainGrid.Children.Clear();
                     MainGrid.Children.Add(new Forms.WHouse.WHInvoiceFlow());
