@@ -129,13 +129,13 @@ namespace IxroVio.Forms.WHouse.Items
 
                 PdfPTable pdfPTable = new PdfPTable(2);
                 PdfPCell cell;
-                iTextSharp.text.Font wfont = FontFactory.GetFont("Arial", 16, iTextSharp.text.Font.BOLD, BaseColor.BLACK);
+                iTextSharp.text.Font wfont = FontFactory.GetFont("Arial", 16, iTextSharp.text.Font.BOLD, BaseColor.Black);
                 foreach (var prit in printlist)
                 {
-                    iTextSharp.text.Image qrImg = iTextSharp.text.Image.GetInstance(prit, ImageFormat.Jpeg);
+                    iTextSharp.text.Image qrImg = iTextSharp.text.Image.GetInstance((byte[])new ImageConverter().ConvertTo(prit, typeof(byte[])));
                     pdfPTable.HorizontalAlignment = 1;
                     cell = new PdfPCell();
-                    PdfPHeaderCell pdfCell = new PdfPHeaderCell();
+                    PdfPCell pdfCell = new PdfPCell();
                     pdfCell.VerticalAlignment = PdfPCell.ALIGN_MIDDLE;
                     pdfCell.HorizontalAlignment = PdfPCell.ALIGN_CENTER;
                     pdfCell.Phrase = new Phrase(prit.Tag.ToString(), wfont);

@@ -28,6 +28,7 @@ namespace IxroVioServer
                     ["check_lists"] = new JArray(db.All("check_lists")),
                     ["complete_statuses"] = new JArray(db.Where("statuses", s => Json.Bool(s["complete"])).Select(s => Json.Long(s["status_id"]))),
                     ["zero_labor"] = new JArray(db.All("zero_labor")),
+                    ["store_places"] = new JArray(db.All("store_places")),
                     ["statuses"] = new JArray(db.All("statuses").OfType<JObject>().OrderBy(s => Json.Long(s["index"])).Select(s =>
                     {
                         var o = (JObject)s.DeepClone();

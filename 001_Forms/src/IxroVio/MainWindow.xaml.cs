@@ -108,12 +108,12 @@ namespace IxroVio
                     break;
                 case MenuButtons.MenuTools:
                     MainGrid.Children.Clear();
-                    MainGrid.Children.Add(new Forms.Tools.VendorsTool());
+                    MainGrid.Children.Add(new Forms.Tools.ToolsPage());
                     break;
 
                 case MenuButtons.WHOUSE:
                     MainGrid.Children.Clear();
-                    MainGrid.Children.Add(new Forms.WHouse.WHInvoiceFlow());
+                    MainGrid.Children.Add(new Forms.WHouse.WHFlow());
                     break;
                 default:
                     break;

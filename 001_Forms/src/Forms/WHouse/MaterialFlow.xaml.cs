@@ -220,7 +220,7 @@ namespace IxroVio.Forms.WHouse
         private void StorePlace_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             if (!FisLoaded) return;
-            int x = GetIntTag(StorePlace.SelectedItem);
+            int x = StorePlace.SelectedItem.GetIntTag();
 
             SortByPlace(x);
         }

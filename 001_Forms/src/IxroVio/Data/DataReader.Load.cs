@@ -165,6 +165,7 @@ namespace IxroVio.Data
                 data.CaseCheckList = res["check_lists"]?.Select(j => new CheckList.CaseCheckList(j)).ToList() ?? new List<CheckList.CaseCheckList>();
                 data.CompleteStatuses = res["complete_statuses"].ToObject<List<int>>();
                 data.ZeroLaborExceptions = res["zero_labor"].ToObject<List<ZeroLaborException>>();
+                data.StorePlaces = res["store_places"]?.Select(j => new EstStorePlace(j)).ToList() ?? new List<EstStorePlace>();
                 var stat = new ListStat();
                 stat.NewParseFromConfig(res["statuses"]);
                 data.StatList = stat;

@@ -83,7 +83,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
             part.price = double.TryParse(Price.Text, out price) ? price : 0;
             part.vendor_id = vendor != null ? vendor.vendor_id : 0;
             part.comment = Comment.Text;
-            part.core_charge = corech.IsChecked?1:0;
+            part.core_charge = corech.IsChecked == true ?1:0;
             var ttt = await DataReader.SavePart(part);
             if (ttt > 0) { part.id = ttt; DefaultData.Instance.parts_list.Add(part); }
             Close();
