@@ -135,7 +135,8 @@ namespace IxroVioServer
             // GetBSTats / GetESTats: ["result"]["data"] the cases that were in status `stat` within the dates
             Map("bucket_stat", r => Ok(new JObject { ["data"] = new JArray(StatCases(r).Select(c => StatOut(c, false))) }));
             Map("estimate_stat", r => Ok(new JObject { ["data"] = new JArray(StatCases(r).Select(c => StatOut(c, true))) }));
-            // GetReportItems (zipped): ["result"] CaseReportItem list
+            // GetReportItems (zipped): ["result"] CaseReportItem list: the cases created within the dates in the status, or
+            // closed (closed), or closed in a status that is not a complete one (closed and not_complete: the RO list's NOT COMPLETE)
             Map("case_report", r =>
             {
                 DateTime s = Json.ParseDate(r["from"]), e = Json.ParseDate(r["to"]);
@@ -146,6 +147,7 @@ namespace IxroVioServer
                     list = list.Where(c => Json.ParseDate(c["create_date"]) >= s && Json.ParseDate(c["create_date"]) <= e);
                     if (r.B("closed")) list = list.Where(c => Json.Bool(c["case_closed"]));
                     else if (r.L("status") >= 0) list = list.Where(c => Json.Long(c["wf_status"]) == r.L("status"));
+                    if (r.B("not_complete")) list = list.Where(c => !db.Where("statuses", st => Json.Bool(st["complete"])).Any(st => Json.Long(st["status_id"]) == Json.Long(c["wf_status"])));
                 }
                 return Ok(new JArray(list.Select(CaseReportOut)));
             });
