@@ -149,6 +149,7 @@ namespace IxroVio.Forms.WHouse.Items
                 using (System.Diagnostics.Process process = new System.Diagnostics.Process())
                 {
                     process.StartInfo.FileName = savePath;
+                    process.StartInfo.UseShellExecute = true;
                     process.Start();
                 }
             }
