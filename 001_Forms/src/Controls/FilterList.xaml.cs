@@ -1,6 +1,7 @@
 using IxroVio.Data;
 using IxroVio.Forms.Controls.mForms;
 using IxroVio.Helpers;
+using DataInfo = IxroVio.Data.DataInfo;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -97,6 +97,18 @@ namespace IxroVio
                     MainGrid.Children.Add(new WFlow());
                     break;
 
+                case MenuButtons.List:
+                    MainGrid.Children.Clear();
+                    var listPage = new Forms.ListControls.ListPage();
+                    MainGrid.Children.Add(listPage);
+                    _ = listPage.AdditemsNew();
+                    break;
+
+                case MenuButtons.Metrics:
+                    MainGrid.Children.Clear();
+                    MainGrid.Children.Add(new Forms.Statistic.Statistic());
+                    break;
+
                 case MenuButtons.Feed:
                     MainGrid.Children.Clear();
                     MainGrid.Children.Add(new Forms.FeedForm.FeedFlow());

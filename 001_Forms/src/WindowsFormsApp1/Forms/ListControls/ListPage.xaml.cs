@@ -2,6 +2,7 @@ using IxroVio.Data;
 using IxroVio.EvenManager;
 using IxroVio.Forms.CaseControls;
 using IxroVio.Forms.Controls;
+using IxroVio.Forms.Controls.mForms;
 using IxroVio.Helpers;
 using IxroVio.Properties;
 using System;
@@ -130,6 +131,7 @@ namespace IxroVio.Forms.ListControls
             SEARCH.arrowClick += new NewSchPad.ArrowClick(arrowClick);
             SEARCH.messageClick += new NewSchPad.MessageClick(MessageShow);
             BtnsSrch.Children.Add(SEARCH);
+            AddFilters();
         }
 
         private void ToggleSet(object data, bool search)
