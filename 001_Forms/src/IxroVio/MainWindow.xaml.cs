@@ -100,6 +100,7 @@ namespace IxroVio
                 case MenuButtons.List:
                     MainGrid.Children.Clear();
                     var listPage = new Forms.ListControls.ListPage();
+                    listPage.Unloaded += (s, ev) => listPage.Dispose();
                     MainGrid.Children.Add(listPage);
                     _ = listPage.AdditemsNew();
                     break;

@@ -8,6 +8,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
 
 namespace IxroVio.Forms.ListControls
 {
@@ -25,6 +27,12 @@ namespace IxroVio.Forms.ListControls
         {
             filters = new FilterList();
             filters.mGrid.Height = 0;
+            // the icon filters have no art: a blank placeholder, named by its tooltip
+            foreach (var icon in filters.IconsPanel.Children.OfType<Image>())
+            {
+                icon.Source = new BitmapImage(new Uri("pack://application:,,,/Resources/no_image.png"));
+                icon.Width = icon.Height = 24;
+            }
             filters.setFilterData += SetFilterData;
             SEARCH.NewBTESTMenu.Children.Add(filters);
             SEARCH.clickBTButton += FiltersButton;

@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 
 namespace IxroVio.Forms.Controls.mForms
@@ -91,10 +92,11 @@ namespace IxroVio.Forms.Controls.mForms
             NPListType.SelectedIndex = 0;
         }
 
-        // a case in a status where it is to be paid (status action 25, as the board's not-paid icon) whose estimate is not paid
+        // a case in a status where it is to be paid (status action 25, as the board's not-paid icon) whose estimate is not
+        // marked paid (the case param estimate_paid that the case window sets)
         private static bool EstimateNotPaid(WFItem env)
         {
-            return StatusConfig.Instance.CheckStatusAction(env.Status, 25) && !env.IsPaid();
+            return StatusConfig.Instance.CheckStatusAction(env.Status, 25) && !(env.GetBoolParam("estimate_paid", out bool paid) && paid);
         }
 
         // another case has the same VIN and the user did not allow it
@@ -121,7 +123,11 @@ namespace IxroVio.Forms.Controls.mForms
             List<WFItem> cases = await Task.Run(() => items.Where(env => !Snoozed(env) && list.Has(env)).OrderByDescending(env => env.transmit_date).ToList());
             foreach (var env in cases)
             {
-                DTable.Children.Add(new NotPaidCaseRow(list.name, env, list.type));
+                var row = new NotPaidCaseRow(list.name, env, list.type);
+                // the open-case button has no art: a blank placeholder
+                if (row.EditBtn.Child is Image open)
+                    open.Source = new BitmapImage(new Uri("pack://application:,,,/Resources/no_image.png"));
+                DTable.Children.Add(row);
             }
             Loader.Children.Clear();
             SrchText_TextChanged(srchText, null);
