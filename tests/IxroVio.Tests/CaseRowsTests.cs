@@ -87,15 +87,22 @@ namespace IxroVio.Tests
         public void RuleLinesAreWantedOnlyWhenTriggeredAndMissing()
         {
             var lines = new List<DetailItem> { new DetailItem { line_description = "Front Bumper Cover" }, new DetailItem { line_description = "Refinish Bumper" } };
+            var rules = new List<EstLineRule>
+            {
+                new EstLineRule { id = 11, description = "bumper", Type = EstLineRuleType.CONTAIN },
+                new EstLineRule { id = 12, description = "refinish", Type = EstLineRuleType.CONTAIN },
+                new EstLineRule { id = 13, description = "hood", Type = EstLineRuleType.CONTAIN },
+                new EstLineRule { id = 14, description = "fender", Type = EstLineRuleType.CONTAIN },
+            };
             var tpls = new List<EstLineRuleTpl>
             {
-                new EstLineRuleTpl { id = 1, desc = "Flex additive", and_list = "bumper; refinish" },
-                new EstLineRuleTpl { id = 2, desc = "Adhesion promoter", or_list = "hood, fender" },
-                new EstLineRuleTpl { id = 3, desc = "Refinish Bumper", or_list = "bumper" },
+                new EstLineRuleTpl { id = 1, desc = "Flex additive", and_list = "11,12" },
+                new EstLineRuleTpl { id = 2, desc = "Adhesion promoter", or_list = "13,14" },
+                new EstLineRuleTpl { id = 3, desc = "Refinish Bumper", or_list = "11" },
                 new EstLineRuleTpl { id = 4, desc = "No trigger" },
             };
 
-            Assert.Equal(new long[] { 1 }, CaseEstimate.RuleLinesToAdd(lines, tpls).Select(t => t.id));
+            Assert.Equal(new long[] { 1 }, CaseEstimate.RuleLinesToAdd(lines, tpls, rules).Select(t => t.id));
         }
 
         [Fact]

@@ -85,6 +85,7 @@ namespace IxroVio
                 strategy.InitDB(db);
                 if (made) await strategy.CreatedDBforMessages(0);
             }
+            await StartMsgRules();
         }
 
         private void MenuBtn_Click(object sender, RoutedEventArgs e)

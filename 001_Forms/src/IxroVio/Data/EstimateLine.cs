@@ -40,22 +40,20 @@ namespace IxroVio.Data
         public List<EstimateLine> lines = new List<EstimateLine>();
 
         /// <summary>
-        /// The templates of the line rules whose trigger lines the estimate has (every line of and_list, one of or_list;
-        /// lists of descriptions split by ';' or ',') and whose line it has not yet
+        /// The templates of the line rules whose rules the estimate's lines meet (every rule of and_list, one of or_list;
+        /// the rules' ids found among rules by ParseORAndList) and whose line it has not yet
         /// </summary>
-        public static List<EstLineRuleTpl> RuleLinesToAdd(List<DetailItem> lines, List<EstLineRuleTpl> tpls)
+        public static List<EstLineRuleTpl> RuleLinesToAdd(List<DetailItem> lines, List<EstLineRuleTpl> tpls, List<EstLineRule> rules)
         {
-            Func<string, bool> has = t => lines.Any(d => (d.line_description ?? "").ToUpper().Contains(t));
-            Func<string, List<string>> split = l => (l ?? "").Split(';', ',').Select(t => t.Trim().ToUpper()).Where(t => t != "").ToList();
+            Func<EstLineRule, bool> has = r => lines.Any(r.Matches);
             return tpls.Where(tpl =>
             {
-                var or = split(tpl.or_list);
-                var and = split(tpl.and_list);
-                if (or.Count == 0 && and.Count == 0)
+                tpl.ParseORAndList(rules);
+                if (tpl.OR_Rules.Count == 0 && tpl.AND_Rules.Count == 0)
                     return false;
                 if (lines.Any(d => (d.line_description ?? "").Trim().ToUpper() == (tpl.desc ?? "").Trim().ToUpper()))
                     return false;
-                return (or.Count == 0 || or.Any(has)) && and.All(has);
+                return (tpl.OR_Rules.Count == 0 || tpl.OR_Rules.Any(has)) && tpl.AND_Rules.All(has);
             }).ToList();
         }
     }

@@ -71,7 +71,7 @@ namespace IxroVio.Forms
             env = _env;
             _event.RiseAction += RiseAction;
 
-            if (Settings.Default.UseDB)
+            if (Properties.Settings.Default.UseDB)
             {
                 strategy = new Data.MessageHelper.StratWithSql();
             }
@@ -436,7 +436,7 @@ namespace IxroVio.Forms
         {
             try
             {
-                if (Settings.Default.UseDB)
+                if (Properties.Settings.Default.UseDB)
                 {
                     strategy = new Data.MessageHelper.StratWithSql();
                 }
@@ -449,7 +449,7 @@ namespace IxroVio.Forms
 
 
 
-                if (Settings.Default.UseDB)
+                if (Properties.Settings.Default.UseDB)
                 {
                     DbFullPath =
                         DefaultData._instance.cFolder + "\\DataBase\\DBMessage_" + SessionInfo._instance.user_id + ".sqlite";

@@ -1,3 +1,4 @@
+using System.Globalization;
 using IxroVio.Helpers;
 using Newtonsoft.Json.Linq;
 
@@ -28,6 +29,29 @@ namespace IxroVio.Data.EstimateRules
             Val = JSONHelper.GetString(j["val"]);
             Type = (EstLineRuleType)JSONHelper.GetInt(j["type"]);
             data = JSONHelper.GetString(j["data"]);
+        }
+
+        /// <summary>
+        /// Whether an estimate line meets the rule: its operation (when the rule names one) and its description
+        /// (the same, or for CONTAIN holding it; any line when the rule has none), and for the hours/price types
+        /// its hours (modified) or price more/less than Val
+        /// </summary>
+        public bool Matches(DetailItem d)
+        {
+            if (!string.IsNullOrEmpty(operation) && (d.operation_type ?? "") != operation)
+                return false;
+            string desc = (description ?? "").Trim().ToUpperInvariant(), ld = (d.line_description ?? "").Trim().ToUpperInvariant();
+            if (desc != "" && (Type == EstLineRuleType.CONTAIN ? !ld.Contains(desc) : ld != desc))
+                return false;
+            decimal.TryParse(Val, NumberStyles.Any, CultureInfo.InvariantCulture, out decimal v);
+            switch (Type)
+            {
+                case EstLineRuleType.HOURSMORE: return d.mod_db_hours > v;
+                case EstLineRuleType.HOURSELESS: return d.mod_db_hours < v;
+                case EstLineRuleType.PRICEMORE: return d.act_price > v;
+                case EstLineRuleType.PRICELESS: return d.act_price < v;
+                default: return true;
+            }
         }
     }
 }

@@ -1,10 +1,13 @@
+using System.Collections.Generic;
+using System.Linq;
 using IxroVio.Helpers;
 using Newtonsoft.Json.Linq;
 
 namespace IxroVio.Data.EstimateRules
 {
     /// <summary>
-    /// A template of an estimate line that a rule adds (or_list / and_list: the lines that trigger it)
+    /// A template of an estimate line that a rule adds (or_list / and_list: the ids of the line rules (EstLineRule)
+    /// that trigger it, one of or_list or all of and_list)
     /// </summary>
     public class EstLineRuleTpl
     {
@@ -16,10 +19,13 @@ namespace IxroVio.Data.EstimateRules
         public string or_list { get; set; } = "";
         public string and_list { get; set; } = "";
         public int qty { get; set; }
-        public bool tax { get; set; }
+        public int tax { get; set; }
         public double hours { get; set; }
         public double price { get; set; }
         public string data { get; set; } = "";
+        /// <summary>the rules of and_list / or_list, as ParseORAndList finds them</summary>
+        public List<EstLineRule> AND_Rules = new List<EstLineRule>();
+        public List<EstLineRule> OR_Rules = new List<EstLineRule>();
 
         public EstLineRuleTpl()
         {
@@ -35,10 +41,23 @@ namespace IxroVio.Data.EstimateRules
             or_list = JSONHelper.GetString(j["or_list"]);
             and_list = JSONHelper.GetString(j["and_list"]);
             qty = JSONHelper.GetInt(j["qty"]);
-            tax = JSONHelper.GetBool(j["tax"]);
+            tax = JSONHelper.GetInt(j["tax"]);
             hours = JSONHelper.GetDouble(j["hours"]);
             price = JSONHelper.GetDouble(j["price"]);
             data = JSONHelper.GetString(j["data"]);
+        }
+
+        /// <summary>
+        /// Finds the rules of and_list and or_list (ids split by ',') among the rules given, in the lists' order;
+        /// ids of rules that are gone are left out
+        /// </summary>
+        public void ParseORAndList(List<EstLineRule> rules)
+        {
+            List<EstLineRule> find(string list) => (list ?? "").Split(',')
+                .Select(t => long.TryParse(t.Trim(), out long id) ? rules.FirstOrDefault(r => r.id == id) : null)
+                .Where(r => r != null).ToList();
+            AND_Rules = find(and_list);
+            OR_Rules = find(or_list);
         }
     }
 }

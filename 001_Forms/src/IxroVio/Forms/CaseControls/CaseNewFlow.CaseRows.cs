@@ -157,7 +157,7 @@ namespace IxroVio.Forms.CaseControls
                 foreach (var r in STackTAble.Children.OfType<CaseFlowDetRow>().Where(r => r.est_rule != null).ToList())
                     STackTAble.Children.Remove(r);
                 var lines = STackTAble.Children.OfType<CaseFlowDetRow>().Where(r => r.detail != null).Select(r => r.detail).ToList();
-                foreach (var tpl in CaseEstimate.RuleLinesToAdd(lines, DefaultData.Instance.EstLineRuleTpls))
+                foreach (var tpl in CaseEstimate.RuleLinesToAdd(lines, DefaultData.Instance.EstLineRuleTpls, DefaultData.Instance.EstLineRules))
                     STackTAble.Children.Add(new CaseFlowDetRow(tpl));
             });
         }

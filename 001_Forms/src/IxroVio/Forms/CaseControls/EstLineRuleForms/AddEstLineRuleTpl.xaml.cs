@@ -245,6 +245,7 @@ namespace IxroVio.Forms.CaseControls.EstLineRuleForms
             }
 
             rule.id = await DataReader.SaveEstLineRuleTpl(rule, false);
+            DefaultData.Instance.AddEstLineRuleTpl(rule, false);
 
             return rule;
         }
