@@ -348,7 +348,7 @@ namespace IxroVio.Data
                 JObject j = JObject.Parse(await req.GetResp(DefaultData._instance.URI + "/"));
                 foreach (JToken item in j["result"])
                 {
-                    mes.Add(JsonConvert.DeserializeObject<EstMEssage>(item.ToString()));
+                    mes.Add(new EstMEssage(item) { InBound = JSONHelper.GetBool(item["InBound"]) });
                 }
             }
             catch (Exception e)

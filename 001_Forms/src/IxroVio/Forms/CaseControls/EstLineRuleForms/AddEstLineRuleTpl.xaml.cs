@@ -27,6 +27,7 @@ namespace IxroVio.Forms.CaseControls.EstLineRuleForms
         public AddEstLineRuleTpl()
         {
             InitializeComponent();
+            SetComboFilters();
         }
 
         public AddEstLineRuleTpl(DetailItem _detail, List<DetailItem> _details)
