@@ -155,6 +155,8 @@ namespace IxroVio
             int n = DefaultData.Instance.NewEstMessages(SessionInfo.Instance.user_id).Count;
             lb_sms.Content = n > 0 ? "SMS " + n : "SMS";
             msg_show_now = n > 0;
+            if (msg_show_now)
+                gr_sms.Visibility = Visibility.Visible;
             SetColorBoolPlace(gr_sms, msg_show_now);
         }
 
