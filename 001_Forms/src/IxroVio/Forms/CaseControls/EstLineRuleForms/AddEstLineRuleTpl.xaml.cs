@@ -27,6 +27,7 @@ namespace IxroVio.Forms.CaseControls.EstLineRuleForms
         public AddEstLineRuleTpl()
         {
             InitializeComponent();
+            SetComboFilters();
         }
 
         public AddEstLineRuleTpl(DetailItem _detail, List<DetailItem> _details)
@@ -245,6 +246,7 @@ namespace IxroVio.Forms.CaseControls.EstLineRuleForms
             }
 
             rule.id = await DataReader.SaveEstLineRuleTpl(rule, false);
+            DefaultData.Instance.AddEstLineRuleTpl(rule, false);
 
             return rule;
         }
