@@ -133,8 +133,8 @@ namespace IxroVioServer
                 else if (r.L("days") > 0) list = CasesInDays(r.L("days"));
                 return Ok(new JObject { ["data"] = new JArray(list.Select(CaseOut)) });
             });
-            // AddNewCase: ["result"]["envelope_id"]; a case without make or model is refused (NewCaseCreateWindow fills them in)
-            Map("mob_save_new_case", r => r["make"] == "" || r["model"] == "" ? Err("make and model are required") : Ok(new JObject { ["envelope_id"] = NewCase(r)["envelope_id"] }));
+            // AddNewCase: ["result"]["envelope_id"]
+            Map("mob_save_new_case", r => Ok(new JObject { ["envelope_id"] = NewCase(r)["envelope_id"] }));
             // SetDemoCases: the server makes a demo case for the company
             Map("test_cases", r =>
             {

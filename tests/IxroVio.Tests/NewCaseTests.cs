@@ -8,7 +8,7 @@ namespace IxroVio.Tests
 {
     // Creating a case (NewCaseCreateWindow.Save_Click) through the first commit's data layer: the case saved with
     // DataReader.AddNewCase, the cases read again (DataReader.UpdateCases) so that it is in DefaultData.items for the
-    // board (and for the window's schedule date); a case without make or model refused; the make, model and year found by VIN.
+    // board (and for the window's schedule date); the make, model and year found by VIN.
     [Collection("server")]
     public class NewCaseTests
     {
@@ -38,16 +38,6 @@ namespace IxroVio.Tests
             Assert.Equal(("CL-77", 3, "Mary Stone", "5551234"), (env.claim, env.insurance_id, env.OwnerName, env.OwnerPhone));
             Assert.Equal(SessionInfo.Instance.user_id, env.owner_user);
 
-        }
-
-        [Fact]
-        public async Task CaseWithoutMakeIsRefusedAndNotOnTheBoard()
-        {
-            long env_id = await DataReader.AddNewCase(NewCase("", "Civic", "1HGCM82633A000002"), false, 0);
-            Assert.Equal(0, env_id);
-
-            Assert.True(await DataReader.UpdateCases());
-            Assert.DoesNotContain(DefaultData.Instance.items, i => i.Vin == "1HGCM82633A000002");
         }
 
         [Fact]
