@@ -35,6 +35,10 @@ namespace IxroVio
                 btn.Click += MenuBtn_Click;
                 MenuPanel.Children.Add(btn);
             }
+            // a new case (NewCaseCreateWindow): no screen of the program carries a new-case control
+            Button newCase = new Button { Content = "New Case", Height = 36, Margin = new Thickness(4, 4, 4, 0) };
+            newCase.Click += (s, e) => new Forms.Schedule.miniforms.NewCaseCreateWindow().ShowDialog();
+            MenuPanel.Children.Add(newCase);
             MenuPanel.IsEnabled = false;
             ShowCompanies();
         }
@@ -85,6 +89,7 @@ namespace IxroVio
                 strategy.InitDB(db);
                 if (made) await strategy.CreatedDBforMessages(0);
             }
+            await StartMsgRules();
         }
 
         private void MenuBtn_Click(object sender, RoutedEventArgs e)
@@ -95,6 +100,19 @@ namespace IxroVio
                 case MenuButtons.Workflow:
                     MainGrid.Children.Clear();
                     MainGrid.Children.Add(new WFlow());
+                    break;
+
+                case MenuButtons.List:
+                    MainGrid.Children.Clear();
+                    var listPage = new Forms.ListControls.ListPage();
+                    listPage.Unloaded += (s, ev) => listPage.Dispose();
+                    MainGrid.Children.Add(listPage);
+                    _ = listPage.AdditemsNew();
+                    break;
+
+                case MenuButtons.Metrics:
+                    MainGrid.Children.Clear();
+                    MainGrid.Children.Add(new Forms.Statistic.Statistic());
                     break;
 
                 case MenuButtons.Feed:
@@ -108,12 +126,19 @@ namespace IxroVio
                     break;
                 case MenuButtons.MenuTools:
                     MainGrid.Children.Clear();
-                    MainGrid.Children.Add(new Forms.Tools.VendorsTool());
+                    MainGrid.Children.Add(new Forms.Tools.ToolsPage());
+                    break;
+
+                case MenuButtons.SCHEDULE:
+                    MainGrid.Children.Clear();
+                    var scheduleFlow = new Forms.Schedule.ScheduleFlow();
+                    scheduleFlow.Loaded += (s, a) => { if (scheduleFlow.Menu.Children.Count == 0) scheduleFlow.Generate(); };
+                    MainGrid.Children.Add(scheduleFlow);
                     break;
 
                 case MenuButtons.WHOUSE:
                     MainGrid.Children.Clear();
-                    MainGrid.Children.Add(new Forms.WHouse.WHInvoiceFlow());
+                    MainGrid.Children.Add(new Forms.WHouse.WHFlow());
                     break;
                 default:
                     break;

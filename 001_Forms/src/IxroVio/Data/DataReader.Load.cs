@@ -165,6 +165,7 @@ namespace IxroVio.Data
                 data.CaseCheckList = res["check_lists"]?.Select(j => new CheckList.CaseCheckList(j)).ToList() ?? new List<CheckList.CaseCheckList>();
                 data.CompleteStatuses = res["complete_statuses"].ToObject<List<int>>();
                 data.ZeroLaborExceptions = res["zero_labor"].ToObject<List<ZeroLaborException>>();
+                data.StorePlaces = res["store_places"]?.Select(j => new EstStorePlace(j)).ToList() ?? new List<EstStorePlace>();
                 var stat = new ListStat();
                 stat.NewParseFromConfig(res["statuses"]);
                 data.StatList = stat;
@@ -348,7 +349,7 @@ namespace IxroVio.Data
                 JObject j = JObject.Parse(await req.GetResp(DefaultData._instance.URI + "/"));
                 foreach (JToken item in j["result"])
                 {
-                    mes.Add(JsonConvert.DeserializeObject<EstMEssage>(item.ToString()));
+                    mes.Add(new EstMEssage(item) { InBound = JSONHelper.GetBool(item["InBound"]) });
                 }
             }
             catch (Exception e)
