@@ -145,7 +145,7 @@ namespace IxroVioServer
             {
                 string q = r["query"].Trim().ToLowerInvariant();
                 bool hit(JToken t) => q.Length > 0 && Json.Str(t).ToLowerInvariant().Contains(q);
-                var list = db.Where("invoices", i => hit(i["inv_no"]) || hit(i["ro_num"]) || (i["Items"] as JArray ?? new JArray()).Any(it => hit(it["oem_number"]) || hit(it["description"])));
+                var list = db.Where("invoices", i => hit(i["inv_no"]) || hit(i["ro_num"]) || hit(db.Find("sublet_vendors", "vendor_id", Json.Long(i["vendor_id"]))?["name"]) || (i["Items"] as JArray ?? new JArray()).Any(it => hit(it["oem_number"]) || hit(it["description"])));
                 return Ok(new JObject { ["data"] = new JArray(list.Select(InvoiceOut)) });
             });
             // SetInvoiceParam / SetInvoiceParamList / DelInvoiceParam: ["result"]["res"]

@@ -3,11 +3,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using IxroVio.Connection;
 using IxroVio.Data;
+using IxroVio.Data.DataInfo;
 using Xunit;
 
 namespace IxroVio.Tests
 {
-    // The invoice search area's jobs through the data layer: invoices searched by number and RO, shown
+    // The invoice search area's jobs through the data layer: invoices searched by number, RO and vendor, shown
     // by vendor (SrchInvoiceWindow); an invoice's pictures uploaded (AddPartInvoice), listed
     // (InvoicePicsWindow), served at /invoice_pic/ (OCRInvoiceWindow, FileItemPic) and read into the
     // invoice's lines through GetOCRData (AddPartInvoice); the invoice flow's invoices (WFINVFlow); the
@@ -39,8 +40,11 @@ namespace IxroVio.Tests
         }
 
         [Fact]
-        public async Task InvoicesAreFoundByNumberAndByRoAndShownByVendor()
+        public async Task InvoicesAreFoundByNumberRoAndVendorAndShownByVendor()
         {
+            int keystone = await DataReader.SaveNewVendor(new SubletVendorItem { name = "Keystone Srch Parts" });
+            var k = await SavedInvoice(keystone, "K-1", "RO-9");
+            Assert.Equal(new[] { k.id }, (await DataReader.SearchInvoices("keystone srch")).Select(i => i.id));
             var a = await SavedInvoice(9301, "SRCH-7781", "RO-4410");
             var b = await SavedInvoice(9302, "SRCH-7782", "RO-4410");
             await SavedInvoice(9301, "OTHER-1", "RO-1");
