@@ -8,7 +8,7 @@ namespace IxroVio.Forms.Controls
 {
     /// <summary>
     /// An on/off switch with its title; Checked turns with each click (before the click reaches the
-    /// owner's MouseDown handler, which reads it)
+    /// owner's MouseDown handler, which reads it), setCheck turns it by code
     /// </summary>
     public class WFToggle : UserControl
     {
@@ -40,6 +40,11 @@ namespace IxroVio.Forms.Controls
         }
 
         private void Row_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            setCheck();
+        }
+
+        public void setCheck()
         {
             Checked = !Checked;
             SetElipse();
