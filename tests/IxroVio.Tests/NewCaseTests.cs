@@ -49,5 +49,20 @@ namespace IxroVio.Tests
             Assert.Equal(("Mazda", "CX-5", 2019), (veh.Make, veh.Model, veh.Year));
             Assert.Equal("", (await DataReader.GetMitchellVehicle("00000000000000000")).Make);
         }
+
+        // The second case window (CaseDetailWindowNEW) reads the case as the first does and shows it in CaseNewFlow,
+        // whose comments are the case_comment param, read at the start: an old plain text is one comment, a new one is added to the list.
+        [Fact]
+        public async Task CaseCommentsAreSavedAndReadBackWhenTheCaseIsOpened()
+        {
+            long env_id = server.NewCase("Ford", "Focus");
+            var comments = new CaseCommentItem("Old note");
+            comments.AddItem("Hood ordered");
+            Assert.True(await DataReader.SetCaseParam(env_id, "case_comment", comments.ToString()));
+            Assert.True(await DataReader.ReadAllCaseParam());
+
+            Assert.True(Assert.Single(await DataReader.ReadOneItem(env_id)).GetParam("case_comment", out string saved));
+            Assert.Equal(new[] { "Old note", "Hood ordered" }, new CaseCommentItem(saved).Items.Select(i => i.text));
+        }
     }
 }

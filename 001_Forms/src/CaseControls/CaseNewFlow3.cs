@@ -44,7 +44,7 @@ using Path = System.IO.Path;
 
 namespace IxroVio.Forms.CaseControls
 {
-    public partial class NewCaseFlowMain : ContentControl, IDisposable
+    public partial class CaseNewFlow3 : ContentControl, IDisposable
     {
         public class Jstr
         {

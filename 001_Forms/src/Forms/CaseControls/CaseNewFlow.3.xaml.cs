@@ -372,7 +372,7 @@ namespace IxroVio.Forms.CaseControls
             }
         }
 
-        private void AddPersons_Click(object sender, RoutedEventArgs e)
+        internal void AddPersons_Click(object sender, RoutedEventArgs e)
         {
             AddStaffForCase na = new AddStaffForCase(env, col);
             na.Show();

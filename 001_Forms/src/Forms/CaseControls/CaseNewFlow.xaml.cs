@@ -48,7 +48,7 @@ namespace IxroVio.Forms.CaseControls
         public CloseEvent closeEvent;
         int fUid = 0;
         public List<DetailItem> parts_list = new List<DetailItem>();
-        CaseCommentItem CommentCollection = new CaseCommentItem("");
+        internal CaseCommentItem CommentCollection = new CaseCommentItem("");
         List<System.Windows.Controls.ContentControl> cc = new List<System.Windows.Controls.ContentControl>();
         int k2 = -1;
         public List<WHInvoiceRow> whs = new List<WHInvoiceRow>();

@@ -37,7 +37,7 @@ namespace IxroVio.Forms.CaseControls
 	/// <summary>
 	/// Interaction logic for CaseNewFlow3.xaml
 	/// </summary>
-	public partial class NewCaseFlowMain : ContentControl, IDisposable
+	public partial class CaseNewFlow3 : ContentControl, IDisposable
 	{
 		private async void SavePhoneMail(object sender, EventArgs e)
 		{
@@ -488,7 +488,7 @@ namespace IxroVio.Forms.CaseControls
 			}
 		}
 
-		internal void AddPersons_Click(object sender, RoutedEventArgs e)
+		private void AddPersons_Click(object sender, RoutedEventArgs e)
 		{
 			AddStaffForCase apc = new AddStaffForCase(env, col);
 			apc.Show();

@@ -35,7 +35,7 @@ namespace IxroVio.Forms.CaseControls
     /// <summary>
     /// Interaction logic for CaseNewFlow3.xaml
     /// </summary>
-    public partial class NewCaseFlowMain : ContentControl, IDisposable
+    public partial class CaseNewFlow3 : ContentControl, IDisposable
     {
         public WFItem env;
         List<AddInfoItem> add_info;
@@ -60,7 +60,7 @@ namespace IxroVio.Forms.CaseControls
         public EditData editdata = new EditData();
         public CloseEvent closeEvent;
         public List<DetailItem> parts_list = new List<DetailItem>();
-        internal CaseCommentItem CommentCollection = new CaseCommentItem("");
+        private CaseCommentItem CommentCollection = new CaseCommentItem("");
         int k2 = -1;
         public List<WHInvoiceRow> whs = new List<WHInvoiceRow>();
         public int k = 1;
@@ -81,7 +81,7 @@ namespace IxroVio.Forms.CaseControls
         public int cursorPosition;
         bool DialogMaximized;
 
-        public NewCaseFlowMain()
+        public CaseNewFlow3()
         {
             InitializeComponent();
             DataContext = LanguageVM.INS;

@@ -19,7 +19,7 @@ namespace IxroVio.Forms.CaseControls
     /// </summary>
     public partial class CaseDetailWindowNEW : Window
     {
-        private NewCaseFlowMain cf;
+        private CaseNewFlow cf;
         private EvenManager.WFEventManager _event = EvenManager.WFEventManager.Instance;
 
         private long id;
@@ -52,7 +52,7 @@ namespace IxroVio.Forms.CaseControls
                 this.MaxHeight = SystemParameters.WorkArea.Height;
             }
             SendSlackEvent(env);
-            cf = new NewCaseFlowMain(env);
+            cf = new CaseNewFlow(env);
             cf.closeEvent += Cf_closeEvent;
             cFlow.Children.Add(cf);
             string stTag;
@@ -109,7 +109,7 @@ namespace IxroVio.Forms.CaseControls
                 var env = env_data[0];
                 SendSlackEvent(env);
                 DefaultData.Instance.SetOneItem(env);
-                cf = new NewCaseFlowMain(env);
+                cf = new CaseNewFlow(env);
                 await cf.LoadImData();
                 await cf.SetParts();
                 cf.closeEvent += Cf_closeEvent;
@@ -158,7 +158,7 @@ namespace IxroVio.Forms.CaseControls
                 var env = env_data[0];
                 SendSlackEvent(env);
                 DefaultData.Instance.SetOneItem(env);
-                cf = new NewCaseFlowMain(env);
+                cf = new CaseNewFlow(env);
                 await cf.LoadImData();
                 await cf.SetParts();
                 cf.closeEvent += Cf_closeEvent;
@@ -224,7 +224,7 @@ namespace IxroVio.Forms.CaseControls
                 var env = env_data[0];
                 SendSlackEvent(env);
                 DefaultData.Instance.SetOneItem(env);
-                cf = new NewCaseFlowMain(env);
+                cf = new CaseNewFlow(env);
                 await cf.LoadImData();
                 await cf.SetParts();
                 cf.closeEvent += Cf_closeEvent;
@@ -274,7 +274,7 @@ namespace IxroVio.Forms.CaseControls
                 var env = env_data[0];
                 SendSlackEvent(env);
                 DefaultData.Instance.SetOneItem(env);
-                cf = new NewCaseFlowMain(env);
+                cf = new CaseNewFlow(env);
                 await cf.LoadImData();
                 await cf.SetParts();
                 cf.closeEvent += Cf_closeEvent;
@@ -326,7 +326,7 @@ namespace IxroVio.Forms.CaseControls
                 var env = env_data[0];
                 SendSlackEvent(env);
                 DefaultData.Instance.SetOneItem(env);
-                cf = new NewCaseFlowMain(env, col);
+                cf = new CaseNewFlow(env, col);
                 if (col != null)
                 {
                     col.env = env;

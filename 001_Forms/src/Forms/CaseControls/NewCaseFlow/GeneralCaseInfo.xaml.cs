@@ -74,13 +74,13 @@ namespace IxroVio.Forms.CaseControls.NewCaseFlow
         private void Button_Click_1(object sender, RoutedEventArgs e)
         {
             if (string.IsNullOrEmpty(AddCommentTextBox.Text)) return;
-            var parentForm = ControlHelper.GetParrentObj(this, "NewCaseFlowMain");
-            if (parentForm != null && parentForm is NewCaseFlowMain)
+            var parentForm = ControlHelper.GetParrentObj(this, "CaseNewFlow");
+            if (parentForm != null && parentForm is CaseNewFlow)
             {
-                if (((NewCaseFlowMain)parentForm).CommentCollection != null)
+                if (((CaseNewFlow)parentForm).CommentCollection != null)
                 {
-                    ((NewCaseFlowMain)parentForm).CommentCollection.AddItem(AddCommentTextBox.Text);
-                    CaseComLine ctrl = new CaseComLine(env, -1, AddCommentTextBox.Text, ((NewCaseFlowMain)parentForm).CommentCollection);
+                    ((CaseNewFlow)parentForm).CommentCollection.AddItem(AddCommentTextBox.Text);
+                    CaseComLine ctrl = new CaseComLine(env, -1, AddCommentTextBox.Text, ((CaseNewFlow)parentForm).CommentCollection);
                     xCommentStackPanel.Children.Add(ctrl);
                 }
             }

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using IxroVio.Data;
 using IxroVio.Helpers;
-using IxroVio.Helpers.StateReader.CaseFlow2;
 
 namespace IxroVio.Forms.CaseControls.NewCaseFlow;
 
@@ -29,15 +28,15 @@ public partial class StaffAssigned : UserControl {
     }
 
     private void Button_Click(object sender, RoutedEventArgs e) {
-        var parrentObj = ControlHelper.GetParrentObj(this, "NewCaseFlowMain");
-        if (parrentObj != null && parrentObj is NewCaseFlowMain newCaseFlowMain) {
+        var parrentObj = ControlHelper.GetParrentObj(this, "CaseNewFlow");
+        if (parrentObj != null && parrentObj is CaseNewFlow newCaseFlowMain) {
             newCaseFlowMain.AddPersons_Click(sender, e);
         }
     }
 
     private void Button_Click_2(object sender, RoutedEventArgs e) {
-        var parrentObj = ControlHelper.GetParrentObj(this, "NewCaseFlowMain");
-        if (parrentObj != null && parrentObj is NewCaseFlowMain newCaseFlowMain) {
+        var parrentObj = ControlHelper.GetParrentObj(this, "CaseNewFlow");
+        if (parrentObj != null && parrentObj is CaseNewFlow newCaseFlowMain) {
             newCaseFlowMain.btn_msg_Click(sender, e);
         }
     }

@@ -527,7 +527,7 @@ namespace IxroVio.Forms.CaseControls
         }
 
         // shows or hides the customer chat
-        private void btn_msg_Click(object sender, RoutedEventArgs e)
+        internal void btn_msg_Click(object sender, RoutedEventArgs e)
         {
             xChatGrid.Visibility = xChatGrid.Visibility == Visibility.Visible ? Visibility.Collapsed : Visibility.Visible;
             if (xChatGrid.Visibility == Visibility.Visible)

@@ -4,7 +4,7 @@ using System.Windows.Shapes;
 
 namespace IxroVio.Forms.CaseControls
 {
-    public partial class NewCaseFlowMain : ContentControl, System.IDisposable
+    public partial class CaseNewFlow3 : ContentControl, System.IDisposable
     {
         #region layout elements
         internal Grid MainPlace;

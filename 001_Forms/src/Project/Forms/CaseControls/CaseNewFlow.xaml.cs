@@ -710,6 +710,10 @@ namespace IxroVio.Forms.CaseControls
                 sNotif.Items.Add(notifItem);
             }
 
+            MenuItem newWindowItem = new MenuItem { Header = "Open in the new case window" };
+            newWindowItem.Click += (s, e) => new CaseDetailWindowNEW(env.Envelope_id, false, -1).Show();
+            actionsMenu.Items.Add(newWindowItem);
+
             #endregion Actions menu
 
             Button updateCaseButton = new Button();
