@@ -191,6 +191,7 @@ namespace IxroVio.Forms.Schedule.miniforms
             ev.Addr = addAddr.Text;
             ev.claim = addClaim.Text;
             ev.State = addState.Text;
+            ev.City = addCity.Text;
             ev.global_found = true;
             var ems = Helpers.ControlHelper.GetIntTag(CreateEms.SelectedItem);
             var shouldInvite = AddInvite.IsChecked == true;
