@@ -52,14 +52,18 @@ namespace IxroVio.Tests
         {
             long env = server.NewCase("Ford", "Focus");
             var closeDate = new DateTime(2026, 3, 4, 10, 0, 0);
+            var cached = Assert.Single(await DataReader.ReadOneItem(env));
+            DefaultData.Instance.SetOneItem(cached);
 
             Assert.True(await DataReader.SetCaseClosed(env, DateHelper.GetUnixTime(closeDate).ToString(), "true"));
             Assert.True(Assert.Single(await DataReader.ReadOneItem(env)).case_closed);
             Assert.Equal(closeDate, DateTime.Parse(await CaseParam(env, "case_closed_date")));
+            Assert.True(cached.IsClosed());
 
             Assert.True(await DataReader.SetCaseClosed(env, DateHelper.GetUnixTime(DateTime.Now).ToString(), "false"));
             Assert.False(Assert.Single(await DataReader.ReadOneItem(env)).case_closed);
             Assert.Equal("false", await CaseParam(env, "case_closed"));
+            Assert.False(cached.IsClosed());
             Assert.Null(await CaseParam(env, "case_closed_date"));
         }
 

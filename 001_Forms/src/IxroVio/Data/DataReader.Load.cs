@@ -241,6 +241,7 @@ namespace IxroVio.Data
                 JObject json = JObject.Parse(await p.GetResp(DefaultData._instance.URI + "/"));
                 JSONHelper.ParseCaseParams(json["result"], out List<WFItemParam> list);
                 DefaultData.Instance.items_params = list;
+                DefaultData.Instance.HandCaseParams();
                 return true;
             }
             catch (Exception e)

@@ -29,6 +29,15 @@ namespace IxroVio.Data
         }
 
         /// <summary>
+        /// Hands each cached case its params as read into items_params (IsClosed, IsPaid read them from the case)
+        /// </summary>
+        public void HandCaseParams()
+        {
+            foreach (WFItem item in items.ToList())
+                item.Params = GetWFitemParam(item.Envelope_id);
+        }
+
+        /// <summary>
         /// Sets the case's priority, here (the case and its param) and on the server
         /// </summary>
         public Task<bool> SetPriority(long envelope_id, int priority)

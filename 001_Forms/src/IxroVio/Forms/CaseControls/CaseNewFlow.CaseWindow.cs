@@ -57,6 +57,7 @@ namespace IxroVio.Forms.CaseControls
             if (data.dlist.Count > 0)
                 env.det_list = data.dlist;
             invlist = data.invoices;
+            env.Params = data.case_params;
             foreach (var p in data.case_params)
                 DefaultData.Instance.SetCaseParam(p.envelope_id, p.param, p.value);
             DefaultData.Instance.h_stat.RemoveAll(h => h.envelope_id == env.Envelope_id);

@@ -96,7 +96,7 @@ namespace IxroVio.Forms.Controls.mForms
         // marked paid (the case param estimate_paid that the case window sets)
         private static bool EstimateNotPaid(WFItem env)
         {
-            return StatusConfig.Instance.CheckStatusAction(env.Status, 25) && !(env.GetBoolParam("estimate_paid", out bool paid) && paid);
+            return StatusConfig.Instance.CheckStatusAction(env.Status, 25) && !env.IsPaid();
         }
 
         // another case has the same VIN and the user did not allow it
