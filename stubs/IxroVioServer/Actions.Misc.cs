@@ -106,6 +106,18 @@ namespace IxroVioServer
                 }
                 return Ok(gone.Count > 0);
             });
+            // ReadCaseFolder (the file manager): ["result"] the case's folder, a folder ("name", "list") for each kind of its
+            // uploaded files, named as the picture viewer names the kinds, holding its files ("name", "url": the /dl/ address)
+            Map("get_case_folder", r =>
+            {
+                var kinds = new Dictionary<long, string> { [0] = "Pre-condition", [1] = "Estimate", [2] = "Supplement", [4] = "Invoice", [5] = "Complete", [6] = "Parts", [10] = "Customer files" };
+                return Ok(new JArray(db.Where("add_info", a => Json.Long(a["envelope_id"]) == r.L("envelope_id")).GroupBy(a => Json.Long(a["type"])).OrderBy(g => g.Key)
+                    .Select(g => new JObject
+                    {
+                        ["name"] = kinds.TryGetValue(g.Key, out var n) ? n : g.Key.ToString(),
+                        ["list"] = new JArray(g.Select(a => new JObject { ["name"] = a["file_name"], ["url"] = $"/dl/{a["type"]}/{a["envelope_id"]}/{a["reference"]}/{a["file_name"]}" })),
+                    })));
+            });
 
             // translations: SaveTranslation; GetTranslation: ["result"] {english text: translation} for the asked lines
             Map("save_lang_item", r => Ok(SetPair("lang_items", new JObject { ["eng"] = r["eng"], ["lang"] = r["lang"] }, "text", r["text"])["id"]));

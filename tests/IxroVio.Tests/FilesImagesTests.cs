@@ -9,7 +9,7 @@ using Xunit;
 namespace IxroVio.Tests
 {
     // The files and pictures area's jobs through the data layer: the file manager (FileManager, FLDRItem)
-    // reads a server file, and the case pictures' thumbnail cache that the case and warehouse cards read
+    // reads a case's folder and a file of it, and the case pictures' thumbnail cache that the case and warehouse cards read
     // and the picture viewer writes (ImageCacheHelper).
     [Collection("server")]
     public class FilesImagesTests
@@ -31,10 +31,14 @@ namespace IxroVio.Tests
         }
 
         [Fact]
-        public async Task FileManagerReadsTheServerFile()
+        public async Task FileManagerReadsTheCaseFolderAndItsFile()
         {
             var (env, data, url) = await CaseWithPicture(server, "front.jpg");
-            var file = new FolderItem { Name = "front.jpg", Ext = "jpg", type = FolderItemType.File, Url = url };
+            // the case menu's CaseFolder opens the file manager on the case's folder
+            var kind = Assert.Single((await DataReader.ReadCaseFolder(env)).List);
+            Assert.Equal(("Pre-condition", FolderItemType.Folder), (kind.Name, kind.type));
+            var file = Assert.Single(kind.List);
+            Assert.Equal(("front.jpg", "jpg", FolderItemType.File, url), (file.Name, file.Ext, file.type, file.Url));
 
             Assert.Equal(data, await DataReader.ReadRFileFM(file));
 

@@ -81,6 +81,7 @@ namespace IxroVio
             aster.Start();
             WFEventManager.Instance.RiseAction += (s, ev, d) => { if (ev == Events.AsterStartCall) aster.Aster.SendCallFromExt(d); };
             WFEventManager.Instance.RiseAction += (s, ev, d) => { if (ev == Events.OpenResult) new Forms.CaseControls.CaseDetailWindow(Convert.ToInt64(d)).Show(); };
+            WFEventManager.Instance.RiseAction += async (s, ev, d) => { if (ev == Events.OpenCaseFolder) new Forms.FileManager.FileManager(await DataReader.ReadCaseFolder(Convert.ToInt64(d)), d.ToString()).Show(); };
             if (Settings.Default.UseDB)
             {
                 string db = Path.Combine(DefaultData.Instance.cFolder, "DataBase", "DBMessage_" + SessionInfo.Instance.user_id + ".sqlite");
