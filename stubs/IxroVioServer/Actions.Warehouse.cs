@@ -79,6 +79,16 @@ namespace IxroVioServer
                     .Select(p => new JObject { ["title"] = p["line_description"], ["subtitle"] = p["oem_number"], ["price"] = Json.Str(p["price"]), ["postal_code"] = "", ["img_url"] = "", ["item_url"] = "" });
                 return new JObject { ["status"] = "ok", ["data"] = new JObject { ["items"] = new JArray(items) } };
             });
+            // Keystone, the parts system, posting an invoice (its JSON in "invoice": inv_no, order_no, ro_no, date, Status,
+            // Items[desc, oem, price, qty, list, net]); stands for that outside sender (no client action sends it), kept in
+            // place of the one of the same number
+            Map("keystone_invoice", r =>
+            {
+                if (Json.TryParse(r["invoice"]) is not JObject inv || string.IsNullOrEmpty(Json.Str(inv["inv_no"])))
+                    return Err("invoice needed");
+                db.Remove("keystone_invoices", i => Json.Str(i["inv_no"]) == Json.Str(inv["inv_no"]));
+                return Ok(db.Add("keystone_invoices", inv)["inv_no"]);
+            });
             // GetKeystone: ["result"]["data"] supplier invoices as the store holds them
             Map("get_keystone_inv", r => Ok(new JObject { ["data"] = new JArray(db.All("keystone_invoices")) }));
 

@@ -2,9 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using IxroVio.Connection;
+using IxroVio.Connection.PartSystems;
 using IxroVio.Data;
 using IxroVio.Data.PAYROLL;
 using IxroVio.Helpers;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace IxroVio.Tests
@@ -146,6 +149,24 @@ namespace IxroVio.Tests
             Assert.Equal(4, InvoiceHelper.GetNumInv(pars));
             Assert.Equal(2, InvoiceHelper.GetNumInv(new List<WHInvoiceParam> { new WHInvoiceParam { param = "image" }, new WHInvoiceParam { param = "image_x" } }));
             Assert.Equal(0, InvoiceHelper.GetNumInv(new List<WHInvoiceParam>()));
+        }
+
+        // LOAD FROM: the parts system's invoices that LoadPartSysInv lists for KEYSTONE (PartSysInvRow hands the chosen one on)
+        [Fact]
+        public async Task KeystoneInvoicesAreListedWithTheirParts()
+        {
+            var p = new MultiPostSend();
+            p.AddParam("action", "keystone_invoice");
+            p.AddParam("invoice", new JObject
+            {
+                ["inv_no"] = "K-77", ["order_no"] = "O-5", ["ro_no"] = "RO-12", ["date"] = "2026-02-03T00:00:00", ["Status"] = 3,
+                ["Items"] = new JArray(new JObject { ["desc"] = "Grille", ["oem"] = "71121", ["price"] = 80.5, ["qty"] = 2, ["list"] = 95, ["net"] = 80.5 }),
+            }.ToString());
+            Assert.Equal("ok", (string)JObject.Parse(await p.GetResp(DefaultData.Instance.URI + "/"))["status"]);
+
+            var inv = Assert.Single(await DataReader.GetKeystone(), i => i.inv_no == "K-77");
+            Assert.Equal(("O-5", "RO-12", PartSysInvoiceStatus.Paid), (inv.order_no, inv.ro_no, inv.Status));
+            Assert.Equal(("71121", 2, 80.5m), (inv.Items[0].oem, inv.Items[0].qty, inv.Items[0].net));
         }
     }
 }

@@ -776,6 +776,9 @@ namespace IxroVio.Forms.WHouse.Items
         {
             await Dispatcher.BeginInvoke(new Action(() =>
             {
+                foreach (LoadPartSysVendor sys in Enum.GetValues(typeof(LoadPartSysVendor)))
+                    if (sys != LoadPartSysVendor.NONE)
+                        SysList.Items.Add(new Label() { Content = sys.ToString(), Foreground = "#FFF".ToBrush(), Tag = sys });
                 addVendor.Items.Add(new Label()
                 {
                     Content = "No Vendor",
