@@ -102,8 +102,16 @@ namespace IxroVioServer
             // DataReader.Ping: ["result"] == "ok"
             Map("ping", r => Ok("ok"));
 
-            // ReadCompanyParams: ["result"] list of {param_name, param_value}; SetCompanyParam
-            Map("get_company_params", r => Ok(new JArray(db.All("company_params"))));
+            // ReadCompanyParams: ["result"] list of {param_name, param_value}, ["company"] the company's info
+            // (CompanyInfo.Parse), ["ems_folders"] the name=folder lines of its param ems_folders (ParseEmsFolders); SetCompanyParam
+            Map("get_company_params", r =>
+            {
+                var o = Ok(new JArray(db.All("company_params")));
+                var c = db.All("companies").OfType<JObject>().First();
+                o["company"] = new JObject { ["company_id"] = c["company_id"], ["Name"] = c["company"], ["Addr"] = c["addr"], ["Email"] = c["email"], ["Phone"] = c["phone"], ["Lic"] = c["lic"], ["Abbr"] = c["abbr"] };
+                o["ems_folders"] = new JArray(EmsFolders());
+                return o;
+            });
             Map("set_company_param", r => Ok(SetPair("company_params", new JObject { ["param_name"] = r["param_name"] }, "param_value", r["param_value"])));
             // SetUserParam
             Map("set_user_param", r => Ok(SetPair("user_params", new JObject { ["user_id"] = r.N("user_id"), ["param"] = r["param"] }, "value", r["value"])));

@@ -228,16 +228,31 @@ namespace IxroVioServer
             // them; LoadEms asks to load a file from a path, kept as a request (the server does not read EMS files)
             Map("check_ems_files", r => Ok(new JObject { ["EMSList"] = new JArray(db.All("ems_files")) }));
             Map("force_ems_files", r => Ok(Outbox("ems_load_requests", r, new JObject { ["path"] = Encoding.UTF8.GetString(Convert.FromBase64String(r["filep"])) })["id"]));
+            // ExportEMSToApp: the case's EMS files (its stored files of an EMS extension) copied into the folder that the
+            // company's ems_folders names for app (split as CompanyInfo.ParseEmsFolders does); ["result"] how many
+            Map("copy_ems_files_to_app", r =>
+            {
+                string folder = EmsFolders().Select(l => l.Split('=')).FirstOrDefault(d => d.Length > 1 && d[0] == r["app"])?[1];
+                if (folder == null) return Err("no EMS folder for " + r["app"]);
+                Directory.CreateDirectory(folder);
+                var files = db.Where("add_info", a => Json.Long(a["envelope_id"]) == r.L("envelope_id") && EmsExt.Contains(Path.GetExtension(Json.Str(a["file_name"])).ToLowerInvariant())).ToList();
+                foreach (var a in files) File.Copy(DlPath(a["type"], a["envelope_id"], a["reference"], Json.Str(a["file_name"])), Path.Combine(folder, Json.Str(a["file_name"])), true);
+                return Ok(files.Count);
+            });
 
             // hand-offs to outside systems (Mitchell, CCC, EMS apps, vendors, the event socket): what is sent is
             // kept in a collection named after the action; the callers read only that it went
             foreach (var a in new[] { "upload_one_mitchell", "send_mitchell_est", "send_mitchell_msg", "send_mitchell_status", "push_case_to_ccc", "export_ccc_pics",
-                "export_color_app", "copy_ems_files_to_app", "copy_ems_entegral", "send_sublet", "socket_send", "export_ppd", "set_line_pdd" })
+                "export_color_app", "copy_ems_entegral", "send_sublet", "socket_send", "export_ppd", "set_line_pdd" })
                 Map(a, r => Ok(Outbox(r["action"], r)["id"]));
             // ReexportResult: ["result"] "True"; SendToVendorPart: ["result"]["data"] bool
             Map("reexport_result", r => { Outbox("reexport_result", r); return Ok(Case(r.L("envelope_id")) != null ? "True" : "False"); });
             Map("send_to_vendor_parts", r => { Outbox("send_to_vendor_parts", r); return Ok(new JObject { ["data"] = true }); });
         }
+
+        // the files of an EMS estimate (CIECA EMS) and the company's EMS export folders, one name=folder line each
+        static readonly string[] EmsExt = { ".env", ".ad1", ".ad2", ".veh", ".lin", ".ttl", ".pfh", ".pfl", ".pft", ".pfm", ".pfp", ".pfo", ".stl" };
+        string[] EmsFolders() => Json.Str(db.Find("company_params", "param_name", "ems_folders")?["param_value"]).Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
 
         JObject Outbox(string coll, Req r, JObject extra = null)
         {

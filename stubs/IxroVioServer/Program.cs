@@ -263,6 +263,8 @@ namespace IxroVioServer
                     ["user_name"] = "Administrator",
                     ["company"] = "Body Shop",
                     ["company_type"] = 0,
+                    // the company's address, e-mail, phone, licence and abbreviation (its info, get_company_params)
+                    ["company_addr"] = "", ["company_email"] = "", ["company_phone"] = "", ["company_lic"] = "", ["company_abbr"] = "",
                     ["roles"] = new JArray(2, 8),
                     // role actions (1 case tabs, 2 all buckets, 3 customer messages, 4 add/delete payments)
                     ["role_acts"] = new JArray(1, 2, 3, 4),
@@ -310,9 +312,11 @@ namespace IxroVioServer
                     ["company_id"] = 1,
                     ["company"] = Json.Str(settings["company"]),
                     ["company_type"] = Json.Long(settings["company_type"]),
+                    ["addr"] = Json.Str(settings["company_addr"]), ["email"] = Json.Str(settings["company_email"]), ["phone"] = Json.Str(settings["company_phone"]),
+                    ["lic"] = Json.Str(settings["company_lic"]), ["abbr"] = Json.Str(settings["company_abbr"]),
                 });
-            // company configuration that no action writes, seeded from settings.json where it has it
-            foreach (var coll in new[] { "statuses", "status_params", "note_types", "staitments", "prec_list", "sms_templates", "insurances", "operation_types", "labor_types", "zero_labor" })
+            // company configuration seeded from settings.json where it has it (company_params: e.g. ems_folders, name=folder lines)
+            foreach (var coll in new[] { "company_params", "statuses", "status_params", "note_types", "staitments", "prec_list", "sms_templates", "insurances", "operation_types", "labor_types", "zero_labor" })
                 if (!db.All(coll).Any() && settings[coll] is JArray seed)
                     foreach (var s in seed.OfType<JObject>()) db.Add(coll, (JObject)s.DeepClone());
         }

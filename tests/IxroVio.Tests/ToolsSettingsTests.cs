@@ -181,6 +181,25 @@ namespace IxroVio.Tests
             Assert.False(lrs.GetLaborRateItem(7, out _));
         }
 
+        // the start's ReadCompanyParams fills SessionInfo.CompanyInfo: the company's name and the EMS export folders that
+        // the case view's action menu lists; its entry (ExportEMSToApp) copies the case's EMS files into that app's folder
+        [Fact]
+        public async Task EmsExportCopiesTheCaseEmsFilesIntoTheCompanysFolder()
+        {
+            string folder = Path.Combine(server.DataDir, "ccc_in");
+            Assert.True(await DataReader.SetCompanyParam("ems_folders", "CCC=" + folder));
+            Assert.True(await DataReader.ReadCompanyParams());
+            var info = SessionInfo.Instance.CompanyInfo;
+            Assert.Equal(("Body Shop", folder), (info.Name, info.EmsExportFolders["CCC"]));
+
+            long env = server.NewCase("Ford", "Focus");
+            Assert.True(await DataReader.SendPicToDC(new AddInfoItem { env_id = env, type = 1 }, "est1.env", new byte[] { 3, 1 }));
+            Assert.True(await DataReader.SendPicToDC(new AddInfoItem { env_id = env, type = 1 }, "front.jpg", new byte[] { 9 }));
+            Assert.True(await DataReader.ExportEMSToApp(env, "CCC"));
+            Assert.Equal(new byte[] { 3, 1 }, File.ReadAllBytes(Path.Combine(folder, "est1.env")));
+            Assert.Single(Directory.GetFiles(folder));
+        }
+
         // BucketsSettings: the buckets not shown are kept in the data folder and come back at the next start
         [Fact]
         public void HiddenBucketsAreReadFromTheSavedFile()

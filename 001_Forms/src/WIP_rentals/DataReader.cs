@@ -504,6 +504,8 @@ namespace IxroVio.Data
 				{
 					SessionInfo.Instance.AddCompanyParam(JSONHelper.GetString(d["param_name"]), JSONHelper.GetString(d["param_value"]));
 				}
+				SessionInfo.Instance.CompanyInfo.Parse(jsonx["company"]);
+				SessionInfo.Instance.CompanyInfo.ParseEmsFolders(jsonx["ems_folders"]);
 				SetSlackHandler();
 			}
 			catch (Exception ex)
