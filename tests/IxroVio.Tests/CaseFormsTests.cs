@@ -12,9 +12,9 @@ using Xunit;
 namespace IxroVio.Tests
 {
     // The case's mini forms through the data layer: staff on a case (AddStaffForCase) and its labor (AssigneLaborWindow),
-    // a comment sent to Mitchell (CaseComLine), the phone book's add (AddPhone), the case history (HistoryGrid) and an
-    // object's history (ObjHistoryWindow), the estimate differences since the freeze (CaseDiffWindow), a picture's audio
-    // notes and moving it (ImageFlow), and the calls list (ChatFlow's calls).
+    // a comment sent to Mitchell (CaseComLine), a total loss's lines (TotallLossAddLines), the phone book's add (AddPhone),
+    // the case history (HistoryGrid) and an object's history (ObjHistoryWindow), the estimate differences since the freeze
+    // (CaseDiffWindow), a picture's audio notes and moving it (ImageFlow), and the calls list (ChatFlow's calls).
     [Collection("server")]
     public class CaseFormsTests
     {
@@ -85,6 +85,30 @@ namespace IxroVio.Tests
             Assert.True(read.GetStringData("Comment", out string comment));
             Assert.Equal("ask for Ann ext12", comment);
             Assert.True(read.GetStringData("Ins", out string ins) && ins == "4");
+        }
+
+        // TotallLossAddLines: the lines of the company's line library (read at the start) that its param total_loss_lines
+        // names, each added to the case as a line of its own (TTlLossAddLineRow's copy)
+        [Fact]
+        public async Task TotalLossLinesOfTheLibraryAreAddedToCase()
+        {
+            long donor = server.NewCase("Ford", "Escape"), env = server.NewCase("Ford", "Fiesta");
+            int dbref = await DataReader.SaveCustomDetail(new CustomDetail { envelope_id = donor, line_description = "Total loss storage", mod_labor_ty = "LAB", mod_lb_hours = 1.5, act_price = 40 }, true);
+            await DataReader.SetCompanyParam("total_loss_lines", dbref.ToString());
+            DataReader.ReadAllCustomDetailOld();
+            CustomDetail lib = null;
+            for (int i = 0; i < 50 && lib == null; i++)
+            {
+                await Task.Delay(100);
+                SessionInfo.Instance.GetCompanyParams("total_loss_lines", out string list);
+                lib = DefaultData.Instance.CustomDetails.FirstOrDefault(c => list.Split(',').Contains(c.db_reference.ToString()) && c.line_description == "Total loss storage");
+            }
+            Assert.NotNull(lib);
+
+            Assert.Equal(dbref, await DataReader.SaveCustomDetail(new CustomDetail(lib) { envelope_id = env }, false));
+            Assert.True(await DataReader.ReadAllDetail());
+            var d = Assert.Single(DefaultData.Instance.all_details, i => i.envelope_id == env);
+            Assert.Equal(("Total loss storage", "LAB", 1.5m, 40m), (d.line_description, d.labor_type, d.mod_db_hours, d.act_price));
         }
 
         // HistoryGrid: the case's records read with the status history are of the named kinds (status moves, tasks)

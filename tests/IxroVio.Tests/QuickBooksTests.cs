@@ -100,6 +100,15 @@ namespace IxroVio.Tests
             Assert.True(rs.statusCode == 0, rs.statusMessage + "\nQBProxyApp printed:\n" + proxy.Output);
         }
 
+        // SrchInvById: QuickBooks' invoices of a number (an InvoiceQuery by RefNumber), each with the RO it names (PONumber)
+        [Fact]
+        public async Task InvoicesAreQueriedByNumber()
+        {
+            var invs = (await new QBConnect("").loadInvoicesById("RO-1001")).Cast<QBInvoiceTmp>().ToList();
+            Assert.True(invs.Count == 1, "QBProxyApp printed:\n" + proxy.Output);
+            Assert.Equal(("RO-1001", ""), (invs[0].RefNumber, invs[0].PONumber));
+        }
+
         // QBProxyConnect.CloseConnection sends message type 3; QBProxyApp must answer it, or the sender waits
         // 50 s for an answer and then takes the answer of the next request.
         [Fact]

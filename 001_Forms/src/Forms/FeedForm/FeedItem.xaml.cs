@@ -91,6 +91,7 @@ namespace IxroVio.Forms.FeedForm
             var otag = ((MenuItem)sender).Tag;
             if ((int)otag != env.Status)
             {
+                Controls.CheckLists.CCHeckListWindow.OpenForMove(env.Envelope_id, env.Status, (int)otag);
                 DefaultData.Instance.SetStatus((int)otag, env.Envelope_id);
                 if (bClick != null) bClick.Invoke(this, 1);
             }

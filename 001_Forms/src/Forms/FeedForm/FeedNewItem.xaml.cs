@@ -136,6 +136,7 @@ namespace IxroVio.Forms.FeedForm
             var otag = ((MenuItem)sender).Tag;
             if ((int)otag != env.Status)
             {
+                Controls.CheckLists.CCHeckListWindow.OpenForMove(env.Envelope_id, env.Status, (int)otag);
                 DefaultData.Instance.SetStatus((int)otag, env.Envelope_id);
                 var par = ControlHelper.GetParrentObj(this, "FeedFlow");
                 if (par != null)

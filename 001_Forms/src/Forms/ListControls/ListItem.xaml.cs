@@ -209,6 +209,7 @@ namespace IxroVio.Forms.ListControls
                 return;
             }
             labelStat.Content = ListStat.GetTitle(a);
+            Controls.CheckLists.CCHeckListWindow.OpenForMove(env.Envelope_id, env.Status, a);
             DefaultData.Instance.SetStatus(a, env.Envelope_id, -1, "");
             DefaultData.Instance.Setdate(env.Envelope_id);
             StackPanel sp = (StackPanel)Parent;

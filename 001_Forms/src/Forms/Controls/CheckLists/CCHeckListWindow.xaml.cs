@@ -2,6 +2,7 @@ using IxroVio.Data;
 using IxroVio.Data.CheckList;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -23,6 +24,18 @@ namespace IxroVio.Forms.Controls.CheckLists
 			env_id = _env_id;
 			clist = new CaseCheckList(_clist);
 			SetData();
+		}
+
+		/// <summary>
+		/// A case moved from one bucket to another: the company's check lists of leaving the one and of entering the
+		/// other (DefaultData.CaseCheckList, for the user's roles; a list with no roles is everyone's) open for it
+		/// </summary>
+		public static void OpenForMove(long env_id, int from, int to)
+		{
+			foreach (var cl in DefaultData.Instance.CaseCheckList.Where(c => from != to
+				&& (c.Type == CaseCheckListType.FromBucket && c.CaseCheckObjectId == from || c.Type == CaseCheckListType.ToBucket && c.CaseCheckObjectId == to)
+				&& (c.Roles.Count == 0 || c.Roles.Any(SessionInfo.Instance.roles.Contains))))
+				new CCHeckListWindow(env_id, cl).Show();
 		}
 
 		private void SetData()

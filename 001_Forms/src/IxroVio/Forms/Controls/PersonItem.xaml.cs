@@ -9,7 +9,8 @@ namespace IxroVio.Forms.Controls
     /// <summary>
     /// A user in a list: the user's abbreviation in the user's colour, the name and the hours assigned.
     /// On the board it is dragged onto a case to put the user on it; in a window that picks users
-    /// (isAddAsign, isCstmAssign) a click chooses it, lit while chosen.
+    /// (isAddAsign, isCstmAssign) a click chooses it, lit while chosen; elsewhere a double click opens the user's
+    /// camera and phone extension (UserCamWindow).
     /// </summary>
     public partial class PersonItem : UserControl
     {
@@ -46,6 +47,8 @@ namespace IxroVio.Forms.Controls
         {
             Filtered = true;
             brdName.Background = "#007FFB".ToBrush();
+            if (e.ClickCount == 2 && !isAddAsign && !isCstmAssign)
+                new mForms.UserCamWindow(user_id).Show();
             if (isAddAsign && Window.GetWindow(this) is FeedForm.TaskWindow tw)
             {
                 tw.ChangeSel(person);

@@ -669,6 +669,10 @@ namespace IxroVio.Forms.CaseControls
             AddCheck.Click += AddInvoiceBtn_Click;
             sQBSettM.Items.Add(AddCheck);
 
+            MenuItem srchInvItem = new MenuItem { Header = "Find QuickBooks invoices by number" };
+            srchInvItem.Click += (s, e) => new QBooks.SrchInvById().Show();
+            sQBSettM.Items.Add(srchInvItem);
+
             sPrioi = new MenuItem();
             actionsMenu.Items.Add(sPrioi);
 
@@ -713,6 +717,10 @@ namespace IxroVio.Forms.CaseControls
             MenuItem newWindowItem = new MenuItem { Header = "Open in the new case window" };
             newWindowItem.Click += (s, e) => new CaseDetailWindowNEW(env.Envelope_id, false, -1).Show();
             actionsMenu.Items.Add(newWindowItem);
+
+            MenuItem ttlLossItem = new MenuItem { Header = "Add the total loss lines" };
+            ttlLossItem.Click += (s, e) => new Controls.mForms.TotallLossAddLines(env.Envelope_id).Show();
+            actionsMenu.Items.Add(ttlLossItem);
 
             #endregion Actions menu
 

@@ -13,7 +13,8 @@ namespace IxroVio.Forms.CaseControls.MiniForms
     /// <summary>
     /// A line of the case's estimate in the case window (CaseNewFlow's STackTAble): number, operation, description,
     /// part number, quantity, price, labor type, hours and amount, and the user it is assigned to (the context menu
-    /// of that column assigns it). A line that a line rule wants and the estimate lacks has est_rule and no detail.
+    /// of that column assigns it, or opens CustomHoursWindow for its custom hours and their leftovers). A line that
+    /// a line rule wants and the estimate lacks has est_rule and no detail.
     /// </summary>
     public partial class CaseFlowDetRow : UserControl
     {
@@ -98,6 +99,9 @@ namespace IxroVio.Forms.CaseControls.MiniForms
             var none = new MenuItem { Header = "Not assigned", Tag = 0 };
             none.Click += (s, e) => SetAssUser(true, 0);
             AssgnMenu.Items.Add(none);
+            var custom = new MenuItem { Header = "Custom hours..." };
+            custom.Click += (s, e) => new CustomHoursWindow(detail).ShowDialog();
+            AssgnMenu.Items.Add(custom);
         }
 
         /// <summary>

@@ -36,6 +36,7 @@ namespace IxroVio.Forms.Controls.mForms.UserControls
         {
             if (env == null || env.Status == status_id)
                 return;
+            CheckLists.CCHeckListWindow.OpenForMove(env.Envelope_id, env.Status, status_id);
             DefaultData.Instance.SetStatus(status_id, env.Envelope_id);
             DefaultData.Instance.Setdate(env.Envelope_id);
             WFEventManager.Event(this, Events.MoveToClicked, env.Envelope_id);
