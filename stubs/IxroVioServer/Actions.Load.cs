@@ -29,6 +29,8 @@ namespace IxroVioServer
                     ["complete_statuses"] = new JArray(db.Where("statuses", s => Json.Bool(s["complete"])).Select(s => Json.Long(s["status_id"]))),
                     ["zero_labor"] = new JArray(db.All("zero_labor")),
                     ["store_places"] = new JArray(db.All("store_places")),
+                    // the users' params (set_user_param) as UsersParam reads them
+                    ["users_params"] = new JArray(db.All("user_params").Select(u => new JObject { ["user_id"] = u["user_id"], ["param_name"] = u["param"], ["param_value"] = u["value"] })),
                     ["statuses"] = new JArray(db.All("statuses").OfType<JObject>().OrderBy(s => Json.Long(s["index"])).Select(s =>
                     {
                         var o = (JObject)s.DeepClone();

@@ -141,7 +141,7 @@ namespace IxroVio.Data
         }
 
         /// <summary>
-        /// The company's configuration: users by group, insurances, statuses, operation types,
+        /// The company's configuration: users by group and their params, insurances, statuses, operation types,
         /// complete statuses and zero labor exceptions
         /// </summary>
         public static async Task<bool> ReadConf()
@@ -166,6 +166,7 @@ namespace IxroVio.Data
                 data.CompleteStatuses = res["complete_statuses"].ToObject<List<int>>();
                 data.ZeroLaborExceptions = res["zero_labor"].ToObject<List<ZeroLaborException>>();
                 data.StorePlaces = res["store_places"]?.Select(j => new EstStorePlace(j)).ToList() ?? new List<EstStorePlace>();
+                data.users_params = res["users_params"]?.Select(j => new UsersParam(j)).ToList() ?? new List<UsersParam>();
                 var stat = new ListStat();
                 stat.NewParseFromConfig(res["statuses"]);
                 data.StatList = stat;
