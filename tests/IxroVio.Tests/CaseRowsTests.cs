@@ -83,6 +83,35 @@ namespace IxroVio.Tests
             Assert.False(all.ContainsKey(0));
         }
 
+        // the line row's leftover user (AssignPerson in CaseFlowDetRow): its Remove takes assign_leftovers off the line
+        // on the server; the line's assigned user stays
+        [Fact]
+        public async Task LeftoverUserIsTakenOffLine()
+        {
+            long env = server.NewCase("Mazda", "CX-5");
+            int dbref = await Line(env, 1, "E01", "QUARTER PANEL");
+            async Task<DetailItem> Read(bool leftover)
+            {
+                var d = new DetailItem();
+                for (int i = 0; i < 50 && (d.GetLeftOverUser(out _, out _) != leftover || !d.GetIntParam("assigned_user", out _)); i++)
+                {
+                    await Task.Delay(100);
+                    await DataReader.ReadAllDetail();
+                    d.param = DefaultData.Instance.GetDetParam(env, dbref);
+                }
+                return d;
+            }
+            DataReader.SetDetParam(env, dbref, "assigned_user", "7");
+            DataReader.SetDetParam(env, dbref, "assign_leftovers", "9:1.5");
+            Assert.True((await Read(true)).GetLeftOverUser(out int luid, out decimal lh));
+            Assert.Equal((9, 1.5m), (luid, lh));
+
+            DataReader.DeleteDetParam(env, dbref, "assign_leftovers");
+            var line = await Read(false);
+            Assert.False(line.GetLeftOverUser(out _, out _));
+            Assert.True(line.GetIntParam("assigned_user", out int uid) && uid == 7);
+        }
+
         [Fact]
         public void RuleLinesAreWantedOnlyWhenTriggeredAndMissing()
         {

@@ -40,6 +40,19 @@ namespace IxroVio.Tests
             return inv;
         }
 
+        // the invoice's Case button: ChooseCaseWindow's global search (GlobalSearch) finds a case off the board, and the
+        // picked card's envelope id (ChooseCase) is read back as the invoice's case (AddPartInvoice.SearchCase)
+        [Fact]
+        public async Task CaseFoundByGlobalSearchIsReadByItsId()
+        {
+            long env = server.NewCase("Saab", "Viggen");
+            server.NewCase("Saab", "Sonett");
+
+            var found = Assert.Single(await DataReader.GlobalSearch("viggen"));
+            Assert.Equal(env, found.Envelope_id);
+            Assert.Equal("Viggen", Assert.Single(await DataReader.ReadOneItem(found.Envelope_id)).Model);
+        }
+
         [Fact]
         public async Task InvoiceAddedToCaseIsReadBackOnTheCasesPartsWithCoreReturnsMarked()
         {

@@ -65,7 +65,10 @@ namespace IxroVio
                     {
                         Dispatcher.BeginInvoke(new Action(() =>
                         {
-                            DefaultData.Instance.AddCall(ring.CallerID1.ToString());
+                            var call = DefaultData.Instance.AddCall(ring.CallerID1.ToString());
+                            // the caller's case card, which closes itself after 20 s
+                            if (call.env_id > 0)
+                                gr_AsterCalls.Children.Add(new Forms.FeedForm.AsterCall(call.env_id));
                             var flow = gr_flows.Children.OfType<ChatFlow>().FirstOrDefault(f => f.isCalls);
                             if (flow != null && flow.Visibility == Visibility.Visible)
                             {

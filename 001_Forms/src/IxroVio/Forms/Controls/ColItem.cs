@@ -8,7 +8,7 @@ namespace IxroVio.Forms.Controls
     /// <summary>
     /// A case's card in a list of cases: the board's card (ListItem) under the name the search, the merge
     /// and the call windows use. Picked (double click) in a merge list it asks to merge with this case
-    /// (MergeWith), in a search it is the chosen case (ChooseCase).
+    /// (MergeWith), in a search it is the chosen case (ChooseCase with its envelope id, as AddPartInvoice reads it).
     /// </summary>
     public partial class ColItem : ListItem
     {
@@ -28,7 +28,7 @@ namespace IxroVio.Forms.Controls
             }
             if (isSearching)
             {
-                WFEventManager.Event(this, Events.ChooseCase, env);
+                WFEventManager.Event(this, Events.ChooseCase, env.Envelope_id);
             }
         }
 

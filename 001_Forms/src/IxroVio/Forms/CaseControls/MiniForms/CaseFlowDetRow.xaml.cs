@@ -126,6 +126,10 @@ namespace IxroVio.Forms.CaseControls.MiniForms
             }
             AssUser.Content = detail.GetIntParam("assigned_user", out int au) && au != 0
                 ? (au == -2 ? "Shop" : DefaultData.Instance.GetNameOfUser(au)) : "";
+            // the user that takes the line's leftover hours (assign_leftovers), with its Remove menu
+            LeftOvers.Children.Clear();
+            if (detail.GetLeftOverUser(out int luid, out decimal _))
+                LeftOvers.Children.Add(new AssignPerson(detail.envelope_id, detail.db_reference, luid) { IsLeftOvers = true });
         }
 
         /// <summary>
