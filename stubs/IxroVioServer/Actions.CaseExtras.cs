@@ -17,7 +17,15 @@ namespace IxroVioServer
             Map("save_est_message", r =>
             {
                 long id = r.L("id");
-                if (r.B("del")) return Ok(db.Remove("est_messages", m => Json.Long(m["id"]) == id) > 0 ? id : 0);
+                if (r.B("del"))
+                {
+                    // the clients on the event socket hear est_msg_deleted with the message
+                    var gone = db.Find("est_messages", "id", id);
+                    if (gone == null) return Ok(0);
+                    db.Remove("est_messages", m => Json.Long(m["id"]) == id);
+                    Push("est_msg_deleted", gone);
+                    return Ok(id);
+                }
                 if (id > 0 && db.Find("est_messages", "id", id) == null) return Err("message not found");
                 var fields = new JObject
                 {

@@ -157,6 +157,7 @@ namespace IxroVioServer
                 var c = Case(r.L("envelope_id"));
                 if (c == null) return Err("case not found");
                 EditCase(c, r);
+                if (r.Has("owner_user")) Push("case_owner_updated", new JObject { ["envelope_id"] = c["envelope_id"], ["owner_user"] = c["owner_user"] });
                 Queue(0, r.L("envelope_id"), "");
                 return Ok(true);
             });
@@ -202,6 +203,8 @@ namespace IxroVioServer
                 {
                     ids.Remove(r["user"]);
                     if (r.B("set_user")) ids.Add(r["user"]);
+                    // the clients on the event socket hear set_btest / del_btest
+                    Push(r.B("set_user") ? "set_btest" : "del_btest", new JObject { ["envelope_id"] = c["envelope_id"], ["type"] = r.I("type"), ["user_id"] = r.L("user") });
                 }
                 c[field] = string.Join(",", ids);
             }));

@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using IxroVio.Connection;
 using IxroVio.Data;
+using IxroVio.Data.MessageHelper;
 using IxroVio.EvenManager;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -168,6 +170,33 @@ namespace IxroVio.Tests
                         () => DataReader.SendTask(env, 8, "Check the frame", SessionInfo.Instance.user_id), 1000);
                 }
                 Assert.Equal("Check the frame", (string)((JObject)heard)["comment"]);
+            }
+            finally
+            {
+                socket.SocketDestroy();
+            }
+        }
+
+        // a message deleted by another user is heard over the event socket as EstMessageDeleted with the message, which the
+        // message place takes out of the kept messages (the strategy without SQL keeps them in DefaultData)
+        [Fact]
+        public async Task DeletedMessageIsHeardAndLeavesTheKeptMessages()
+        {
+            SocketConnect.port = server.SocketPort;
+            var socket = new SocketConnect();
+            Assert.NotNull(await WaitEvent(Events.Connected, d => true, () => { _ = Task.Run(socket.Start); return Task.CompletedTask; }));
+            try
+            {
+                JObject heard = null;
+                EstMEssage sent = null;
+                for (int i = 0; i < 10 && heard == null; i++)
+                {
+                    sent = await DataReader.SaveEstMessage(new EstMEssage { _type = 1, sender_id = 4545, user_id = SessionInfo.Instance.user_id, message = "Bumper in" });
+                    await DefaultData.Instance.AddEstMessages(new List<EstMEssage> { sent });
+                    heard = await WaitEvent(Events.EstMessageDeleted, d => d is JObject o && (long)o["id"] == sent.id, () => DataReader.SaveEstMessage(sent, true), 1000) as JObject;
+                }
+                new StratWithOutSql().SaveUpdateEstMessage(new EstMEssage(heard), true);
+                Assert.DoesNotContain(DefaultData.Instance.est_messages, m => m.id == sent.id);
             }
             finally
             {

@@ -12,6 +12,7 @@ using IxroVio.Forms;
 using IxroVio.Forms.CaseControls;
 using IxroVio.Forms.Controls;
 using IxroVio.Forms.EMessages;
+using Newtonsoft.Json.Linq;
 
 namespace IxroVio
 {
@@ -92,6 +93,12 @@ namespace IxroVio
                 case Events.UpdateCntNewChatsInFlow:
                 case Events.UpdateCntNewTasksInFlow:
                 case Events.UpdateMsgStatus:
+                    Dispatcher.BeginInvoke(new Action(SetMsgPlace));
+                    break;
+                // a message deleted by others (the event socket): out of the kept messages and the count
+                case Events.EstMessageDeleted:
+                    if (data is JToken deleted)
+                        strategy.SaveUpdateEstMessage(new EstMEssage(deleted), true);
                     Dispatcher.BeginInvoke(new Action(SetMsgPlace));
                     break;
             }

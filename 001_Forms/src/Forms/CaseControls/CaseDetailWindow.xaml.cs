@@ -560,6 +560,14 @@ namespace IxroVio.Forms.CaseControls
                 case Events.UpdCaseDet:
                     SetReloadFlow();
                     break;
+                // a part invoice saved or a note changed for the case shown: it is read again
+                case Events.UpdateCase:
+                    if (cf != null && cf.env.Envelope_id == Convert.ToInt64(data))
+                    {
+                        upd_id = cf.env.Envelope_id;
+                        SetReloadFlow();
+                    }
+                    break;
                 case Events.SPCloseCurrentWindow:
                     SPCloseCurrentWindow();
                     break;

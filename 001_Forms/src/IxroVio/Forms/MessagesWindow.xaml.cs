@@ -201,6 +201,11 @@ namespace IxroVio.Forms
                 case Events.SearshReplyCase:
                     searchReplyCase(data);
                     break;
+                // a reply sent from a message of the message place: it joins the chat with its user, as one sent here
+                case Events.AddSendMessageInChat:
+                    if (data is EstMEssage sent && all_chats_panels.ContainsKey(sent.user_id))
+                        all_chats_panels[sent.user_id].Children.Add(new EstMessageItem(sent, false));
+                    break;
 
                 case Events.ShowDialogsForManager:
                     List<EstMEssage> messageList = await strategy.ReadCaseMessages(env.Envelope_id);

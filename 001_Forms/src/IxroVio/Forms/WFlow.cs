@@ -3,6 +3,8 @@ using IxroVio.EvenManager;
 using IxroVio.Forms.Controls;
 using IxroVio.Forms.Controls.mForms;
 using IxroVio.Forms.ListControls;
+using IxroVio.Helpers;
+using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +17,7 @@ namespace IxroVio.Forms
     /// <summary>
     /// The workflow board (MenuButtons.Workflow): the search pad (NewSchPad) with the lists of estimators,
     /// body techs and painters, and one column for each status that the user's roles see, holding a card
-    /// (ListItem) for each case in that status, the last moved first
+    /// (ListItem) for each case in that status, the higher priority first, then the last moved first
     /// </summary>
     public partial class WFlow : UserControl, IDisposable
     {
@@ -98,7 +100,7 @@ namespace IxroVio.Forms
                 lists[st.id] = list;
                 headers[st.id] = header;
             }
-            foreach (WFItem env in DefaultData.Instance.items.OrderByDescending(i => i.transmit_date))
+            foreach (WFItem env in DefaultData.Instance.items.OrderByDescending(i => i.case_priority).ThenByDescending(i => i.transmit_date))
             {
                 if (lists.TryGetValue(env.Status, out StackPanel list))
                 {
@@ -206,13 +208,30 @@ namespace IxroVio.Forms
         {
             switch (ev)
             {
-                // a case made here (NewCaseCreateWindow) or by others, cases changed or one deleted (the event socket, the case window)
+                // a case made here (NewCaseCreateWindow) or by others, cases changed or one deleted (the event socket, the case window),
+                // a case's part invoice or note changed (UpdateCase), its owner changed or an estimate uploaded (the event socket)
                 case Events.CaseAdded:
                 case Events.NewCaseAdded:
                 case Events.UpdateCases:
                 case Events.CaseDeleted:
                 case Events.ReloadFlow:
+                case Events.UpdateCase:
+                case Events.CaseOwnerUpdate:
+                case Events.EstimateUploaded:
                     Dispatcher.BeginInvoke(new Action(Reload));
+                    break;
+                // a case's priority set here (the case view, SortColumn) or by others (the event socket): the columns are sorted again
+                case Events.CasePrioritySet:
+                    if (data is JObject p && DefaultData.Instance.GetItem(JSONHelper.GetLong(p["envelope_id"]), out WFItem item, true, false))
+                        item.case_priority = JSONHelper.GetInt(p["priority"]);
+                    Dispatcher.BeginInvoke(new Action(Fill));
+                    break;
+                case Events.SortColumn:
+                    Dispatcher.BeginInvoke(new Action(Fill));
+                    break;
+                // labor hours assigned (AssigneLaborWindow): the users' assigned hours in the lists of the pad
+                case Events.SetAssignetLaborHours:
+                    Dispatcher.BeginInvoke(new Action(SEARCH.SetAssignetHours));
                     break;
                 case Events.ShowHideImage:
                     Dispatcher.BeginInvoke(new Action(() =>

@@ -537,6 +537,14 @@ namespace IxroVio.Forms.CaseControls
                 case EvenManager.Events.UpdCaseDet:
                     SetReloadFlow();
                     break;
+                // a part invoice saved or a note changed for the case shown: it is read again
+                case EvenManager.Events.UpdateCase:
+                    if (cf != null && cf.env.Envelope_id == Convert.ToInt64(data))
+                    {
+                        upd_id = cf.env.Envelope_id;
+                        SetReloadFlow();
+                    }
+                    break;
                 case EvenManager.Events.SPCloseCurrentWindow:
                         SPCloseCurrentWindow();
                         break;

@@ -93,6 +93,7 @@ namespace IxroVio.Forms.FeedForm
                 case Events.StatusChanged:
                 case Events.NewTask:
                 case Events.BtEstSetted:
+                case Events.DelBTEst:
                 case Events.PartsAdded:
                     Dispatcher.BeginInvoke(new Action(Load));
                     break;

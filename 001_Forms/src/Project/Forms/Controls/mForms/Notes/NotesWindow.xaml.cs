@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using IxroVio.Data;
+using IxroVio.EvenManager;
 using DataInfo = IxroVio.Data.DataInfo;
 
 namespace IxroVio.Forms.Controls.mForms.Notes {
@@ -40,8 +41,16 @@ namespace IxroVio.Forms.Controls.mForms.Notes {
             } else {
                 cmb_Type.Visibility = Visibility.Hidden;
             }
+            WFEventManager.Instance.RiseAction += NotesAction;
+            Closed += (s, e) => WFEventManager.Instance.RiseAction -= NotesAction;
         }
         #endregion
+
+        // a note deleted in a row leaves the notes that the window adds to (DefaultData.CaseNotes) as well
+        private void NotesAction(object sender, Events ev, object data) {
+            if (ev == Events.DeleteNote)
+                DefaultData.Instance.CaseNotes.RemoveAll(n => n.id == Convert.ToInt32(data));
+        }
 
         void GenData() {
             foreach (var i in env.CaseNotes) {
