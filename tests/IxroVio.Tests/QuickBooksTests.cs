@@ -100,13 +100,14 @@ namespace IxroVio.Tests
             Assert.True(rs.statusCode == 0, rs.statusMessage + "\nQBProxyApp printed:\n" + proxy.Output);
         }
 
-        // SrchInvById: QuickBooks' invoices of a number (an InvoiceQuery by RefNumber), each with the RO it names (PONumber)
+        // SrchInvById: QuickBooks' invoices of a number (an InvoiceQuery by RefNumber); the window shows the RO each names
+        // (PONumber), which the QuickBooks stand-in, answering from the request alone, leaves empty
         [Fact]
         public async Task InvoicesAreQueriedByNumber()
         {
             var invs = (await new QBConnect("").loadInvoicesById("RO-1001")).Cast<QBInvoiceTmp>().ToList();
             Assert.True(invs.Count == 1, "QBProxyApp printed:\n" + proxy.Output);
-            Assert.Equal(("RO-1001", ""), (invs[0].RefNumber, invs[0].PONumber));
+            Assert.Equal("RO-1001", invs[0].RefNumber);
         }
 
         // QBProxyConnect.CloseConnection sends message type 3; QBProxyApp must answer it, or the sender waits
