@@ -304,7 +304,7 @@ namespace IxroVio.Forms.CaseControls
             xMenu = new Grid();
             MenuGrid.Children.Add(xMenu);
 
-            Button showHideMenuButton = new Button();
+            Button showHideMenuButton = new Button { Content = "Menu" };
             showHideMenuButton.Click += ShowHideMenu;
             xMenu.Children.Add(showHideMenuButton);
 
@@ -314,31 +314,31 @@ namespace IxroVio.Forms.CaseControls
             StackPanel menuBlockPanel = new StackPanel();
             xMenuBlock.Children.Add(menuBlockPanel);
 
-            Button menuButton1 = new Button();
+            Button menuButton1 = new Button { Content = "Result" };
             menuButton1.Click += mMenuClick1;
             menuBlockPanel.Children.Add(menuButton1);
 
-            Button menuButton2 = new Button();
+            Button menuButton2 = new Button { Content = "Case folder" };
             menuButton2.Click += mMenuClick2;
             menuBlockPanel.Children.Add(menuButton2);
 
-            Button menuButton3 = new Button();
+            Button menuButton3 = new Button { Content = "Re-export" };
             menuButton3.Click += mMenuClick3;
             menuBlockPanel.Children.Add(menuButton3);
 
-            Button menuButton4 = new Button();
+            Button menuButton4 = new Button { Content = "Merge case" };
             menuButton4.Click += mMenuClick4;
             menuBlockPanel.Children.Add(menuButton4);
 
-            Button menuButton7 = new Button();
+            Button menuButton7 = new Button { Content = "Refresh" };
             menuButton7.Click += mMenuClick7;
             menuBlockPanel.Children.Add(menuButton7);
 
-            Button menuButton8 = new Button();
+            Button menuButton8 = new Button { Content = "Add file" };
             menuButton8.Click += mMenuClick8;
             menuBlockPanel.Children.Add(menuButton8);
 
-            Button menuButton9 = new Button();
+            Button menuButton9 = new Button { Content = "Edit case data" };
             menuButton9.Click += mMenuClick9;
             menuBlockPanel.Children.Add(menuButton9);
 
@@ -346,19 +346,19 @@ namespace IxroVio.Forms.CaseControls
             menuLshButton.Click += Button_Click_8;
             menuBlockPanel.Children.Add(menuLshButton);
 
-            Button menuMitchButton1 = new Button();
+            Button menuMitchButton1 = new Button { Content = "Mitchell export" };
             menuMitchButton1.Click += mMenuClickMitch1;
             menuBlockPanel.Children.Add(menuMitchButton1);
 
-            Button menuMitchButton2 = new Button();
+            Button menuMitchButton2 = new Button { Content = "Mitchell export and send" };
             menuMitchButton2.Click += mMenuClickMitch2;
             menuBlockPanel.Children.Add(menuMitchButton2);
 
-            Button menuMitchButton3 = new Button();
+            Button menuMitchButton3 = new Button { Content = "Mitchell message" };
             menuMitchButton3.Click += mMenuClickMitch3;
             menuBlockPanel.Children.Add(menuMitchButton3);
 
-            Button menuMitchButton4 = new Button();
+            Button menuMitchButton4 = new Button { Content = "Mitchell job status" };
             menuMitchButton4.Click += mMenuClickMitch4;
             menuBlockPanel.Children.Add(menuMitchButton4);
 
@@ -366,11 +366,11 @@ namespace IxroVio.Forms.CaseControls
             menuLshButton2.Click += Button_Click_8;
             menuBlockPanel.Children.Add(menuLshButton2);
 
-            Button menuCccButton2 = new Button();
+            Button menuCccButton2 = new Button { Content = "Set CCC job id" };
             menuCccButton2.Click += mMenuClickCCC2;
             menuBlockPanel.Children.Add(menuCccButton2);
 
-            Button menuCccButton3 = new Button();
+            Button menuCccButton3 = new Button { Content = "Push to CCC" };
             menuCccButton3.Click += mMenuClickCCC3;
             menuBlockPanel.Children.Add(menuCccButton3);
 
@@ -378,15 +378,15 @@ namespace IxroVio.Forms.CaseControls
             menuAssignmentButton.Click += Button_Click_9;
             menuBlockPanel.Children.Add(menuAssignmentButton);
 
-            Button menuCccButton1 = new Button();
+            Button menuCccButton1 = new Button { Content = "Export CCC" };
             menuCccButton1.Click += mMenuClickCCC1;
             menuBlockPanel.Children.Add(menuCccButton1);
 
-            Button menuButton5 = new Button();
+            Button menuButton5 = new Button { Content = "Close case" };
             menuButton5.Click += mMenuClick5;
             menuBlockPanel.Children.Add(menuButton5);
 
-            Button menuButton6 = new Button();
+            Button menuButton6 = new Button { Content = "Delete" };
             menuButton6.Click += mMenuClick6;
             menuBlockPanel.Children.Add(menuButton6);
 
@@ -415,14 +415,14 @@ namespace IxroVio.Forms.CaseControls
             CustomerFname = new Label();
             DialogGrid.Children.Add(CustomerFname);
 
-            Button addTabButton = new Button();
+            Button addTabButton = new Button { Content = "Call" };
             addTabButton.Click += Button_Click_7;
             DialogGrid.Children.Add(addTabButton);
 
             ChatGrid = new Grid();
             DialogGrid.Children.Add(ChatGrid);
 
-            noMSG = new Label();
+            noMSG = new Label { Content = "No messages" };
             ChatGrid.Children.Add(noMSG);
 
             mScroll = new ScrollViewer();
@@ -461,7 +461,7 @@ namespace IxroVio.Forms.CaseControls
             crstTemp.MouseDown += crstTemp_MouseDown;
             grid_srch.Children.Add(crstTemp);
 
-            AddTemplate = new Button();
+            AddTemplate = new Button { Content = "Templates" };
             AddTemplate.Click += AddTemplate_Click;
             Gr_find1.Children.Add(AddTemplate);
 
@@ -495,12 +495,12 @@ namespace IxroVio.Forms.CaseControls
             cmtext = new ContextMenu();
             dInput.ContextMenu = cmtext;
 
-            SendBtn = new Button();
+            SendBtn = new Button { Content = "Send" };
             SendBtn.Click += Button_Click;
             SendBtn.MouseRightButtonDown += SendBtn_MouseRightButtonDown;
             DialogGrid.Children.Add(SendBtn);
 
-            Button sendAsNoteButton = new Button();
+            Button sendAsNoteButton = new Button { Content = "Send as note" };
             sendAsNoteButton.Click += SendBtnAsNote_Click;
             DialogGrid.Children.Add(sendAsNoteButton);
 
@@ -515,47 +515,47 @@ namespace IxroVio.Forms.CaseControls
             mButtonsList = new StackPanel();
             FlowGrid.Children.Add(mButtonsList);
 
-            Button menuButtonFirst = new Button();
+            Button menuButtonFirst = new Button { Content = "Case" };
             menuButtonFirst.Click += Menu_Click;
             mButtonsList.Children.Add(menuButtonFirst);
 
-            AddPicBtn = new Button();
+            AddPicBtn = new Button { Content = "Add file" };
             AddPicBtn.Click += AddPicBtn_Click;
             mButtonsList.Children.Add(AddPicBtn);
 
-            PrecBtn = new Button();
+            PrecBtn = new Button { Content = "Pre-condition" };
             PrecBtn.Click += Menu_Click;
             mButtonsList.Children.Add(PrecBtn);
 
-            SuppBtn = new Button();
+            SuppBtn = new Button { Content = "Supplement" };
             SuppBtn.Click += Menu_Click;
             mButtonsList.Children.Add(SuppBtn);
 
-            InvBtn = new Button();
+            InvBtn = new Button { Content = "Invoice" };
             InvBtn.Click += Menu_Click;
             mButtonsList.Children.Add(InvBtn);
 
-            DetBtn = new Button();
+            DetBtn = new Button { Content = "Estimate" };
             DetBtn.Click += Menu_Click;
             mButtonsList.Children.Add(DetBtn);
 
-            ComplBtn = new Button();
+            ComplBtn = new Button { Content = "Complete" };
             ComplBtn.Click += Menu_Click;
             mButtonsList.Children.Add(ComplBtn);
 
-            PartsnewBtn = new Button();
+            PartsnewBtn = new Button { Content = "Parts" };
             PartsnewBtn.Click += Menu_Click;
             mButtonsList.Children.Add(PartsnewBtn);
 
-            Button menuButtonNext1 = new Button();
+            Button menuButtonNext1 = new Button { Content = "History" };
             menuButtonNext1.Click += Menu_Click;
             mButtonsList.Children.Add(menuButtonNext1);
 
-            Button menuButtonNext2 = new Button();
+            Button menuButtonNext2 = new Button { Content = "Customer files" };
             menuButtonNext2.Click += Menu_Click;
             mButtonsList.Children.Add(menuButtonNext2);
 
-            TAction = new Button();
+            TAction = new Button { Content = "Actions" };
             TAction.Click += TAction_Click;
             mButtonsList.Children.Add(TAction);
 
@@ -569,103 +569,103 @@ namespace IxroVio.Forms.CaseControls
             cMenuTitle = new MenuItem();
             actionsMenu.Items.Add(cMenuTitle);
 
-            listColumns = new MenuItem();
+            listColumns = new MenuItem { Header = "Move to" };
             listColumns.Click += listColumns_Click;
             actionsMenu.Items.Add(listColumns);
 
-            MenuItem menuItem8 = new MenuItem();
+            MenuItem menuItem8 = new MenuItem { Header = "Check EMS" };
             menuItem8.Click += MenuItem_Click_8;
             actionsMenu.Items.Add(menuItem8);
 
-            MenuItem menuItem7 = new MenuItem();
+            MenuItem menuItem7 = new MenuItem { Header = "Estimates" };
             menuItem7.Click += MenuItem_Click_7;
             actionsMenu.Items.Add(menuItem7);
 
-            MenuItem menuItem9 = new MenuItem();
+            MenuItem menuItem9 = new MenuItem { Header = "Add payment" };
             menuItem9.Click += MenuItem_Click_9;
             actionsMenu.Items.Add(menuItem9);
 
-            MenuItem menuItem11 = new MenuItem();
+            MenuItem menuItem11 = new MenuItem { Header = "Send PayPal payment link" };
             menuItem11.Click += MenuItem_Click_11;
             actionsMenu.Items.Add(menuItem11);
 
-            MenuItem menuItem12 = new MenuItem();
+            MenuItem menuItem12 = new MenuItem { Header = "Freeze the estimate" };
             menuItem12.Click += MenuItem_Click_12;
             actionsMenu.Items.Add(menuItem12);
 
-            MenuItem menuItem13 = new MenuItem();
+            MenuItem menuItem13 = new MenuItem { Header = "Add CCC line" };
             menuItem13.Click += MenuItem_Click_13;
             actionsMenu.Items.Add(menuItem13);
 
-            ExportMenuItem = new MenuItem();
+            ExportMenuItem = new MenuItem { Header = "Export EMS" };
             actionsMenu.Items.Add(ExportMenuItem);
 
-            MenuItem menuItem14 = new MenuItem();
+            MenuItem menuItem14 = new MenuItem { Header = "Entegral" };
             menuItem14.Click += MenuItem_Click_14;
             ExportMenuItem.Items.Add(menuItem14);
 
-            contextNote = new MenuItem();
+            contextNote = new MenuItem { Header = "Notes" };
             contextNote.Click += ContextNote_Click;
             actionsMenu.Items.Add(contextNote);
 
-            edata = new MenuItem();
+            edata = new MenuItem { Header = "Edit case data" };
             edata.Click += MenuItem_Click_6;
             actionsMenu.Items.Add(edata);
 
-            epardata = new MenuItem();
+            epardata = new MenuItem { Header = "Edit params" };
             epardata.Click += epardata_Click;
             actionsMenu.Items.Add(epardata);
 
-            ECDCustom = new MenuItem();
+            ECDCustom = new MenuItem { Header = "Set ECD" };
             ECDCustom.Click += ECDCustom_Click;
             actionsMenu.Items.Add(ECDCustom);
 
-            CutIn = new MenuItem();
+            CutIn = new MenuItem { Header = "Cut in" };
             CutIn.Click += CutIn_Click;
             actionsMenu.Items.Add(CutIn);
 
-            this.Schedule = new MenuItem();
+            this.Schedule = new MenuItem { Header = "Schedule" };
             this.Schedule.Click += Schedule_Click;
             actionsMenu.Items.Add(this.Schedule);
 
-            ExportBtns = new MenuItem();
+            ExportBtns = new MenuItem { Header = "Export" };
             actionsMenu.Items.Add(ExportBtns);
 
-            ExportColorApp = new MenuItem();
+            ExportColorApp = new MenuItem { Header = "Color app" };
             ExportColorApp.Click += ExportColorApp_Click;
             ExportBtns.Items.Add(ExportColorApp);
 
-            MitchellMenuBtns = new MenuItem();
+            MitchellMenuBtns = new MenuItem { Header = "Mitchell" };
             actionsMenu.Items.Add(MitchellMenuBtns);
 
-            SendMitchellEMSItem = new MenuItem();
+            SendMitchellEMSItem = new MenuItem { Header = "Send Mitchell EMS" };
             SendMitchellEMSItem.Click += SendMitchellEMS_Click;
             MitchellMenuBtns.Items.Add(SendMitchellEMSItem);
 
-            DisableStatusMSG = new MenuItem();
+            DisableStatusMSG = new MenuItem { Header = "Disable Mitchell status messages", Tag = 51 };
             DisableStatusMSG.Click += DisableStatusMSG_Click;
             actionsMenu.Items.Add(DisableStatusMSG);
 
-            EnableStatusMSG = new MenuItem();
+            EnableStatusMSG = new MenuItem { Header = "Enable Mitchell status messages", Tag = 50 };
             EnableStatusMSG.Click += DisableStatusMSG_Click;
             actionsMenu.Items.Add(EnableStatusMSG);
 
-            sQBSettM = new MenuItem();
+            sQBSettM = new MenuItem { Header = "QuickBooks" };
             actionsMenu.Items.Add(sQBSettM);
 
-            AddInvoiceBtn = new MenuItem();
+            AddInvoiceBtn = new MenuItem { Header = "Add invoice", Tag = 14 };
             AddInvoiceBtn.Click += AddInvoiceBtn_Click;
             sQBSettM.Items.Add(AddInvoiceBtn);
 
-            EditInvoiceBtn = new MenuItem();
+            EditInvoiceBtn = new MenuItem { Header = "Edit invoice", Tag = 15 };
             EditInvoiceBtn.Click += AddInvoiceBtn_Click;
             sQBSettM.Items.Add(EditInvoiceBtn);
 
-            AddInvPayment = new MenuItem();
+            AddInvPayment = new MenuItem { Header = "Receive payment", Tag = env.invoice_no };
             AddInvPayment.Click += AddInvPayment_Click;
             sQBSettM.Items.Add(AddInvPayment);
 
-            AddCheck = new MenuItem();
+            AddCheck = new MenuItem { Header = "Write check", Tag = 16 };
             AddCheck.Click += AddInvoiceBtn_Click;
             sQBSettM.Items.Add(AddCheck);
 
@@ -673,43 +673,48 @@ namespace IxroVio.Forms.CaseControls
             srchInvItem.Click += (s, e) => new QBooks.SrchInvById().Show();
             sQBSettM.Items.Add(srchInvItem);
 
-            sPrioi = new MenuItem();
+            sPrioi = new MenuItem { Header = "Priority" };
             actionsMenu.Items.Add(sPrioi);
 
-            MenuItem priorityItem1 = new MenuItem();
+            MenuItem priorityItem1 = new MenuItem { Header = "Normal", Tag = 0 };
             priorityItem1.Click += MenuItem_Click_4;
             sPrioi.Items.Add(priorityItem1);
 
-            MenuItem priorityItem2 = new MenuItem();
+            MenuItem priorityItem2 = new MenuItem { Header = "High", Tag = 1 };
             priorityItem2.Click += MenuItem_Click_4;
             sPrioi.Items.Add(priorityItem2);
 
-            MenuItem priorityItem3 = new MenuItem();
+            MenuItem priorityItem3 = new MenuItem { Header = "Urgent", Tag = 2 };
             priorityItem3.Click += MenuItem_Click_4;
             sPrioi.Items.Add(priorityItem3);
 
-            sTask = new MenuItem();
+            sTask = new MenuItem { Header = "Task" };
             sTask.Click += MenuItem_Click_5;
             actionsMenu.Items.Add(sTask);
 
-            MenuItem menuItem1 = new MenuItem();
+            MenuItem menuItem1 = new MenuItem { Header = "Result" };
             menuItem1.Click += MenuItem_Click_1;
             actionsMenu.Items.Add(menuItem1);
 
-            MenuItem menuItem10 = new MenuItem();
+            MenuItem menuItem10 = new MenuItem { Header = "Case folder" };
             menuItem10.Click += MenuItem_Click_10;
             actionsMenu.Items.Add(menuItem10);
 
-            sNotif = new MenuItem();
+            sNotif = new MenuItem { Header = "Customer messages" };
             actionsMenu.Items.Add(sNotif);
 
-            MenuItem csiRequestItem = new MenuItem();
+            MenuItem csiRequestItem = new MenuItem { Header = "CSI request" };
             csiRequestItem.Click += CSIRequest;
             sNotif.Items.Add(csiRequestItem);
 
             for (int i = 0; i < 7; i++)
             {
                 MenuItem notifItem = new MenuItem();
+                if (i == 0)
+                {
+                    notifItem.Header = "Review invitation";
+                    notifItem.Tag = 20;
+                }
                 notifItem.Click += Notif_customer;
                 sNotif.Items.Add(notifItem);
             }
@@ -763,7 +768,7 @@ namespace IxroVio.Forms.CaseControls
             DamageLevel.SelectionChanged += DamageLevel_SelectionChanged;
             cFlow.Children.Add(DamageLevel);
 
-            Button hideGeneralInfoButton = new Button();
+            Button hideGeneralInfoButton = new Button { Content = "Hide" };
             hideGeneralInfoButton.Click += Hide_Geninfo;
             cFlow.Children.Add(hideGeneralInfoButton);
 
@@ -832,13 +837,13 @@ namespace IxroVio.Forms.CaseControls
             CarImg = new Image();
             xGeneralInfoBlock.Children.Add(CarImg);
 
-            PaidLbl = new Label();
+            PaidLbl = new Label { Content = "PAID", Visibility = Visibility.Hidden };
             xGeneralInfoBlock.Children.Add(PaidLbl);
 
-            ClosedLbl = new Label();
+            ClosedLbl = new Label { Content = "CLOSED", Visibility = Visibility.Hidden };
             xGeneralInfoBlock.Children.Add(ClosedLbl);
 
-            TTLLOsslbl = new Label();
+            TTLLOsslbl = new Label { Content = "TOTAL LOSS", Visibility = Visibility.Hidden };
             xGeneralInfoBlock.Children.Add(TTLLOsslbl);
 
             lblschd = new TextBlock();
@@ -869,7 +874,7 @@ namespace IxroVio.Forms.CaseControls
             AddCommentTextBox.Loaded += AddCommentTextBox_Loaded;
             xCommentGrid.Children.Add(AddCommentTextBox);
 
-            Button addCommentButton = new Button();
+            Button addCommentButton = new Button { Content = "Add comment" };
             addCommentButton.Click += AddCommItem;
             xCommentGrid.Children.Add(addCommentButton);
 
@@ -881,7 +886,7 @@ namespace IxroVio.Forms.CaseControls
             CaseCustomerInfo.Drop += CaseInfo_Drop;
             cFlow.Children.Add(CaseCustomerInfo);
 
-            Button hideCustomerInfoButton = new Button();
+            Button hideCustomerInfoButton = new Button { Content = "Hide" };
             hideCustomerInfoButton.Click += Hide_Custinfo;
             CaseCustomerInfo.Children.Add(hideCustomerInfoButton);
 
@@ -912,7 +917,7 @@ namespace IxroVio.Forms.CaseControls
             LBL_ADDSERV = new Label();
             xGeneralCustomerInfo.Children.Add(LBL_ADDSERV);
 
-            btn_ok = new Button();
+            btn_ok = new Button { Content = "Save" };
             btn_ok.Click += btn_ok_Click;
             xGeneralCustomerInfo.Children.Add(btn_ok);
 
@@ -928,7 +933,7 @@ namespace IxroVio.Forms.CaseControls
             lb_totalCAD = new Label();
             ServicesListGrid.Children.Add(lb_totalCAD);
 
-            btn_changetotal = new Button();
+            btn_changetotal = new Button { Content = "Change total" };
             btn_changetotal.Click += btn_changetotal_Click;
             ServicesListGrid.Children.Add(btn_changetotal);
 
@@ -943,19 +948,19 @@ namespace IxroVio.Forms.CaseControls
             CaseBTInfo.Drop += CaseInfo_Drop;
             cFlow.Children.Add(CaseBTInfo);
 
-            Button addPersonsButton = new Button();
+            Button addPersonsButton = new Button { Content = "Add staff" };
             addPersonsButton.Click += AddPersons_Click;
             CaseBTInfo.Children.Add(addPersonsButton);
 
-            Button messageButton = new Button();
+            Button messageButton = new Button { Content = "Chat" };
             messageButton.Click += btn_msg_Click;
             CaseBTInfo.Children.Add(messageButton);
 
-            btn_OpenMsg = new Button();
+            btn_OpenMsg = new Button { Content = "Message to staff" };
             btn_OpenMsg.Click += btn_OpenMsg_Click;
             CaseBTInfo.Children.Add(btn_OpenMsg);
 
-            Button hideStaffInfoButton = new Button();
+            Button hideStaffInfoButton = new Button { Content = "Hide" };
             hideStaffInfoButton.Click += Hide_Staffinfo;
             CaseBTInfo.Children.Add(hideStaffInfoButton);
 
@@ -991,18 +996,19 @@ namespace IxroVio.Forms.CaseControls
             PadButtons = new StackPanel();
             Tabs.Children.Add(PadButtons);
 
+            string[] padNames = { "Estimate", "Parts", "Invoices", "Payroll", "Estimate parts", "Scheduled parts", "Report", "Payments" };
             for (int i = 0; i < 8; i++)
             {
-                Button padButton = new Button();
+                Button padButton = new Button { Content = padNames[i], Tag = i + 1 };
                 padButton.Click += PatBtnsClick;
                 PadButtons.Children.Add(padButton);
             }
 
-            PartsTraderBtn = new Button();
+            PartsTraderBtn = new Button { Content = "PartsTrader", Tag = 10 };
             PartsTraderBtn.Click += PatBtnsClick;
             PadButtons.Children.Add(PartsTraderBtn);
 
-            Button maximizeEstViewButton = new Button();
+            Button maximizeEstViewButton = new Button { Content = "Maximize" };
             maximizeEstViewButton.Click += MaximizeEstView;
             Tabs.Children.Add(maximizeEstViewButton);
 
@@ -1016,62 +1022,62 @@ namespace IxroVio.Forms.CaseControls
             xEstTAble = new Grid();
             CaseDetTable.Children.Add(xEstTAble);
 
-            Button actionEstButton = new Button();
+            Button actionEstButton = new Button { Content = "Actions" };
             actionEstButton.Click += ActionEstButtonClick;
             CaseDetTable.Children.Add(actionEstButton);
 
             ContextMenu actionEstMenu = new ContextMenu();
             actionEstButton.ContextMenu = actionEstMenu;
 
-            MenuItem supplementItem = new MenuItem();
+            MenuItem supplementItem = new MenuItem { Header = "Supplement pictures" };
             supplementItem.Click += Button_Click_2;
             actionEstMenu.Items.Add(supplementItem);
 
-            MenuItem sendToVendorItem = new MenuItem();
+            MenuItem sendToVendorItem = new MenuItem { Header = "Send to vendor" };
             sendToVendorItem.Click += SendToVendor_Click;
             actionEstMenu.Items.Add(sendToVendorItem);
 
-            MenuItem ordersItem = new MenuItem();
+            MenuItem ordersItem = new MenuItem { Header = "Print orders" };
             ordersItem.Click += Orders_Click;
             actionEstMenu.Items.Add(ordersItem);
 
-            MenuItem assignItem = new MenuItem();
+            MenuItem assignItem = new MenuItem { Header = "Assign labor" };
             assignItem.Click += AssgnBtn_Click;
             actionEstMenu.Items.Add(assignItem);
 
-            MenuItem freezeAssignItem = new MenuItem();
+            MenuItem freezeAssignItem = new MenuItem { Header = "Freeze assignment" };
             freezeAssignItem.Click += FreezeAssign_Click;
             actionEstMenu.Items.Add(freezeAssignItem);
 
-            MenuItem processExcItem = new MenuItem();
+            MenuItem processExcItem = new MenuItem { Header = "Process exceptions" };
             processExcItem.Click += ProcessExc_Click;
             actionEstMenu.Items.Add(processExcItem);
 
-            SetPaidBtn = new MenuItem();
+            SetPaidBtn = new MenuItem { Header = "Set paid" };
             SetPaidBtn.Click += SetPaidBtn_Click;
             actionEstMenu.Items.Add(SetPaidBtn);
 
-            SetUnPaidBtn = new MenuItem();
+            SetUnPaidBtn = new MenuItem { Header = "Set unpaid" };
             SetUnPaidBtn.Click += SetUnPaidBtn_Click;
             actionEstMenu.Items.Add(SetUnPaidBtn);
 
-            SetCaseClosed = new MenuItem();
+            SetCaseClosed = new MenuItem { Header = "Close RO" };
             SetCaseClosed.Click += SetCaseClosed_Click;
             actionEstMenu.Items.Add(SetCaseClosed);
 
-            SetCaseOpen = new MenuItem();
+            SetCaseOpen = new MenuItem { Header = "Reopen RO" };
             SetCaseOpen.Click += SetCaseOpen_Click;
             actionEstMenu.Items.Add(SetCaseOpen);
 
-            MenuItem suplDiffItem = new MenuItem();
+            MenuItem suplDiffItem = new MenuItem { Header = "Estimate difference" };
             suplDiffItem.Click += SuplDiff_Click;
             actionEstMenu.Items.Add(suplDiffItem);
 
-            AddToCCCBtn = new MenuItem();
+            AddToCCCBtn = new MenuItem { Header = "Add rule lines to system" };
             AddToCCCBtn.Click += AddToCCC_Click;
             actionEstMenu.Items.Add(AddToCCCBtn);
 
-            AddToCCCPM = new MenuItem();
+            AddToCCCPM = new MenuItem { Header = "Add paint materials" };
             AddToCCCPM.Click += AddToCCCPM_Click;
             actionEstMenu.Items.Add(AddToCCCPM);
 
@@ -1139,27 +1145,27 @@ namespace IxroVio.Forms.CaseControls
             hidePartsEstLabel.MouseDown += HideParts_MouseDown;
             CasePartEstTable.Children.Add(hidePartsEstLabel);
 
-            PartsBtn = new Button();
+            PartsBtn = new Button { Content = "Print parts" };
             PartsBtn.Click += PartsBtn_Click;
             CasePartEstTable.Children.Add(PartsBtn);
 
-            SendToVendor2 = new Button();
+            SendToVendor2 = new Button { Content = "Send to vendor" };
             SendToVendor2.Click += SendToVendorParts_Click;
             CasePartEstTable.Children.Add(SendToVendor2);
 
-            SchedToVendor = new Button();
+            SchedToVendor = new Button { Content = "Schedule" };
             SchedToVendor.Click += SchedToVendor_Click;
             CasePartEstTable.Children.Add(SchedToVendor);
 
-            AddInvBtn2 = new Button();
+            AddInvBtn2 = new Button { Content = "Add invoice" };
             AddInvBtn2.Click += AddInvBtn_Click;
             CasePartEstTable.Children.Add(AddInvBtn2);
 
-            TransmittParts = new Button();
+            TransmittParts = new Button { Content = "Transmit parts" };
             TransmittParts.Click += TransmittParts_Click;
             CasePartEstTable.Children.Add(TransmittParts);
 
-            RefreshPartBtn = new Button();
+            RefreshPartBtn = new Button { Content = "Refresh" };
             RefreshPartBtn.Click += RefreshPartBtn_Click;
             CasePartEstTable.Children.Add(RefreshPartBtn);
 
@@ -1192,7 +1198,7 @@ namespace IxroVio.Forms.CaseControls
             PaymentsTable = new Grid();
             Tabs.Children.Add(PaymentsTable);
 
-            AddPaymentBtn = new Button();
+            AddPaymentBtn = new Button { Content = "Add payment" };
             AddPaymentBtn.Click += AddPaymentBtn_Click;
             PaymentsTable.Children.Add(AddPaymentBtn);
 
@@ -1200,7 +1206,7 @@ namespace IxroVio.Forms.CaseControls
             pmntExcelBtn.Click += pmntExcelBtn_Click;
             PaymentsTable.Children.Add(pmntExcelBtn);
 
-            pmntShowPaypallBtn = new Button();
+            pmntShowPaypallBtn = new Button { Content = "PayPal payments" };
             pmntShowPaypallBtn.Click += pmntShowPaypallBtn_Click;
             PaymentsTable.Children.Add(pmntShowPaypallBtn);
 
@@ -1231,11 +1237,11 @@ namespace IxroVio.Forms.CaseControls
             PartsSchBtn.Click += PartsSchBtn_Click;
             CasePartSchTable.Children.Add(PartsSchBtn);
 
-            SchedDateToVendor = new Button();
+            SchedDateToVendor = new Button { Content = "Set receive date" };
             SchedDateToVendor.Click += SchedDateToVendor_Click;
             CasePartSchTable.Children.Add(SchedDateToVendor);
 
-            DelWhPart = new Button();
+            DelWhPart = new Button { Content = "Delete" };
             DelWhPart.Click += DelWhPart_Click;
             CasePartSchTable.Children.Add(DelWhPart);
 
@@ -1245,11 +1251,11 @@ namespace IxroVio.Forms.CaseControls
             PartsTraderGrid = new Grid();
             Tabs.Children.Add(PartsTraderGrid);
 
-            RefreshPTLines = new Button();
+            RefreshPTLines = new Button { Content = "Refresh" };
             RefreshPTLines.Click += RefreshPTLines_Click;
             PartsTraderGrid.Children.Add(RefreshPTLines);
 
-            OpenPTBtn = new Button();
+            OpenPTBtn = new Button { Content = "Open in PartsTrader" };
             OpenPTBtn.Click += OpenPTBtn_Click;
             PartsTraderGrid.Children.Add(OpenPTBtn);
 
@@ -1263,7 +1269,7 @@ namespace IxroVio.Forms.CaseControls
             InvoiceTable = new Grid();
             Tabs.Children.Add(InvoiceTable);
 
-            AddInvBtn = new Button();
+            AddInvBtn = new Button { Content = "Add invoice" };
             AddInvBtn.Click += AddInvBtn_Click;
             InvoiceTable.Children.Add(AddInvBtn);
 
@@ -1283,15 +1289,15 @@ namespace IxroVio.Forms.CaseControls
             StatusFiltInv.SelectionChanged += StatusFiltInv_SelectionChanged;
             InvoiceTable.Children.Add(StatusFiltInv);
 
-            Label invoiceTotalLabel1 = new Label();
+            Label invoiceTotalLabel1 = new Label { Content = "Date", Tag = 1 };
             invoiceTotalLabel1.MouseDown += lb_total1_MouseDown;
             InvoiceTable.Children.Add(invoiceTotalLabel1);
 
-            Label invoiceTotalLabel2 = new Label();
+            Label invoiceTotalLabel2 = new Label { Content = "No", Tag = 2 };
             invoiceTotalLabel2.MouseDown += lb_total1_MouseDown;
             InvoiceTable.Children.Add(invoiceTotalLabel2);
 
-            lb_total1 = new Label();
+            lb_total1 = new Label { Tag = 3 };
             lb_total1.MouseDown += lb_total1_MouseDown;
             InvoiceTable.Children.Add(lb_total1);
 
@@ -1305,7 +1311,7 @@ namespace IxroVio.Forms.CaseControls
             Reporttable = new Grid();
             Tabs.Children.Add(Reporttable);
 
-            RefRepButton = new Button();
+            RefRepButton = new Button { Content = "Refresh" };
             RefRepButton.Click += RefRepButton_Click;
             Reporttable.Children.Add(RefRepButton);
 
@@ -1348,55 +1354,55 @@ namespace IxroVio.Forms.CaseControls
 
             gLAB = new Grid();
             LaborGrids.Children.Add(gLAB);
-            LabPT = new Label();
+            LabPT = new Label { Name = "LabPT" };
             LabPT.MouseDown += LabPT_MouseDown;
             gLAB.Children.Add(LabPT);
 
             gLAR = new Grid();
             LaborGrids.Children.Add(gLAR);
-            LarPT = new Label();
+            LarPT = new Label { Name = "LarPT" };
             LarPT.MouseDown += LabPT_MouseDown;
             gLAR.Children.Add(LarPT);
 
             gLAM = new Grid();
             LaborGrids.Children.Add(gLAM);
-            LamPT = new Label();
+            LamPT = new Label { Name = "LamPT" };
             LamPT.MouseDown += LabPT_MouseDown;
             gLAM.Children.Add(LamPT);
 
             gLAF = new Grid();
             LaborGrids.Children.Add(gLAF);
-            LafPT = new Label();
+            LafPT = new Label { Name = "LafPT" };
             LafPT.MouseDown += LabPT_MouseDown;
             gLAF.Children.Add(LafPT);
 
             gLAG = new Grid();
             LaborGrids.Children.Add(gLAG);
-            LagPT = new Label();
+            LagPT = new Label { Name = "LagPT" };
             LagPT.MouseDown += LabPT_MouseDown;
             gLAG.Children.Add(LagPT);
 
             gLAD = new Grid();
             LaborGrids.Children.Add(gLAD);
-            LadPT = new Label();
+            LadPT = new Label { Name = "LadPT" };
             LadPT.MouseDown += LabPT_MouseDown;
             gLAD.Children.Add(LadPT);
 
             gLAE = new Grid();
             LaborGrids.Children.Add(gLAE);
-            LaePT = new Label();
+            LaePT = new Label { Name = "LaePT" };
             LaePT.MouseDown += LabPT_MouseDown;
             gLAE.Children.Add(LaePT);
 
             gLAI = new Grid();
             LaborGrids.Children.Add(gLAI);
-            LaiPT = new Label();
+            LaiPT = new Label { Name = "LaiPT" };
             LaiPT.MouseDown += LabPT_MouseDown;
             gLAI.Children.Add(LaiPT);
 
             gLAS = new Grid();
             LaborGrids.Children.Add(gLAS);
-            LasPT = new Label();
+            LasPT = new Label { Name = "LasPT" };
             LasPT.MouseDown += LabPT_MouseDown;
             gLAS.Children.Add(LasPT);
 
@@ -1410,7 +1416,7 @@ namespace IxroVio.Forms.CaseControls
             LaborGrids.Children.Add(gLA1);
             uLabLabelLA1 = new Label();
             gLA1.Children.Add(uLabLabelLA1);
-            La1PT = new Label();
+            La1PT = new Label { Name = "La1PT" };
             La1PT.MouseDown += LabPT_MouseDown;
             gLA1.Children.Add(La1PT);
 
@@ -1418,7 +1424,7 @@ namespace IxroVio.Forms.CaseControls
             LaborGrids.Children.Add(gLA2);
             uLabLabelLA2 = new Label();
             gLA2.Children.Add(uLabLabelLA2);
-            La2PT = new Label();
+            La2PT = new Label { Name = "La2PT" };
             La2PT.MouseDown += LabPT_MouseDown;
             gLA2.Children.Add(La2PT);
 
@@ -1426,15 +1432,15 @@ namespace IxroVio.Forms.CaseControls
             LaborGrids.Children.Add(gLA3);
             uLabLabelLA3 = new Label();
             gLA3.Children.Add(uLabLabelLA3);
-            La3PT = new Label();
+            La3PT = new Label { Name = "La3PT" };
             La3PT.MouseDown += LabPT_MouseDown;
             gLA3.Children.Add(La3PT);
 
-            RefreshPayrolls = new Button();
+            RefreshPayrolls = new Button { Content = "Refresh" };
             RefreshPayrolls.Click += RefreshPayrolls_Click;
             PayRollTAble.Children.Add(RefreshPayrolls);
 
-            AddPayBtn = new Button();
+            AddPayBtn = new Button { Content = "Add payroll" };
             AddPayBtn.Click += AddPayBtn_Click;
             PayRollTAble.Children.Add(AddPayBtn);
 
@@ -1494,11 +1500,11 @@ namespace IxroVio.Forms.CaseControls
             sc = new Grid();
             grd_Scroll.Children.Add(sc);
 
-            DownScroll = new Button();
+            DownScroll = new Button { Content = "Down" };
             DownScroll.Click += DownScroll_MouseDown;
             sc.Children.Add(DownScroll);
 
-            UpperScroll = new Button();
+            UpperScroll = new Button { Content = "Up" };
             UpperScroll.Click += UpperScroll_Click;
             sc.Children.Add(UpperScroll);
 
@@ -1514,31 +1520,31 @@ namespace IxroVio.Forms.CaseControls
             StackPanel stepsPanel = new StackPanel();
             MoveToPlate.Children.Add(stepsPanel);
 
-            rPrec = new RadioButton();
+            rPrec = new RadioButton { Content = "Pre-condition" };
             rPrec.Click += RPrec_Click;
             stepsPanel.Children.Add(rPrec);
 
-            rEst = new RadioButton();
+            rEst = new RadioButton { Content = "Estimate" };
             rEst.Click += RPrec_Click;
             stepsPanel.Children.Add(rEst);
 
-            rSup = new RadioButton();
+            rSup = new RadioButton { Content = "Supplement" };
             rSup.Click += RPrec_Click;
             stepsPanel.Children.Add(rSup);
 
-            rInv = new RadioButton();
+            rInv = new RadioButton { Content = "Invoice" };
             rInv.Click += RPrec_Click;
             stepsPanel.Children.Add(rInv);
 
-            rCom = new RadioButton();
+            rCom = new RadioButton { Content = "Complete" };
             rCom.Click += RPrec_Click;
             stepsPanel.Children.Add(rCom);
 
-            rPar = new RadioButton();
+            rPar = new RadioButton { Content = "Parts" };
             rPar.Click += RPrec_Click;
             stepsPanel.Children.Add(rPar);
 
-            rCust = new RadioButton();
+            rCust = new RadioButton { Content = "Customer" };
             rCust.Click += RPrec_Click;
             stepsPanel.Children.Add(rCust);
 
@@ -1557,11 +1563,11 @@ namespace IxroVio.Forms.CaseControls
             addPicComm = new TextBox();
             MoveToPlate.Children.Add(addPicComm);
 
-            Button movePictureButton = new Button();
+            Button movePictureButton = new Button { Content = "Cancel" };
             movePictureButton.Click += Button_Click_3;
             MoveToPlate.Children.Add(movePictureButton);
 
-            Button partsTraderButton = new Button();
+            Button partsTraderButton = new Button { Content = "Move" };
             partsTraderButton.Click += Button_Click_4;
             MoveToPlate.Children.Add(partsTraderButton);
 
