@@ -60,6 +60,7 @@ namespace IxroVio.Forms.CaseControls
 
         public static List<AddInfoItem> ds = new List<AddInfoItem> { };
         public static List<CaseFlowPartRow> staticPartRowList = new List<CaseFlowPartRow>();
+        private readonly List<CaseFlowPartRow> notInEstimateRows = new List<CaseFlowPartRow>();
 
 
         #region Overview
@@ -72,6 +73,7 @@ namespace IxroVio.Forms.CaseControls
                 {
                     env_data.h_stats.Clear();
                     PartEstList.Children.Clear();
+                    notInEstimateRows.Clear();
                     foreach (DetailItem d in env_data.details2)
                     {
                         List<WHMaterialItem> sp = env_data.storage.Where(ix => ix.envelope_id == env.Envelope_id && ix.ro_number == env.env_no && ix.part_ref == d.db_reference).ToList();
@@ -110,6 +112,7 @@ namespace IxroVio.Forms.CaseControls
 
                             a2.SetRecieve(invlist, new List<WHMaterialItem>(), true);
                             PartEstList.Children.Insert(0, a2);
+                            notInEstimateRows.Add(a2);
                         }
                     }
 
@@ -157,6 +160,7 @@ namespace IxroVio.Forms.CaseControls
                     {
                         env_data.h_stats.Clear();
                         PartEstList.Children.Clear();
+                        notInEstimateRows.Clear();
                         foreach (DetailItem d in env_data.details2)
                         {
                             List<WHMaterialItem> sp = env_data.storage.Where(ix => ix.envelope_id == env.Envelope_id && ix.ro_number == env.env_no && ix.part_ref == d.db_reference).ToList();
@@ -195,6 +199,7 @@ namespace IxroVio.Forms.CaseControls
 
                                 a2.SetRecieve(invlist, new List<WHMaterialItem>(), true);
                                 PartEstList.Children.Insert(0, a2);
+                                notInEstimateRows.Add(a2);
                             }
                         }
 
@@ -245,6 +250,8 @@ namespace IxroVio.Forms.CaseControls
                 if (e.st == -1)
                 {
                     PartList.Children.Clear();
+                    foreach (CaseFlowPartRow r in notInEstimateRows) PartEstList.Children.Remove(r);
+                    notInEstimateRows.Clear();
                     foreach (WHInvoiceItem p in env_data.storage.Where(ix => (ix.envelope_id == env.Envelope_id || (ix.ro_num == env.env_no && !string.IsNullOrEmpty(env.env_no))) && ix.status != 1))
                     {
                         bool chex = env_data.details2.Any(ix => ix.db_reference == p.part_ref);
@@ -273,6 +280,7 @@ namespace IxroVio.Forms.CaseControls
 
                             a2.SetRecieve(invlist, new List<WHMaterialItem>(), true);
                             PartEstList.Children.Insert(0, a2);
+                            notInEstimateRows.Add(a2);
                         }
                         PartList.Children.Add(a);
                     }
@@ -320,6 +328,8 @@ namespace IxroVio.Forms.CaseControls
                     if (e.st == -1)
                     {
                         PartList.Children.Clear();
+                        foreach (CaseFlowPartRow r in notInEstimateRows) PartEstList.Children.Remove(r);
+                        notInEstimateRows.Clear();
                         foreach (WHInvoiceItem p in env_data.storage.Where(ix => (ix.envelope_id == env.Envelope_id || (ix.ro_num == env.env_no && !string.IsNullOrEmpty(env.env_no))) && ix.status != 1))
                         {
                             bool chex = env_data.details2.Any(ix => ix.db_reference == p.part_ref);
@@ -348,6 +358,7 @@ namespace IxroVio.Forms.CaseControls
 
                                 a2.SetRecieve(invlist, new List<WHMaterialItem>(), true);
                                 PartEstList.Children.Insert(0, a2);
+                                notInEstimateRows.Add(a2);
                             }
                             PartList.Children.Add(a);
                         }
