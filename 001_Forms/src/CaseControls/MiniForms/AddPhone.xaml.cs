@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -40,7 +41,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
 
             List<Label> Vendors = new List<Label>();
 
-            Vendors.Add(new Label() { Background = Brushes.Transparent, Foreground = Brushes.White, Content = "No Vendor" });
+            Vendors.Add(new Label() { Background = Brushes.Transparent, Foreground = Brushes.White, Content = "No Vendor", Tag = 0 });
 
             foreach (var item in list_1)
             {
@@ -54,7 +55,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
 
             cmb_Vendor.ItemsSource = Vendors;
 
-            var list_2 = DefaultData.Instance.Insurances.Select(x => x.name).ToList();
+            var list_2 = DefaultData.Instance.Insurances.Select(x => new Label() { Content = x.name, Tag = x.id, Foreground = Brushes.White, Background = Brushes.Transparent }).ToList();
             cmb_Ins.ItemsSource = list_2;
 
             if (c_vendor > 0)
@@ -186,7 +187,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
 
       
 
-        private async void Save()
+        private async Task Save()
         {
             PhoneBook ph = new PhoneBook();
 
@@ -327,7 +328,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
         {
             try
             {
-                Save();
+                await Save();
             }
             catch (Exception ex)
             {
