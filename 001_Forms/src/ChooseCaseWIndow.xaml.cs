@@ -198,6 +198,8 @@ namespace IxroVio.Forms.Controls
             {
                 var _items = await DataReader.GlobalSearch(srchText.Text.Trim());
 
+                DTable.Children.Clear();
+
                 foreach (var item in _items)
                 {
                     await Dispatcher.BeginInvoke(new Action(() =>
