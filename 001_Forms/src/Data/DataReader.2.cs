@@ -219,7 +219,7 @@ namespace IxroVio.Data
                 JObject json = JObject.Parse(res);
                 if (json["result"] != null)
                 {
-                    var state = json["result"].Value<bool>();
+                    return json["result"].Value<bool>();
                 }
                 return true;
             }
