@@ -534,7 +534,7 @@ namespace IxroVio.Data
             }
             catch
             {
-
+                return false;
             }
             return true;
         }
