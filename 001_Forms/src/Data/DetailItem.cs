@@ -178,7 +178,13 @@ namespace IxroVio.Data
                 mod_hours_j = mod_hours_j,
                 oem_number = oem_number,
                 operation_type = operation_type,
-                param = param,
+                param = param.Select(p => new DetailItemParam()
+                {
+                    envelope_id = p.envelope_id,
+                    db_reference = p.db_reference,
+                    param = p.param,
+                    value = p.value,
+                }).ToList(),
                 parts_notyfy = parts_notyfy,
                 parts_notify_customer = parts_notify_customer,
                 part_tax = part_tax,
