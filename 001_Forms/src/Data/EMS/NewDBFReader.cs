@@ -18,6 +18,7 @@ namespace IxroVio.Data.EMS
         public bool isRead;
         public int CountRows;
         public string DBTFile;
+        private bool keepSource;
         public Dictionary<string, string> FirstRow = new Dictionary<string, string>();
         public List<Dictionary<string, string>> Table = new List<Dictionary<string, string>> ();
 
@@ -48,17 +49,18 @@ namespace IxroVio.Data.EMS
                 }
                 else {
                     toFileName = fileTestDECODED.FullName.Replace(fileTestDECODED.Extension, ".dbf");
+                    keepSource = string.Equals(toFileName, fileName, StringComparison.OrdinalIgnoreCase);
                     path = fileTestDECODED.Directory.FullName + System.IO.Path.DirectorySeparatorChar;
                 }
                 string fileDest = fileTestDECODED.Name.Replace(fileTestDECODED.Extension,".dbf");               
                 if (File.Exists(toFileName))                                      
-                    File.Delete(toFileName);
+                    if (!keepSource) File.Delete(toFileName);
                 
-                if(File.Exists(fileName.Replace(fileTestDECODED.Extension, ".dbt"))) {
+                if(tmpPath != null && File.Exists(fileName.Replace(fileTestDECODED.Extension, ".dbt"))) {
                     DBTFile = System.IO.Path.Combine(tmpPath, fileTestDECODED.Name.Replace(fileTestDECODED.Extension, ".dbt"));
                     File.Copy(fileName.Replace(fileTestDECODED.Extension, ".dbt"), DBTFile);
                 }
-                File.Copy(fileName, toFileName);
+                if (!keepSource) File.Copy(fileName, toFileName);
                 fname = fileDest;
                 return true;
             }
@@ -76,7 +78,7 @@ namespace IxroVio.Data.EMS
                 conn.ConnectionString = "Driver={Microsoft dBase Driver (*.dbf)};SourceType=DBF;SourceDB=" + path + ";Exclusive=No; NULL=NO;DELETED=NO;BACKGROUNDFETCH=NO;";
                 conn.Open();
                 OdbcCommand cmd = conn.CreateCommand();
-                cmd.CommandText = "SELECT * FROM " + path + fname;
+                cmd.CommandText = "SELECT * FROM [" + fname + "]";
                 dt1.Load(cmd.ExecuteReader());
                 conn.Close();
                 isRead = true;                
@@ -84,7 +86,7 @@ namespace IxroVio.Data.EMS
             catch {
             }
             try {
-                File.Delete(fileToRemove);
+                if (!keepSource) File.Delete(fileToRemove);
             }
             catch { }
             try {
@@ -99,7 +101,8 @@ namespace IxroVio.Data.EMS
             for (int i = 0; i < dt1.Columns.Count; i++)
             {                
                 string columnName = dt1.Columns[i].ColumnName;
-                string columnValue = dt1.Rows[index][columnName] as string;
+                object rawValue = dt1.Rows[index][columnName];
+                string columnValue = rawValue == DBNull.Value ? null : Convert.ToString(rawValue);
                 row.Add(columnName, columnValue);
             }
             if (index == 0)
@@ -179,9 +182,11 @@ namespace IxroVio.Data.EMS
             }
             catch (System.Data.OleDb.OleDbException)
             {
+                throw;
             }
             catch (System.Exception)
             {
+                throw;
             }
         }
 
