@@ -212,7 +212,7 @@ namespace IxroVio.Forms.Schedule.GridView
 
                 mGrid.Children.Add(b);
 
-                if (i == 0 || prev_m < month)
+                if (i == 0 || prev_m != month)
                 {
                     Label l2 = new Label
                     {
