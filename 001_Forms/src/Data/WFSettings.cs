@@ -114,6 +114,7 @@ namespace IxroVio.Data
         public bool SetAssigLabor { get; set; }
         public bool ShowHours { get; set; }
         public LaborPayment DefaultLaborPay = new LaborPayment();
+        [JsonProperty(ObjectCreationHandling = ObjectCreationHandling.Replace)]
         public List<int> WorkDays = new List<int>() { 0, 1, 2, 3, 4 };
         public string WorkFrom = "9:00";
         public string WorkTill = "17:00";
