@@ -73,7 +73,7 @@ namespace IxroVio.Data
             Phone = JSONHelper.GetString(o["Phone1"]);
             Email = JSONHelper.GetString(o["Email"]);
             Claim = JSONHelper.GetString(o["ClaimNumber"]);
-            Deductible = JSONHelper.GetDouble(o["FirstName"]);
+            Deductible = JSONHelper.GetDouble(o["Deductible"]);
         }
 
         private string GetFileName(JToken j)
