@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using System;
+using System.Globalization;
 
 namespace IxroVio.Data
 {
@@ -68,9 +69,9 @@ namespace IxroVio.Data
                 {
                     var p = j["price"].Value<string>();
                     var p1 = 0.0;
-                    double.TryParse(p, out p1);
+                    double.TryParse(p, NumberStyles.Float, CultureInfo.InvariantCulture, out p1);
                     var p2 = 0.0;
-                    double.TryParse(p.Replace(".", ","), out p2);
+                    double.TryParse(p.Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture, out p2);
                     price = p1 > p2 ? p1 : p2;
 
                 }
