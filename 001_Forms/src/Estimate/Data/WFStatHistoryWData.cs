@@ -17,7 +17,7 @@ namespace IxroVio.Data
             user_id = h.user_id;
             from_status_id = h.from_status_id;
             comment = h.comment;
-            to_status_id = h.status_id;
+            to_status_id = h.to_status_id;
             start_datetime = h.start_datetime;
             type = h.type;
             pid = h.pid;
