@@ -57,7 +57,7 @@ namespace IxroVio.Data
             glass_flag = cd.glass_flag;
             envelope_id = cd.envelope_id;
             mod_lb_hours = cd.mod_lb_hours;
-            db_price = cd.act_price;
+            db_price = cd.db_price;
             labor_amount = GetDouble(cd.labor_amount);
             oem_part_number = cd.oem_part_number;
                 line_indicator=cd.line_indicator;
