@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
@@ -169,7 +170,7 @@ namespace IxroVio.Data.EMS
                                             {
                                                 if (str.IndexOf(".") > -1)
                                                 {
-                                                    if (decimal.TryParse(str.Trim(), out decimal d))
+                                                    if (decimal.TryParse(str.Trim(), NumberStyles.Number, CultureInfo.InvariantCulture, out decimal d))
                                                     {
                                                         row[i] = d;
                                                     }
@@ -231,7 +232,7 @@ namespace IxroVio.Data.EMS
                                             str = Encoding.ASCII.GetString(recordReader.ReadBytes(field.fieldLen));
                                             if (IsNumber(str))
                                             {
-                                                row[i] = Double.Parse(str);
+                                                row[i] = Double.Parse(str, CultureInfo.InvariantCulture);
                                             }
                                             else
                                             {
