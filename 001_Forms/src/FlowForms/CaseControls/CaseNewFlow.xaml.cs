@@ -122,7 +122,8 @@ namespace IxroVio.Forms.CaseControls
       }
       catch (Exception)
       {
-
+        SetLoader(0);
+        WMessageBox.Show("Error saving list");
       }
     }
 
@@ -474,7 +475,8 @@ namespace IxroVio.Forms.CaseControls
             it.file = fileName;
             it.user_id = SessionInfo.Instance.user_id;
 
-            await Task.Run(() => DataReader.SendPicToDC(it, fileName, fileBytes));
+            if (!await Task.Run(() => DataReader.SendPicToDC(it, fileName, fileBytes)))
+              throw new Exception("The file was not uploaded");
             if (k == AddFileName.Count - 1)
             {
               MoveToFlow.Visibility = Visibility.Hidden;
@@ -512,7 +514,8 @@ namespace IxroVio.Forms.CaseControls
           }
           it.file = fileName;
           it.user_id = SessionInfo.Instance.user_id;
-          await Task.Run(() => DataReader.SendPicToDC(it, fileName, img));
+          if (!await Task.Run(() => DataReader.SendPicToDC(it, fileName, img)))
+            throw new Exception("The file was not uploaded");
           MoveToFlow.Visibility = Visibility.Hidden;
           AddFileName.Clear();
 
@@ -523,7 +526,7 @@ namespace IxroVio.Forms.CaseControls
       catch
         (Exception ex)
       {
-
+        WMessageBox.Show("Error uploading file");
       }
 
 
@@ -838,6 +841,7 @@ namespace IxroVio.Forms.CaseControls
                 if (((ImagePad)el2).Lbl.Content.ToString().ToUpper().Contains(srchText.Text.ToUpper()))
                 {
                   wrl.Visibility = Visibility.Visible;
+                  break;
                 }
                 else
                 {

@@ -60,6 +60,7 @@ namespace IxroVio.Data
             catch (Exception ex)
             {
                 Logger.LightSave(ex);
+                return false;
             }
             return true;
         }
