@@ -245,6 +245,7 @@ namespace IxroVio.Forms.CaseControls
                 }
 
                 CarName.Content = env.GetYMM().ToUpper() + " " + env.env_no + " | " + (stat).ToUpper() + " " + t.ToString("M/d/yyyy");
+                _event.RiseAction -= _event_RiseAction;
                 _event.RiseAction += _event_RiseAction;
                 if (uperline > 0)
                 {
@@ -558,7 +559,8 @@ namespace IxroVio.Forms.CaseControls
                     MClose();
                     break;
                 case Events.UpdCaseDet:
-                    SetReloadFlow();
+                    if (cf != null && cf.env.Envelope_id == upd_id)
+                        SetReloadFlow();
                     break;
                 // a part invoice saved or a note changed for the case shown: it is read again
                 case Events.UpdateCase:
@@ -583,7 +585,7 @@ namespace IxroVio.Forms.CaseControls
         {
             try
             {
-                this.WindowState = WindowState.Maximized;
+                this.WindowState = WindowState.Minimized;
                 if (!WFSettings.Instance.OverTask)
                     this.MaxHeight = System.Windows.SystemParameters.WorkArea.Height;
             }
@@ -595,6 +597,12 @@ namespace IxroVio.Forms.CaseControls
         private void SPCloseCurrentWindow()
         {
             MClose();
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            _event.RiseAction -= _event_RiseAction;
+            base.OnClosed(e);
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
