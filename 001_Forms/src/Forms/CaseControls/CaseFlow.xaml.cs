@@ -226,7 +226,7 @@ namespace IxroVio.Forms.CaseControls
                 }
                 else
                 {
-                    Data.DataReader.SetReviewAbility(env.Envelope_id, 0);
+                    Data.DataReader.SetReviewAbility(env.Envelope_id, 1);
                     env.isReview = true;
                 }
             }
