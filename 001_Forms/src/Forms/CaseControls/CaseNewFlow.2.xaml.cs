@@ -45,7 +45,7 @@ namespace IxroVio.Forms.CaseControls
                     CaseFlowPartRow cr = (CaseFlowPartRow)PartEstList.Children[i];
                     if (cr.detail != null && !cr.Recieved)
                     {
-                        List<WHPart> parcrss = env_data.parts.Where(ix => (ix.type == 1 || ix.type == 2) && (ix.db_ref == cr.detail.db_reference || ((ix.oem_number.Contains(cr.detail.oem_number) && !string.IsNullOrEmpty(ix.oem_number)) && !string.IsNullOrEmpty(cr.detail.oem_number)) || ((ix.line_description == cr.detail.line_description) && !string.IsNullOrEmpty(ix.line_description)) && !string.IsNullOrEmpty(cr.detail.line_description))).ToList();
+                        List<WHPart> parcrss = env_data.parts.Where(ix => (ix.type == 1 || ix.type == 2) && (ix.db_ref == cr.detail.db_reference || ((!string.IsNullOrEmpty(ix.oem_number) && !string.IsNullOrEmpty(cr.detail.oem_number)) && ix.oem_number.Contains(cr.detail.oem_number)) || ((ix.line_description == cr.detail.line_description) && !string.IsNullOrEmpty(ix.line_description)) && !string.IsNullOrEmpty(cr.detail.line_description))).ToList();
                         if (parcrss.Count > 0)
                         {
                             cr.mBorder.Background = "#FF8BA448".ToBrush();
