@@ -96,7 +96,7 @@ namespace IxroVio.Forms.CaseControls
                             foreach (WHLineOem o in p.oem_numbers.OrderByDescending(i => i.part_no))
                             {
 
-                                WHPart y = env_data.parts.FirstOrDefault(i => i.oem_number.Contains(o.oem_num));
+                                WHPart y = env_data.parts.FirstOrDefault(i => i.oem_number is not null && i.oem_number.Contains(o.oem_num));
                                 if (y is not null)
                                 {
                                     chex = true;
@@ -120,7 +120,7 @@ namespace IxroVio.Forms.CaseControls
                                     if (line.est_part is not null)
                                     {
                                         chex = true;
-                                        break;
+                                        continue;
                                     }
                                     else
                                     {
@@ -208,7 +208,7 @@ namespace IxroVio.Forms.CaseControls
 
                                 if (cr.detail is not null)
                                 {
-                                    List<WHPart> parts = env_data.parts.Where(ix => (ix.type == 1 || ix.type == 2) && (ix.db_ref == cr.detail.db_reference || (ix.oem_number.Contains(cr.detail.oem_number) && !string.IsNullOrEmpty(ix.oem_number) && !string.IsNullOrEmpty(cr.detail.oem_number)) || (ix.line_description == cr.detail.line_description && !string.IsNullOrEmpty(ix.line_description) && !string.IsNullOrEmpty(cr.detail.line_description)))).ToList();
+                                    List<WHPart> parts = env_data.parts.Where(ix => (ix.type == 1 || ix.type == 2) && (ix.db_ref == cr.detail.db_reference || (!string.IsNullOrEmpty(ix.oem_number) && !string.IsNullOrEmpty(cr.detail.oem_number) && ix.oem_number.Contains(cr.detail.oem_number)) || (ix.line_description == cr.detail.line_description && !string.IsNullOrEmpty(ix.line_description) && !string.IsNullOrEmpty(cr.detail.line_description)))).ToList();
                                     if (parts.Count > 0)
                                     {
                                         cr.mBorder.Background = "#FF8BA448".ToBrush();
@@ -221,7 +221,7 @@ namespace IxroVio.Forms.CaseControls
                             {
                                 if (cr.detail is not null)
                                 {
-                                    List<WHPart> parts = env_data.parts.Where(ix => (ix.type == 1 || ix.type == 2) && (ix.db_ref == cr.detail.db_reference || (ix.oem_number.Contains(cr.detail.oem_number) && !string.IsNullOrEmpty(ix.oem_number) && !string.IsNullOrEmpty(cr.detail.oem_number)) || (ix.line_description == cr.detail.line_description && !string.IsNullOrEmpty(ix.line_description) && !string.IsNullOrEmpty(cr.detail.line_description)))).ToList();
+                                    List<WHPart> parts = env_data.parts.Where(ix => (ix.type == 1 || ix.type == 2) && (ix.db_ref == cr.detail.db_reference || (!string.IsNullOrEmpty(ix.oem_number) && !string.IsNullOrEmpty(cr.detail.oem_number) && ix.oem_number.Contains(cr.detail.oem_number)) || (ix.line_description == cr.detail.line_description && !string.IsNullOrEmpty(ix.line_description) && !string.IsNullOrEmpty(cr.detail.line_description)))).ToList();
                                     if (parts.Count > 0)
                                     {
                                         cr.SetSchPart(parts);
@@ -282,7 +282,7 @@ namespace IxroVio.Forms.CaseControls
                         {
                             foreach (WHLineOem o in p.oem_numbers)
                             {
-                                WHPart y = env_data.parts.Where(i => i.oem_number.Contains(o.oem_num)).FirstOrDefault();
+                                WHPart y = env_data.parts.Where(i => i.oem_number is not null && i.oem_number.Contains(o.oem_num)).FirstOrDefault();
                                 if (y is not null)
                                 {
                                     chex = true;
@@ -306,7 +306,7 @@ namespace IxroVio.Forms.CaseControls
                                     if (line.est_part is not null)
                                     {
                                         chex = true;
-                                        break;
+                                        continue;
                                     }
                                     else
                                     {
@@ -398,7 +398,7 @@ namespace IxroVio.Forms.CaseControls
 
                                 if (cr.detail is not null)
                                 {
-                                    List<WHPart> parts = env_data.parts.Where(ix => (ix.type == 1 || ix.type == 2) && (ix.db_ref == cr.detail.db_reference || (ix.oem_number.Contains(cr.detail.oem_number) && !string.IsNullOrEmpty(ix.oem_number) && !string.IsNullOrEmpty(cr.detail.oem_number)) || (ix.line_description == cr.detail.line_description && !string.IsNullOrEmpty(ix.line_description) && !string.IsNullOrEmpty(cr.detail.line_description)))).ToList();
+                                    List<WHPart> parts = env_data.parts.Where(ix => (ix.type == 1 || ix.type == 2) && (ix.db_ref == cr.detail.db_reference || (!string.IsNullOrEmpty(ix.oem_number) && !string.IsNullOrEmpty(cr.detail.oem_number) && ix.oem_number.Contains(cr.detail.oem_number)) || (ix.line_description == cr.detail.line_description && !string.IsNullOrEmpty(ix.line_description) && !string.IsNullOrEmpty(cr.detail.line_description)))).ToList();
                                     if (parts.Count > 0)
                                     {
                                         cr.mBorder.Background = "#FF8BA448".ToBrush();
@@ -411,7 +411,7 @@ namespace IxroVio.Forms.CaseControls
                             {
                                 if (cr.detail is not null)
                                 {
-                                    List<WHPart> parts = env_data.parts.Where(ix => (ix.type == 1 || ix.type == 2) && (ix.db_ref == cr.detail.db_reference || (ix.oem_number.Contains(cr.detail.oem_number) && !string.IsNullOrEmpty(ix.oem_number) && !string.IsNullOrEmpty(cr.detail.oem_number)) || (ix.line_description == cr.detail.line_description && !string.IsNullOrEmpty(ix.line_description) && !string.IsNullOrEmpty(cr.detail.line_description)))).ToList();
+                                    List<WHPart> parts = env_data.parts.Where(ix => (ix.type == 1 || ix.type == 2) && (ix.db_ref == cr.detail.db_reference || (!string.IsNullOrEmpty(ix.oem_number) && !string.IsNullOrEmpty(cr.detail.oem_number) && ix.oem_number.Contains(cr.detail.oem_number)) || (ix.line_description == cr.detail.line_description && !string.IsNullOrEmpty(ix.line_description) && !string.IsNullOrEmpty(cr.detail.line_description)))).ToList();
                                     if (parts.Count > 0)
                                     {
                                         cr.SetSchPart(parts);
@@ -459,7 +459,7 @@ namespace IxroVio.Forms.CaseControls
 
                             if (cr.detail is not null)
                             {
-                                List<WHPart> parts = env_data.parts.Where(ix => (ix.type == 1 || ix.type == 2) && (ix.db_ref == cr.detail.db_reference || (ix.oem_number.Contains(cr.detail.oem_number) && !string.IsNullOrEmpty(ix.oem_number) && !string.IsNullOrEmpty(cr.detail.oem_number)) || (ix.line_description == cr.detail.line_description && !string.IsNullOrEmpty(ix.line_description) && !string.IsNullOrEmpty(cr.detail.line_description)))).ToList();
+                                List<WHPart> parts = env_data.parts.Where(ix => (ix.type == 1 || ix.type == 2) && (ix.db_ref == cr.detail.db_reference || (!string.IsNullOrEmpty(ix.oem_number) && !string.IsNullOrEmpty(cr.detail.oem_number) && ix.oem_number.Contains(cr.detail.oem_number)) || (ix.line_description == cr.detail.line_description && !string.IsNullOrEmpty(ix.line_description) && !string.IsNullOrEmpty(cr.detail.line_description)))).ToList();
                                 if (parts.Count > 0)
                                 {
                                     cr.mBorder.Background = "#FF8BA448".ToBrush();
@@ -472,7 +472,7 @@ namespace IxroVio.Forms.CaseControls
                         {
                             if (cr.detail is not null)
                             {
-                                List<WHPart> parts = env_data.parts.Where(ix => (ix.type == 1 || ix.type == 2) && (ix.db_ref == cr.detail.db_reference || (ix.oem_number.Contains(cr.detail.oem_number) && !string.IsNullOrEmpty(ix.oem_number) && !string.IsNullOrEmpty(cr.detail.oem_number)) || (ix.line_description == cr.detail.line_description && !string.IsNullOrEmpty(ix.line_description) && !string.IsNullOrEmpty(cr.detail.line_description)))).ToList();
+                                List<WHPart> parts = env_data.parts.Where(ix => (ix.type == 1 || ix.type == 2) && (ix.db_ref == cr.detail.db_reference || (!string.IsNullOrEmpty(ix.oem_number) && !string.IsNullOrEmpty(cr.detail.oem_number) && ix.oem_number.Contains(cr.detail.oem_number)) || (ix.line_description == cr.detail.line_description && !string.IsNullOrEmpty(ix.line_description) && !string.IsNullOrEmpty(cr.detail.line_description)))).ToList();
                                 if (parts.Count > 0)
                                 {
                                     cr.SetSchPart(parts);
