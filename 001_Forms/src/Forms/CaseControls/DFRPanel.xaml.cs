@@ -216,6 +216,7 @@ namespace IxroVio.Forms.CaseControls
                     GreenPercent.Margin = new Thickness(w * dif, -15, 0, 0);
                     GoalRightHoursLabelPrec.Content = gdif.ToString("F0") + "%";
                     GoalGrid.Width = Math.Abs(w - (w * dif));
+                    GreenLinePrec.BeginAnimation(WidthProperty, null);
                     if (prec_h > 1)
                         GreenLinePrec.Width = Math.Abs(w);
                     else
