@@ -98,6 +98,7 @@ namespace IxroVio.Forms.CaseControls
             {
             }
             ((Panel)Application.Current.MainWindow.Content).SizeChanged += SizeChagedWF;
+            Unloaded += (s, e) => ((Panel)Application.Current.MainWindow.Content).SizeChanged -= SizeChagedWF;
         }
 
         private void dtimer_Tick(object sender, EventArgs e)
@@ -159,6 +160,8 @@ namespace IxroVio.Forms.CaseControls
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             CMenu.mClick += ImageMenuClick;
+            ((Panel)Application.Current.MainWindow.Content).SizeChanged -= SizeChagedWF;
+            ((Panel)Application.Current.MainWindow.Content).SizeChanged += SizeChagedWF;
             SetImage();
         }
 
@@ -698,6 +701,10 @@ namespace IxroVio.Forms.CaseControls
             {
                 num = 5;
             }
+            if (combMoveTo.SelectedIndex < 0)
+            {
+                return;
+            }
             it.type = num;
             CombPrecTag combPrecTag = (CombPrecTag)((ComboBoxItem)combMoveTo.Items[combMoveTo.SelectedIndex]).Tag;
             it.reference = combPrecTag.referecne;
@@ -1016,9 +1023,9 @@ namespace IxroVio.Forms.CaseControls
             {
                 try
                 {
+                    Bitmap mt = await BitmapImage2Bitmap(ims);
                     await Task.Run(async () =>
                     {
-                        Bitmap mt = await BitmapImage2Bitmap(ims);
                         Bitmap InvBit = await Invert(mt);
 
                         await Dispatcher.BeginInvoke(new Action(async () =>
