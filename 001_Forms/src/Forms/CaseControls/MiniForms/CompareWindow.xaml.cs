@@ -129,6 +129,8 @@ namespace IxroVio.Forms.CaseControls.MiniForms
             cmpestlineEms1.Clear();
             totalEms = 0;
             totalEnv = 0;
+            TotalHrsEms = 0;
+            TotalHrsEnv = 0;
             foreach (var det in ems.Details)
             {
                 var caseEst = new CompareEstLine(det);
@@ -140,6 +142,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
                 Estgrid.Children.Add(caseEst);
                 cmpestlineEms1.Add(caseEst.LaborType.Text);
                 totalEms += Convert.ToDouble(caseEst.Price.Text);
+                TotalHrsEms += Convert.ToDouble(caseEst.Hours.Text);
                 cmpestlineEms = cmpestlineEms1.Distinct().ToList();
                 Details.Children.Add(Estgrid);
             }
@@ -164,6 +167,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
                 Envgrid.Children.Add(caseEst);
                 cmpestlineEnv1.Add(caseEst.LaborType.Text);
                 totalEnv += Convert.ToDouble(caseEst.Price.Text);
+                TotalHrsEnv += Convert.ToDouble(caseEst.Hours.Text);
                 cmpestlineEnv = cmpestlineEnv1.Distinct().ToList();
                 DetailsEnv.Children.Add(Envgrid);
             }
@@ -206,6 +210,8 @@ namespace IxroVio.Forms.CaseControls.MiniForms
             LaborCmb.ItemsSource = cmpEstLab;
             LaborCmbEnv.ItemsSource = cmpEnvLab;
             totalPrice.Content = totalEms.ToString();
+            totalHrsEms.Content = TotalHrsEms.ToString();
+            totalHrsEnv.Content = TotalHrsEnv.ToString();
             totalPriceEnv.Content = totalEnv.ToString();
         }
         public void SetLoader(int x)
