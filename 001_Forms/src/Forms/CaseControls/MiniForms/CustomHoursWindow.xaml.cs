@@ -122,7 +122,11 @@ namespace IxroVio.Forms.CaseControls.MiniForms
         {
             decimal hrs = 0;
 
-            decimal.TryParse(Hours.Text, out hrs);
+            if (!decimal.TryParse(Hours.Text, out hrs))
+            {
+                WMessageBox.Show("Value is not a valid number", false, false, true);
+                return;
+            }
 
             int newUser = ControlHelper.GetIntTag(UserList.SelectedItem);
 
