@@ -239,6 +239,7 @@ namespace IxroVio.Forms.CaseControls
                 }
                 CarName.Content = env.GetYMM().ToUpper() + " " + env.env_no + " | " + stTag.ToUpper() + " " + stTime.ToString("M/d/yyyy");
                                 
+                _event.RiseAction -= EventsAction;
                 _event.RiseAction += EventsAction;
 
                 if (uperline > 0)
@@ -535,7 +536,11 @@ namespace IxroVio.Forms.CaseControls
                     MClose();
                     break;
                 case EvenManager.Events.UpdCaseDet:
-                    SetReloadFlow();
+                    if (cf != null && cf.env.Envelope_id == CaseDetailWindow.upd_id)
+                    {
+                        upd_id = CaseDetailWindow.upd_id;
+                        SetReloadFlow();
+                    }
                     break;
                 // a part invoice saved or a note changed for the case shown: it is read again
                 case EvenManager.Events.UpdateCase:
@@ -558,7 +563,7 @@ namespace IxroVio.Forms.CaseControls
         {
             try
             {
-                WindowState = WindowState.Maximized;
+                WindowState = WindowState.Minimized;
                 if (!WFSettings.Instance.OverTask)
                 {
                     this.MaxHeight = SystemParameters.WorkArea.Height;
@@ -570,6 +575,12 @@ namespace IxroVio.Forms.CaseControls
         private void SPCloseCurrentWindow()
         {
             MClose();
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            _event.RiseAction -= EventsAction;
+            base.OnClosed(e);
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
