@@ -164,6 +164,8 @@ namespace IxroVio.Forms.Controls.mForms
                             row.ParseDetailRow();
                             row.detail.envelope_id = env_id;
                             row.detail.db_reference = await DataReader.SaveCustomDetail(row.detail, false);
+                            if (row.detail.db_reference == 0)
+                                throw new Exception("The line " + row.detail.line_description + " was not saved");
                             int user_id = ControlHelper.GetIntTag(row.UserList.SelectedItem);
                             if(user_id != 0 && row.detail.db_reference>0)
                             {
@@ -179,7 +181,12 @@ namespace IxroVio.Forms.Controls.mForms
                 }
 
             }
-            catch { }
+            catch (Exception ex)
+            {
+                SetLoader(0);
+                _ = MessageBox.Show(ex.Message);
+                return;
+            }
             SetLoader(0);
             this.Close();
         }
