@@ -4,6 +4,7 @@ using IxroVio.Forms.Controls;
 using IxroVio.Helpers;
 using IxroVio.Properties;
 using System;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interop;
@@ -20,6 +21,8 @@ namespace IxroVio.Forms.FeedForm
         public WFItem env;
         public bool knwn = false;
         public StatUSHistory hstat;
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
         public void SetCoreChrg() {
             coreChrg.Visibility = Visibility.Visible;
         }
@@ -53,12 +56,13 @@ namespace IxroVio.Forms.FeedForm
                 if (eoc.Length > 25) eoc = eoc.Substring(0, 24);
                 YMM.Content = eoc;
                 Vin.Content = env.Vin;
+                IntPtr hBmp = IntPtr.Zero;
                 switch (stat.type)
                  {
                      case 1:
                          eHeader.Content = ListStat.GetTitle(stat.to_status_id).ToUpper();
                          eImg.Source = Imaging.CreateBitmapSourceFromHBitmap(
-                 Properties.Resources.event_status.GetHbitmap(),
+                 (hBmp = Properties.Resources.event_status.GetHbitmap()),
                  IntPtr.Zero,
                  Int32Rect.Empty,
                                  BitmapSizeOptions.FromEmptyOptions());
@@ -66,7 +70,7 @@ namespace IxroVio.Forms.FeedForm
                      case 2:
                          eHeader.Content = "NEW ASSIGNMENT";
                     eImg.Source = Imaging.CreateBitmapSourceFromHBitmap(
-             Properties.Resources.event_assignment.GetHbitmap(),
+             (hBmp = Properties.Resources.event_assignment.GetHbitmap()),
              IntPtr.Zero,
              Int32Rect.Empty,
                              BitmapSizeOptions.FromEmptyOptions());
@@ -74,7 +78,7 @@ namespace IxroVio.Forms.FeedForm
                      case 3:
                          eHeader.Content = "NEW ASSIGNMENT";
                     eImg.Source = Imaging.CreateBitmapSourceFromHBitmap(
-             Properties.Resources.event_assignment.GetHbitmap(),
+             (hBmp = Properties.Resources.event_assignment.GetHbitmap()),
              IntPtr.Zero,
              Int32Rect.Empty,
                              BitmapSizeOptions.FromEmptyOptions());                    
@@ -82,14 +86,14 @@ namespace IxroVio.Forms.FeedForm
                      case 5:
                          eHeader.Content = "NEW TASK";
                     eImg.Source = Imaging.CreateBitmapSourceFromHBitmap(
-             Properties.Resources.event_task.GetHbitmap(),
+             (hBmp = Properties.Resources.event_task.GetHbitmap()),
              IntPtr.Zero,
              Int32Rect.Empty,
                              BitmapSizeOptions.FromEmptyOptions());
                     break;
                 case 16:
                         eHeader.Content = "PART(S) RECEIVED";
-                        eImg.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.event_part.GetHbitmap(),
+                        eImg.Source = Imaging.CreateBitmapSourceFromHBitmap((hBmp = Properties.Resources.event_part.GetHbitmap()),
              IntPtr.Zero,
              Int32Rect.Empty,
                              BitmapSizeOptions.FromEmptyOptions());
@@ -97,7 +101,7 @@ namespace IxroVio.Forms.FeedForm
                     break;
                 case 17:
                     eHeader.Content = "CUT IN PART(S)";
-                    eImg.Source = Imaging.CreateBitmapSourceFromHBitmap(Properties.Resources.wf_ic_notif_cutin.GetHbitmap(),
+                    eImg.Source = Imaging.CreateBitmapSourceFromHBitmap((hBmp = Properties.Resources.wf_ic_notif_cutin.GetHbitmap()),
              IntPtr.Zero,
              Int32Rect.Empty,
                              BitmapSizeOptions.FromEmptyOptions());
@@ -106,12 +110,13 @@ namespace IxroVio.Forms.FeedForm
                 default:
                          eHeader.Content = "NEW EVENT";
                     eImg.Source = Imaging.CreateBitmapSourceFromHBitmap(
-             Properties.Resources.event_task.GetHbitmap(),
+             (hBmp = Properties.Resources.event_task.GetHbitmap()),
              IntPtr.Zero,
              Int32Rect.Empty,
                              BitmapSizeOptions.FromEmptyOptions());
                     break;
                 }
+                if (hBmp != IntPtr.Zero) DeleteObject(hBmp);
                 Comment.Text = hstat.comment.Length > 3 ? Comment.Text = hstat.comment : "";
                 SetKnw();
                 foreach (CStatus cs in DefaultData.Instance.StatList.GetByRoles(SessionInfo.Instance.roles, 2))
