@@ -4,6 +4,7 @@ using IxroVio.Forms.Controls;
 using IxroVio.Forms.Controls.mForms;
 using IxroVio.Properties;
 using System;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -20,17 +21,17 @@ namespace IxroVio.Forms.ListControls
         public ListItem()
         {
             InitializeComponent();
-            CarImage.Source = Imaging.CreateBitmapSourceFromHBitmap(IxroVio.Properties.Resources.car.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-            cst_ph.Source = Imaging.CreateBitmapSourceFromHBitmap(IxroVio.Properties.Resources.cst_dmg.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-            cst_wa.Source = Imaging.CreateBitmapSourceFromHBitmap(IxroVio.Properties.Resources.cst_wa.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-            snap_s.Source = Imaging.CreateBitmapSourceFromHBitmap(IxroVio.Properties.Resources.snap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
-            dn_msges.Source = Imaging.CreateBitmapSourceFromHBitmap(IxroVio.Properties.Resources.mail_orange.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            CarImage.Source = FromBitmap(IxroVio.Properties.Resources.car);
+            cst_ph.Source = FromBitmap(IxroVio.Properties.Resources.cst_dmg);
+            cst_wa.Source = FromBitmap(IxroVio.Properties.Resources.cst_wa);
+            snap_s.Source = FromBitmap(IxroVio.Properties.Resources.snap);
+            dn_msges.Source = FromBitmap(IxroVio.Properties.Resources.mail_orange);
             CheckMenu();
         }
         public ListItem(WFItem item)
         {
             InitializeComponent();
-            CarImage.Source = Imaging.CreateBitmapSourceFromHBitmap(IxroVio.Properties.Resources.car.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            CarImage.Source = FromBitmap(IxroVio.Properties.Resources.car);
             labelYearMakeModel.Content = item.Year + " " + item.Make + " " + item.Model;
             labelVin.Content = item.Vin;
             labelDate.Content = item.transmit_date;
@@ -109,7 +110,7 @@ namespace IxroVio.Forms.ListControls
 
             env = item;
             mOwnerName.Content = item.OwnerName;
-            OwnImg.Source = Imaging.CreateBitmapSourceFromHBitmap(IxroVio.Properties.Resources.Shape.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            OwnImg.Source = FromBitmap(IxroVio.Properties.Resources.Shape);
            foreach(Persons pers in item.BtEstList)
             {
                    SetPersonTabs(pers);
@@ -122,6 +123,20 @@ namespace IxroVio.Forms.ListControls
             {
                 sTask.IsEnabled = false;
                 sDel.IsEnabled = false;
+            }
+        }
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+        private static BitmapSource FromBitmap(System.Drawing.Bitmap bmp)
+        {
+            IntPtr h = bmp.GetHbitmap();
+            try
+            {
+                return Imaging.CreateBitmapSourceFromHBitmap(h, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+            }
+            finally
+            {
+                DeleteObject(h);
             }
         }
         private void SetPersonTabs(Persons p)
