@@ -186,6 +186,7 @@ namespace IxroVio.Forms
 
         private async void Window_Closed(object sender, EventArgs e)
         {
+            this._event.RiseAction -= new IxroVio.EvenManager.WFEventManager.EventAction(this.RiseEvent);
             foreach (var item in updIds)
             {
                 PhoneBook cont = IxroVio.Data.DefaultData.Phones.FirstOrDefault(x=>x.id == item.id);
