@@ -121,6 +121,8 @@ namespace IxroVio.Forms.QBooks
         { 
              
 
+            if (Date.SelectedDate == null || CustomerList.SelectedItem == null || AccList.SelectedItem == null)
+                return;
             QBCheck itm = new QBCheck();
             itm.SetDate((DateTime)Date.SelectedDate.Value);
             itm.Memo = env.GetYMM() +" " + env.Vin + " " + env.claim +" "+env.env_no;
@@ -184,6 +186,8 @@ namespace IxroVio.Forms.QBooks
         }
         private async void LoadData()
         {
+            try
+            {
             if (DefaultData.Instance.listVendors.Count == 0)
             {
                 var _vendors = await qb.loadVendorsList();
@@ -221,6 +225,16 @@ namespace IxroVio.Forms.QBooks
                 MainG.Children.Clear();
                 MainG.Children.Add(MGR);
             }));
+            }
+            catch (Exception ex)
+            {
+                Logger.LightSave(ex);
+                await this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    MainG.Children.Clear();
+                    MainG.Children.Add(MGR);
+                }));
+            }
         }
 
 
