@@ -25,17 +25,17 @@ namespace IxroVio.Forms.QBooks
             ReadOnly = _ronly;
             if (ReadOnly)
             {
-                Qty.IsReadOnly = false;
-                Qty.IsEnabled = true;
+                Qty.IsReadOnly = true;
+                Qty.IsEnabled = false;
 
-                Price.IsReadOnly = false;
-                Price.IsEnabled = true;
+                Price.IsReadOnly = true;
+                Price.IsEnabled = false;
 
                 Desc.IsReadOnly = true;
 
 
-                Tax.IsEnabled = true;
-                Items.IsEnabled = true;
+                Tax.IsEnabled = false;
+                Items.IsEnabled = false;
             }
         }
 
