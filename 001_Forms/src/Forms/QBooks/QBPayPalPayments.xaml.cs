@@ -46,6 +46,8 @@ namespace IxroVio.Forms.QBooks
 
         private async void LoadData()
         {
+            try
+            {
             this.qbPayments = await DataReader.GetNotQBEstPayments();
             if (DefaultData.Instance.paymentMethods.Count == 0)
             {
@@ -111,6 +113,17 @@ namespace IxroVio.Forms.QBooks
                 this.MainG.Children.Clear();
                 this.MainG.Children.Add(this.MGR);
             }), new object[0]);
+            }
+            catch (Exception ex)
+            {
+                await this.Dispatcher.BeginInvoke(new Action(delegate
+                {
+                    this.ldng.Visibility = Visibility.Hidden;
+                    this.MainG.Children.Clear();
+                    this.MainG.Children.Add(this.MGR);
+                    MessageBox.Show(ex.Message);
+                }), new object[0]);
+            }
         }
 
         private void CloseEvent()
@@ -303,6 +316,13 @@ namespace IxroVio.Forms.QBooks
 
         private async void Sync_Click(object sender, RoutedEventArgs e)
         {
+            if (this.isSyncing)
+            {
+                return;
+            }
+            this.isSyncing = true;
+            try
+            {
             foreach (object obj in this.PaymentsList.Children)
             {
                 EstCasePaymentRow estCasePaymentRow2 = obj as EstCasePaymentRow;
@@ -320,6 +340,8 @@ namespace IxroVio.Forms.QBooks
                     EstCasePaymentRow estCasePaymentRow = estCasePaymentRow2;
                     if (estCasePaymentRow.RowChecked && !estCasePaymentRow.IsSynced)
                     {
+                        try
+                        {
                         this.payment = estCasePaymentRow.payment;
                         estCasePaymentRow.ActTab.Children.Clear();
                         estCasePaymentRow.ActTab.Children.Add(result);
@@ -376,8 +398,18 @@ namespace IxroVio.Forms.QBooks
                                 env = null;
                             }
                         }
+                        }
+                        catch (Exception ex)
+                        {
+                            result.Text = "Payment creation failed " + ex.Message;
+                        }
                     }
                 }
+            }
+            }
+            finally
+            {
+                this.isSyncing = false;
             }
         }
 
@@ -433,5 +465,7 @@ namespace IxroVio.Forms.QBooks
         private EstCasePayment payment;
 
         private bool IsLoaded;
+
+        private bool isSyncing;
     }
 }
