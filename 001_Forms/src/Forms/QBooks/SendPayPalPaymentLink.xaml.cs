@@ -124,6 +124,7 @@ namespace IxroVio.Forms.QBooks
 
         private void SetPayPalFee(double amnt)
         {
+            paypal_fee = 0;
             if (amnt > 0)
             {
                 paypal_fee = (amnt + 0.49) / 0.9651 - amnt;
@@ -255,7 +256,8 @@ namespace IxroVio.Forms.QBooks
                     {
                         send_msg = xmsg + "\r\n " + s_link;
                     }
-                    await DataReader.SendDialogMsg(env_id, send_msg, false);
+                    if (!(await DataReader.SendDialogMsg(env_id, send_msg, false)).res)
+                        throw new Exception("The link was not sent");
                     MClose();
                     return;
                 }
@@ -264,7 +266,8 @@ namespace IxroVio.Forms.QBooks
             }
             catch(Exception)
             {
-                MClose();
+                this.Visibility = Visibility.Visible;
+                WMessageBox.Show("Link sending error", false, false, false);
                 return;
             }
         }
