@@ -63,17 +63,27 @@ namespace IxroVio.Forms.QBooks
         {
             EnvId.Text = "";
             SetLoader(1);
-            QBooksConnect.QBConnect connection = new QBooksConnect.QBConnect(Data.WFSettings.Instance.QBFile);
-            var invoices = (await connection.loadInvoicesById(InvId.Text)).Cast<QBooksConnect.QBInvoiceTmp>().ToList<QBooksConnect.QBInvoiceTmp>();
-
-            if (invoices.Count == 0) EnvId.Text = "not found";
-            foreach (QBooksConnect.QBInvoiceTmp invoice in invoices)
+            try
             {
-                if (!String.IsNullOrEmpty(invoice.PONumber))
-                    EnvId.Text += ((String.IsNullOrEmpty(EnvId.Text)) ? "" : ", ") + invoice.PONumber;
-                else EnvId.Text += ((String.IsNullOrEmpty(EnvId.Text)) ? "" : ", ") + "no ro";
+                QBooksConnect.QBConnect connection = new QBooksConnect.QBConnect(Data.WFSettings.Instance.QBFile);
+                var invoices = (await connection.loadInvoicesById(InvId.Text)).Cast<QBooksConnect.QBInvoiceTmp>().ToList<QBooksConnect.QBInvoiceTmp>();
+
+                if (invoices.Count == 0) EnvId.Text = "not found";
+                foreach (QBooksConnect.QBInvoiceTmp invoice in invoices)
+                {
+                    if (!String.IsNullOrEmpty(invoice.PONumber))
+                        EnvId.Text += ((String.IsNullOrEmpty(EnvId.Text)) ? "" : ", ") + invoice.PONumber;
+                    else EnvId.Text += ((String.IsNullOrEmpty(EnvId.Text)) ? "" : ", ") + "no ro";
+                }
             }
-            SetLoader(0);
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message);
+            }
+            finally
+            {
+                SetLoader(0);
+            }
         }
 
         public void SetLoader(int x)
