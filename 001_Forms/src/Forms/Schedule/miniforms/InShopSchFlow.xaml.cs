@@ -218,10 +218,10 @@ namespace IxroVio.Forms.Schedule.miniforms
                 envelope_id = env_id,
                 date = dt,
                 duration = durd,
-                ins_id = itd.insurance_id,
+                ins_id = itd != null ? itd.insurance_id : default,
                 type = 0,
-                labor_hours = Convert.ToDouble(env.mod_lb_hours),
-                vehicle = itd.GetYMMShort()
+                labor_hours = Convert.ToDouble(env?.mod_lb_hours),
+                vehicle = itd?.GetYMMShort()
                 };
             foreach (StatusItem sti in StatusConfig.Instance.List)
                 {
@@ -229,7 +229,7 @@ namespace IxroVio.Forms.Schedule.miniforms
                     {
                     if (ai.action_id == 29)
                         {
-                        if (env.Status != sti.status_id && WMessageBox.Show(StringVars.SURE_APPOINTMENT, true, true) == DialogResult.OK)
+                        if (env != null && env.Status != sti.status_id && WMessageBox.Show(StringVars.SURE_APPOINTMENT, true, true) == DialogResult.OK)
                             {
                             WFEventManager.Event(null, Events.MoveToClicked, null);
                             _ = Task.Run(() =>
@@ -247,7 +247,7 @@ namespace IxroVio.Forms.Schedule.miniforms
             WFEventManager.Event(null, Events.UnscheduleCase, item.envelope_id);
             WFEventManager.Event(null, Events.ScheduleNewItem, item);
 
-            if (cBucket.SelectedIndex == 0 && itd.colItemData.MitchellJobVisibility)
+            if (cBucket.SelectedIndex == 0 && itd != null && itd.colItemData.MitchellJobVisibility)
                 {
                 MitchellMSG msg = new MitchellMSG(itd);
                 msg.NoteText.Text = $"Appointment scheduled on {dt:M/dd/yyyy}";
