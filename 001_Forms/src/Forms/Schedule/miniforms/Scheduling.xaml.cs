@@ -46,6 +46,7 @@ namespace IxroVio.Forms.Schedule.miniforms
         {
             InitializeComponent();
             env_id = _env;
+            DefaultData.Instance.GetItem(env_id, out env, false, false);
             var dur = 0;
             DefaultData.Instance.GetIntParam(env_id, "sc_duration", out dur);
             Duration = dur > 0 ? dur : WFSettings.Instance.WorkMinute;
@@ -163,7 +164,7 @@ namespace IxroVio.Forms.Schedule.miniforms
 
         private async void Save_Click(object sender, RoutedEventArgs e)
         {
-            var d = pDate.SelectedDate?.ToString("M/dd/yyyy");
+            var d = pDate.SelectedDate?.ToString("M/dd/yyyy", CultureInfo.InvariantCulture);
 
             if (CultureInfo.CurrentCulture.Name == "ru-RU")
             {
@@ -172,7 +173,7 @@ namespace IxroVio.Forms.Schedule.miniforms
 
             var type = Helpers.ControlHelper.GetIntTag(SchType.SelectedItem);
             Visibility = Visibility.Hidden;
-            var dt1 = DateTime.TryParse(d + " " + pTime.Text, out var a1) ? a1 : DateTime.Now;
+            var dt1 = DateTime.TryParse(d + " " + pTime.Text, CultureInfo.CurrentCulture.Name == "ru-RU" ? CultureInfo.CurrentCulture : CultureInfo.InvariantCulture, DateTimeStyles.None, out var a1) ? a1 : DateTime.Now;
             var durd = int.TryParse(((Label)pDur.SelectedItem).Tag.ToString(), out var a2) ? a2 : WFSettings.Instance.WorkMinute;
             durd = durd == 0 ? WFSettings.Instance.WorkMinute : durd;
             await DefaultData.SetScheduleDur(env_id, durd);
@@ -195,7 +196,7 @@ namespace IxroVio.Forms.Schedule.miniforms
                 {
                     if (y.action_id == 29)
                     {
-                        if (this.env.Status != x.status_id)
+                        if (this.env != null && this.env.Status != x.status_id)
                         {
                             if(WMessageBox.Show(StringVars.SURE_APPOINTMENT, true, true) == Data.DialogResult.OK)
                             {
