@@ -94,7 +94,7 @@ namespace IxroVio.Forms.Settings
             }
             if (InsList.Items.Count > 0)
                 InsList.SelectedIndex = 0;
-            LoadData(0);
+            LoadData(InsList.Items.Count > 0 ? InsList.SelectedItem.GetIntTag() : 0);
             isLoaded = true;
         }
 
