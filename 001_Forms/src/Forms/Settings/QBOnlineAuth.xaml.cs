@@ -91,6 +91,7 @@ namespace IxroVio.Forms.Settings
             timer.Tick += TimerTickVoid;
             timer.Interval = 5000;
             timer.Stop();
+            Closed += (s, e) => timer.Stop();
 
             Link.Text = "https://qb.accounting-link.example/OAuth2PHPExample.php?company_id=" + SessionInfo.Instance.company_id.ToString();
         }
@@ -109,6 +110,7 @@ namespace IxroVio.Forms.Settings
                 if (await DataReader.GetQBOnlineAuth())
                 {
                     isConnected = true;
+                    timer.Stop();
                     SetLoader(0);
                     await this.Dispatcher.BeginInvoke((Action)(() =>
                     {
