@@ -173,12 +173,14 @@ namespace IxroVio.Forms.Settings.miniItems
                         CList.Fields.Add(cf.Field);
                     }
                 } 
-                await DataReader.SetCheckList(CList);
+                if (!await DataReader.SetCheckList(CList))
+                    throw new Exception("The check list was not saved");
                 Close();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                
+                this.Visibility = Visibility.Visible;
+                MessageBox.Show(this, ex.Message, "Check list", MessageBoxButton.OK, MessageBoxImage.Error);
             }
         }
     }
