@@ -36,7 +36,7 @@ namespace IxroVio.Forms.Statistic
         private async void Button_Click(object sender, RoutedEventArgs e)
         {
             SetLoader(1);
-            int daysFrom = int.TryParse(Math.Ceiling((DateTime.Now - sdate.DisplayDate).TotalDays).ToString(), out int Value) ? Value : 15;
+            int daysFrom = int.TryParse(Math.Ceiling((DateTime.Now - (sdate.SelectedDate ?? sdate.DisplayDate)).TotalDays).ToString(), out int Value) ? Value : 15;
             var list = await DataReader.GetPersStat(daysFrom);
 
             Loadlist = list;
