@@ -156,8 +156,8 @@ namespace IxroVio.Forms.Statistic.miniForms
         {
             Hide();
             item.date = DateTime.SelectedDate.Value;
-            item.date.AddHours(0 - item.date.Hour);
-            item.date.AddMinutes(0 - item.date.Minute);
+            item.date = item.date.AddHours(0 - item.date.Hour);
+            item.date = item.date.AddMinutes(0 - item.date.Minute);
             item.date = item.date.AddHours(double.TryParse(Hours.Text, out double h) ? h : 9);
             item.date = item.date.AddMinutes(double.TryParse(Minutes.Text, out double m) ? m : 0);
             item.status = ControlHelper.GetIntTag(Status.SelectedItem);
