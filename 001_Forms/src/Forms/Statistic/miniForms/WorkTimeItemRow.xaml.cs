@@ -55,7 +55,7 @@ namespace IxroVio.Forms.Statistic.miniForms
         {
             double res = 0;
             int[] starts = { 1, 3 };
-            int[] ends = { 2, 3 };
+            int[] ends = { 2, 4 };
             if (t == 1)
             {
                 int[] tmp = starts;
