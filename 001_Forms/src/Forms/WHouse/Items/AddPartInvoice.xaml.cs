@@ -317,6 +317,9 @@ namespace IxroVio.Forms.WHouse.Items
         }
         public void LoadFromCache(WHCacheInvoice invx)
         {
+            cacheInvoice = invx;
+            TABLE.Children.Clear();
+            InvList.Children.Clear();
             inv = invx.invoice;
             LoadEdit();
             loadImage(inv);
@@ -1346,6 +1349,7 @@ namespace IxroVio.Forms.WHouse.Items
                     if (await CheckNum(sinv))
                     {
                         SaveBtn.Visibility = Visibility.Visible;
+                        Show();
                         return res;
                     }
                 }
@@ -2070,7 +2074,7 @@ namespace IxroVio.Forms.WHouse.Items
                 return;
             if (data is InvoicePic)
             {
-                InvoicePic x = InvPic.FirstOrDefault(i => i.image == ((InvoicePic)data).image);
+                InvoicePic x = InvPic.FirstOrDefault(i => i != null && i.image == ((InvoicePic)data).image);
                 if (x != null)
                 {
                     InvPic.Remove(x);
@@ -2147,16 +2151,21 @@ namespace IxroVio.Forms.WHouse.Items
                 ttl = ttl + GetDecimal(xpart.net * xpart.qty);
             }
 
-            invoice.id = 0;
-            invoice.Items = Helpers.Helpers.GetInvItemsFromPatrs(parts);
-            invoice.total = ttl;
-            invoice.freight = 0;
+            WHInvoice core_inv = new WHInvoice(invoice);
+            core_inv.id = 0;
+            core_inv.date_invoice = invoice.date_invoice;
+            core_inv.date_shipped = invoice.date_shipped;
+            core_inv.is_fixed = invoice.is_fixed;
+            core_inv.Items = Helpers.Helpers.GetInvItemsFromPatrs(parts);
+            core_inv.total = ttl;
+            core_inv.freight = 0;
 
-            int id = await DataReader.SaveInvoice(invoice, 0);
+            int id = await DataReader.SaveInvoice(core_inv, 0);
 
             if (id > 0)
             {
-                DefaultData.Instance.SaveInvoice(invoice);
+                core_inv.id = id;
+                DefaultData.Instance.SaveInvoice(core_inv);
             }
 
             if (id > 0)
@@ -2446,6 +2455,7 @@ namespace IxroVio.Forms.WHouse.Items
                 LoadInvs();
             }
             catch { }
+            ScanInvoce = false;
             SetLoader(0);
         }
         private void SetScanRows(List<PIPart> parts)
