@@ -171,7 +171,8 @@ namespace IxroVio.Forms.WHouse.Items
                     itm.SetImage();
                 }
             }
-            timer.Start();
+            if (_event != null)
+                timer.Start();
             SetLoader(0);
         }
 
