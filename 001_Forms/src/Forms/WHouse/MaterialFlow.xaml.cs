@@ -84,6 +84,7 @@ namespace IxroVio.Forms.WHouse
             l.Foreground = "#FFF".ToBrushColor();
             l.Content = "All";
             l.Tag = 0;
+            StorePlace.Items.Clear();
             StorePlace.Items.Add(l);
             StorePlace.SelectedItem = l;
 
@@ -219,7 +220,7 @@ namespace IxroVio.Forms.WHouse
 
         private void StorePlace_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (!FisLoaded) return;
+            if (!FisLoaded || StorePlace.SelectedItem == null) return;
             int x = StorePlace.SelectedItem.GetIntTag();
 
             SortByPlace(x);
