@@ -316,10 +316,10 @@ namespace IxroVio.Forms.WHouse
                 try
                 {
                     if ((env.Year.ToString() + " " + env.Make + " " + env.Model).ToUpper().IndexOf(text.ToUpper()) > -1 ||
-                        env.Vin.ToUpper().IndexOf(text.ToUpper()) > -1 ||
-                        env.claim.ToUpper().IndexOf(text.ToUpper()) > -1 ||
-                        env.OwnerName.ToUpper().IndexOf(text.ToUpper()) > -1 ||
-                        env.plate.ToUpper().IndexOf(text.ToUpper()) > -1 ||
+                        (env.Vin ?? "").ToUpper().IndexOf(text.ToUpper()) > -1 ||
+                        (env.claim ?? "").ToUpper().IndexOf(text.ToUpper()) > -1 ||
+                        (env.OwnerName ?? "").ToUpper().IndexOf(text.ToUpper()) > -1 ||
+                        (env.plate ?? "").ToUpper().IndexOf(text.ToUpper()) > -1 ||
                         env.env_no.ToUpper().IndexOf(text.ToUpper()) > -1)
                     {
                         await this.Dispatcher.BeginInvoke(new System.Action(() =>
@@ -337,7 +337,7 @@ namespace IxroVio.Forms.WHouse
                         }), null);
                     }
                 }
-                catch { return; }
+                catch { continue; }
             }
 
             SetLoader(0);
