@@ -382,6 +382,7 @@ namespace IxroVio.Forms.WHouse
             }
             catch (Exception eee)
             {
+                WMessageBox.Show("Excel Error " + "\r\n" + eee.Message, true, false, false);
             }
             SetLoader(0);
         }
