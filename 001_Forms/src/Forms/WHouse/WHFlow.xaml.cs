@@ -95,6 +95,7 @@ namespace IxroVio.Forms.WHouse
                 });
 
                 threadSetClr.Start();
+                threadSetClr.Join();
             }
 
             else
@@ -109,6 +110,7 @@ namespace IxroVio.Forms.WHouse
                 });
 
                 threadSetClr.Start();
+                threadSetClr.Join();
             }
         }
 
