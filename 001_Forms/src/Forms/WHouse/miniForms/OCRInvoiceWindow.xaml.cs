@@ -41,6 +41,7 @@ namespace IxroVio.Forms.WHouse.miniForms {
             timer.Elapsed += Timer_Elapsed;
             pic = _pic;
             _event.RiseAction += RiseAct;
+            Closed += (s, e) => _event.RiseAction -= RiseAct;
             this.Height = SystemParameters.WorkArea.Height - 100;
             this.Width = SystemParameters.WorkArea.Width - 20;
             mScroll.Height = SystemParameters.WorkArea.Height - 250;
@@ -53,6 +54,7 @@ namespace IxroVio.Forms.WHouse.miniForms {
             timer.Elapsed += Timer_Elapsed;
             pic_id = _pic_id;
             _event.RiseAction += RiseAct;
+            Closed += (s, e) => _event.RiseAction -= RiseAct;
             this.Height = SystemParameters.WorkArea.Height - 100;
             this.Width = SystemParameters.WorkArea.Width - 20;
             mScroll.Height = SystemParameters.WorkArea.Height - 250;
@@ -70,6 +72,7 @@ namespace IxroVio.Forms.WHouse.miniForms {
             this.image = image; isImage = v;
             pic = new InvoicePic() { id = 0, image = image, status = 2, envelope_id = 0, ro_num = "" };
             _event.RiseAction += RiseAct;
+            Closed += (s, e) => _event.RiseAction -= RiseAct;
             SaveBtn.Visibility = Visibility.Hidden;
         }
 
@@ -204,6 +207,7 @@ namespace IxroVio.Forms.WHouse.miniForms {
                 if (im == null) return;
                 double dwidth = im.PixelWidth;
                 double dheight = im.PixelHeight;
+                delta = 1;
                 if (dwidth > 1200) {
                     delta = 1200 / dwidth;
                     dwidth *= delta;
@@ -483,6 +487,7 @@ namespace IxroVio.Forms.WHouse.miniForms {
                 if (x > DefaultData.Instance.InvPiclist.Count - 1) x = 0;
                 if (DefaultData.Instance.InvPiclist.Count > 0) {
                     pic = DefaultData.Instance.InvPiclist[x];
+                    ocr = null;
                     SetLoader(1);
                     SetImage(await DataReader.ReadInvoiceFileFM(pic.image));
                 }
