@@ -152,8 +152,8 @@ namespace IxroVio.Helpers
                 string[] valuest = linez[0].ToString().Split(sep);
 
                 PhoneBook tPhone = new PhoneBook();
-                tPhone.name = valuest[1];
-                tPhone.phone = valuest[0];
+                tPhone.name = valuest[0];
+                tPhone.phone = valuest[1];
 
                 if (DefaultData.Phones.FirstOrDefault(x => x.phone == tPhone.phone) == null)
                 {
@@ -311,7 +311,7 @@ namespace IxroVio.Helpers
                 double ss = 0;
                 if (dtWork.Count() > 0)
                 {
-                    if (dtWork.Count() - dtEnd.Count() > 1)
+                    if (dtWork.Count() - dtEnd.Count() > 0)
                     {
                         DateTime dFake = new DateTime(dtWork[0].Year, dtWork[0].Month, dtWork[0].Day, 17, 00, 00);
                         int c = dtWork.Count() - dtEnd.Count();
