@@ -84,7 +84,7 @@ namespace IxroVio.Connection
 
         public void UpdateCommands()
         {
-            StopRecognize();
+            bool running = IsActive;
             sr.UnloadAllGrammars();
 
             gb = new GrammarBuilder();
@@ -95,7 +95,10 @@ namespace IxroVio.Connection
             sr.LoadGrammar(g);
 
 
-            StartRecognize();
+            if (!running)
+            {
+                StartRecognize();
+            }
         }
 
         void sr_SpeechRecognized2(object sender, SpeechRecognizedEventArgs e)
