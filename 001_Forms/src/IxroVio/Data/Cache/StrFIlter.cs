@@ -35,11 +35,11 @@ namespace IxroVio.Data
                     break;
 
                 case GridFilterType.CONTAIN:
-                    if (str.ToUpper().Trim().Contains(d.ToUpper().Trim())) res = true;
+                    if (d.ToUpper().Trim().Contains(str.ToUpper().Trim())) res = true;
                     break;
 
                 case GridFilterType.NOT_CONTAIN:
-                    if (!str.ToUpper().Trim().Contains(d.ToUpper().Trim())) res = true;
+                    if (!d.ToUpper().Trim().Contains(str.ToUpper().Trim())) res = true;
                     break;
             }
             return res;
