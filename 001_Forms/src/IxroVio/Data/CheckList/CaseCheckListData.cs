@@ -52,6 +52,7 @@ namespace IxroVio.Data.CheckList
             Type = _clist.Type;
             _roles = _clist._roles;
             data = _clist.data;
+            ParseData();
             foreach (CaseCheckListField field in _clist.Fields)
             {
                 Fields.Add(new CaseCheckListField(field));
@@ -219,6 +220,8 @@ namespace IxroVio.Data.CheckList
             CaseCheckListFieldRequired = f.CaseCheckListFieldRequired;
             CaseCheckListFieldValue = f.CaseCheckListFieldValue;
             Type = f.Type;
+            data = f.data;
+            ParseData();
         }
     }
 }
