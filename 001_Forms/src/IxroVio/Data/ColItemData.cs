@@ -324,7 +324,10 @@ namespace IxroVio.Data
         public void SetNotes()
         {
             List<CaseNotes> notes = env.CaseNotes;
+            NotesToolTip.Clear();
             NIcoPM = false;
+            NIcoOFF = false;
+            NIcoMechCCC = false;
             NIcoI = false;
             NIcoS = false;
             NIcoM = false;
