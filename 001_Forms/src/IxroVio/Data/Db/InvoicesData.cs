@@ -236,7 +236,8 @@ namespace IxroVio.Data
             try
             {
                 var o = JObject.Parse(js);
-                var s = GetItems(o);
+                var s = GetItems(new JArray(o.Properties().Select(p => p.Value)));
+                Items.AddRange(s);
             }
             catch { }
         }
