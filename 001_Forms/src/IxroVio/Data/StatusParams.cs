@@ -21,7 +21,7 @@ namespace IxroVio.Data
         public List<StatRoleItem> move_list = new List<StatRoleItem>();
         public List<StatusAction> actions = new List<StatusAction>();
 
-        public string ToString()
+        public override string ToString()
         {
             return Name;
         }
