@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using System;
+using System.Globalization;
 
 namespace IxroVio.Data
 {
@@ -10,7 +11,7 @@ namespace IxroVio.Data
         {
             decimal r = 0; // our default value
             decimal data;
-            if (decimal.TryParse(val.ToString(),out data))
+            if (decimal.TryParse(val.ToString(), NumberStyles.Number & ~NumberStyles.AllowThousands, CultureInfo.CurrentCulture, out data))
             {
                 r = data;
             }
