@@ -546,12 +546,9 @@ namespace IxroVio.Data
 				if (i.part_type == "PAR" || i.oem_number != "")
 				{
 					x++;
-					foreach (var p in parts_list)
+					if (parts_list.Any(p => p.oem_number == i.oem_number))
 					{
-						if (p.oem_number == i.oem_number)
-						{
-							y++;
-						}
+						y++;
 					}
 				}
 
