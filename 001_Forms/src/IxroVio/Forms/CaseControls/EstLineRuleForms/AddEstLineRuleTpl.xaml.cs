@@ -239,6 +239,7 @@ namespace IxroVio.Forms.CaseControls.EstLineRuleForms
             if (AndOrType.SelectedIndex == 0)
             {
                 rule.or_list = string.Join(",", Lines);
+                rule.and_list = string.Empty;
             }
             else
             {
