@@ -46,6 +46,10 @@ namespace IxroVio.Forms.CaseControls {
             try {
                 if (((BitmapImage)sender).Width < 30) {
                     BitmapImage img = new BitmapImage(new Uri("/Resources/no_image.png", UriKind.Relative));
+                    foreach (object child in panelImg.Children) {
+                        if (child is Image && ((Image)child).Source == sender)
+                            ((Image)child).Source = img;
+                    }
                     img.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
                 }
             }
