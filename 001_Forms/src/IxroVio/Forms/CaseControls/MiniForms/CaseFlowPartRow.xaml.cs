@@ -512,6 +512,8 @@ namespace IxroVio.Forms.CaseControls.MiniForms
 
         private void SetPaid_Click(object sender, RoutedEventArgs e)
         {
+            if (detail == null)
+                return;
             SetPaidLineWindow win = new SetPaidLineWindow(detail);
             var res = win.ShowDialog();
             if (res.HasValue && res.Value)
@@ -522,7 +524,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
 
         private void UnSetPaid_Click(object sender, RoutedEventArgs e)
         {
-            if (WMessageBox.Show("Mark this line as never received?", true, true, false) == DialogResult.OK)
+            if (detail != null && WMessageBox.Show("Mark this line as never received?", true, true, false) == DialogResult.OK)
             {
                 DataReader.DeleteDetParam(detail.envelope_id, detail.db_reference, "line_paid");
                 DefaultData.Instance.DeleteDetParam(detail.envelope_id, detail.db_reference, "line_paid");
