@@ -376,6 +376,18 @@ namespace IxroVio.Forms.CaseControls.MiniForms
                             stp_sel.Children.Add(uc);
                         }
 
+                        if (cmb_right.SelectedItem is Label ol && ol.Tag is ReqInvoiceHistory other)
+                        {
+                            stp_na.Children.Clear();
+                            foreach (var j in other.items)
+                            {
+                                var ouc = new InvoiceHistoryRowUC(j);
+                                ouc.Background = "#7F7F7F".ToBrush();
+                                ouc.Height = 40;
+                                stp_na.Children.Add(ouc);
+                            }
+                        }
+
                         CompareItems(stp_sel, stp_na);
                     }));
                 }
@@ -388,10 +400,26 @@ namespace IxroVio.Forms.CaseControls.MiniForms
             {
                 foreach (InvoiceHistoryRowUC lihr in left.Children)
                 {
+                    bool found = false;
                     foreach (InvoiceHistoryRowUC rihr in right.Children)
                     {
-                        CompareItem(lihr, rihr, false);
+                        if (lihr.tbx_db_ref.Text == rihr.tbx_db_ref.Text && lihr.tbx_unique_seq.Text == rihr.tbx_unique_seq.Text)
+                        {
+                            CompareItem(lihr, rihr, false);
+                            found = true;
+                        }
                     }
+                    if (!found) lihr.Background = Brushes.Orange;
+                }
+                foreach (InvoiceHistoryRowUC rihr in right.Children)
+                {
+                    bool found = false;
+                    foreach (InvoiceHistoryRowUC lihr in left.Children)
+                    {
+                        if (lihr.tbx_db_ref.Text == rihr.tbx_db_ref.Text && lihr.tbx_unique_seq.Text == rihr.tbx_unique_seq.Text)
+                            found = true;
+                    }
+                    if (!found) rihr.Background = Brushes.Orange;
                 }
             }
         }
@@ -561,6 +589,17 @@ namespace IxroVio.Forms.CaseControls.MiniForms
                             uc.Background = "#7F7F7F".ToBrush();
                             uc.Height = 40;
                             stp_na.Children.Add(uc);
+                        }
+
+                        if (cmb_left.SelectedItem is Label ol && ol.Tag is ReqInvoiceHistory other)
+                        {
+                            stp_sel.Children.Clear();
+                            foreach (var j in other.items)
+                            {
+                                var ouc = new InvoiceHistoryRowUC(j);
+                                ouc.Background = "#7F7F7F".ToBrush();
+                                stp_sel.Children.Add(ouc);
+                            }
                         }
 
                         CompareItems(stp_sel, stp_na);
