@@ -31,6 +31,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
             InitializeComponent();
             env = _env;
             _event.RiseAction += new WFEventManager.EventAction(RiseAction);
+            Closed += (s, a) => _event.RiseAction -= new WFEventManager.EventAction(RiseAction);
             Load();
             env.det_list = DefaultData.Instance.GetDetails(env.Envelope_id);
         }
