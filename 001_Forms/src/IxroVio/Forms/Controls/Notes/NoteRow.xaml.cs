@@ -201,7 +201,7 @@ namespace IxroVio.Forms.Controls.mForms.Notes
             {
                 if(note != null)
                 {
-                    if(note.type == 2)
+                    if(note.type == 2 || note.type == 7)
                     {
                         note.text = RDesc.Text;
                         SAveBtn.Visibility = Visibility.Visible;
