@@ -280,7 +280,7 @@ namespace IxroVio.Forms.Controls.mForms.Notes
 
         public void EditMdown(object sender, MouseButtonEventArgs e)
         {
-            if (sender is Label)
+            if (sender is Label && DefaultData.CustomTemplate.ContainsKey(((Label)sender).Content.ToString()))
             {
                 var label = (Label)sender;
                 keyEdit = label.Content.ToString();
@@ -359,6 +359,7 @@ namespace IxroVio.Forms.Controls.mForms.Notes
                         {
                             DefaultData.CustomTemplate.Add(tp.name, tp.text);
                         }
+                        LoadTemps(env);
                         WFEventManager.Event(null, Events.UpdateEditTemplate, null);
                         CancelEdit.Visibility = Visibility.Hidden;
                         DeleteEdit.Visibility = Visibility.Collapsed;
@@ -469,6 +470,7 @@ namespace IxroVio.Forms.Controls.mForms.Notes
                     {
                         DefaultData.CustomTemplate.Add(tp.name, tp.text);
                     }
+                    LoadTemps(env);
                     WFEventManager.Event(null, Events.UpdateEditTemplate, null);
                 }
             }
