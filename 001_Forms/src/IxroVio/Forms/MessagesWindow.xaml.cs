@@ -1720,7 +1720,7 @@ namespace IxroVio.Forms
             if ((Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl)))
             {
                 if (e.Key == Key.Enter)
-                    Button_Click(SendBtn, null);
+                    SendBtnAsNote_Click(SendBtn1, null);
             }
         }
 
@@ -1776,7 +1776,7 @@ namespace IxroVio.Forms
                 EstMEssage msg = EstMessageHelper.GetNewChatMessage(dInput.Text,
                     ActiveChatUser_est, SessionInfo.Instance.user_id);
                 dInput.Text = "";
-                if (messsage_est != null && messsage_est.message != "")
+                if (messsage_est != null && !String.IsNullOrEmpty(messsage_est.message))
                 {
                     msg.SetValue("message", messsage_est.message.Replace("=", "eq").Replace(";", ","));
                     msg.SetValue("env_id", messsage_est.envelope_id.ToString());
@@ -1813,7 +1813,7 @@ namespace IxroVio.Forms
                 tDate1.Visibility = Visibility.Collapsed;
                 string namet = DefaultData.Instance.GetNameOfUser(ActiveChatUser_est);
                 SendSlackEvent(msg.message, namet);
-                if (messsage_est != null)
+                if (messsage_est != null && !String.IsNullOrEmpty(messsage_est.message))
                 {
                     messsage_est.SetValue("answ", "true");
                     EstMEssage m = await DataReader.SaveEstMessage(messsage_est, false);
@@ -1864,10 +1864,10 @@ namespace IxroVio.Forms
 
             if (all_chats_panels.ContainsKey(u.Id))
             {
-                mScroll1.Content = all_chats_panels[u.Id];
+                mScroll1_est.Content = all_chats_panels[u.Id];
 
-                mScroll1.UpdateLayout();
-                mScroll1.ScrollToVerticalOffset(mScroll1.ScrollableHeight);
+                mScroll1_est.UpdateLayout();
+                mScroll1_est.ScrollToVerticalOffset(mScroll1_est.ScrollableHeight);
                 if (all_chats.ContainsKey(u.Id))
                 {
                     if (all_chats[u.Id].FirstOrDefault(i => (i.status != 0 & i.InBound == true)) != null)
@@ -1883,9 +1883,9 @@ namespace IxroVio.Forms
             {
 
                 all_chats_panels.Add(u.Id, new StackPanel());
-                mScroll1.Content = all_chats_panels[u.Id];
-                mScroll1.UpdateLayout();
-                mScroll1.ScrollToVerticalOffset(mScroll1.ScrollableHeight);
+                mScroll1_est.Content = all_chats_panels[u.Id];
+                mScroll1_est.UpdateLayout();
+                mScroll1_est.ScrollToVerticalOffset(mScroll1_est.ScrollableHeight);
             }
 
 
@@ -1923,7 +1923,7 @@ namespace IxroVio.Forms
                     mScroll1_est.Content = all_chats_panels[u];
 
                     mScroll1_est.UpdateLayout();
-                    mScroll1_est.ScrollToVerticalOffset(mScroll1.ScrollableHeight);
+                    mScroll1_est.ScrollToVerticalOffset(mScroll1_est.ScrollableHeight);
                     if (all_chats.ContainsKey(u))
                     {
                         if (all_chats[u].FirstOrDefault(i => (i.status != 0 & i.InBound == true)) != null)
