@@ -861,6 +861,9 @@ namespace IxroVio.Forms.QBooks.QBOnline
             NonTaxPartSTL = 0;
             #endregion
             decimal rampart = 0;
+            if (env == null)
+                return;
+
             List<DetailItem> dtls = DefaultData.Instance.GetDetails(env.Envelope_id);
             QBHelper.GetPartsAmounts(env, dtls, ref tmaterial, ref NonTaxPart, ref Add, ref rampart);
             QBHelper.GetLaborsAmnt(env, dtls, ref lamnt, ref lhrs, ref ramnt, ref rhrs, ref mmnt, ref mhrs, ref fmnt, ref fhrs, ref gmnt, ref ghrs, ref Add);
@@ -1196,7 +1199,7 @@ namespace IxroVio.Forms.QBooks.QBOnline
                 decimal oldtax = total > 5000 ? (total - 5000) * 1.06m + 5350m : total * 1.07m;
                 oldtax += nontaxtotal;
                 decimal newtax = total * 1.07m + nontaxtotal;
-                if (newtax > oldtax)
+                if (newtax > oldtax && AddCostRow != null)
                 {
                     decimal diff = newtax - oldtax;
                     decimal tmp;
@@ -1317,7 +1320,7 @@ namespace IxroVio.Forms.QBooks.QBOnline
             tax = GetQBOnlineTax(tax);
             string tax_info;
             decimal ttax;
-            if (env.GetParam("tax_info", out tax_info) && QBHelper.CheckOnceTax(tax_info, out ttax))
+            if (env != null && env.GetParam("tax_info", out tax_info) && QBHelper.CheckOnceTax(tax_info, out ttax))
             {
                 tax = ttax;
             }
@@ -1375,9 +1378,9 @@ namespace IxroVio.Forms.QBooks.QBOnline
                 inv.SetDate(Date.SelectedDate.Value);
                 inv.Memo = SessionInfo.Instance.Name;
                 inv.QBOnlineTaxItem = TaxInvList.SelectedItem;
-                inv.Other1 = env.Vin;
-                inv.Other2 = env.claim;
-                inv.Other3 = env.env_no;
+                inv.Other1 = env != null ? env.Vin : null;
+                inv.Other2 = env != null ? env.claim : null;
+                inv.Other3 = env != null ? env.env_no : null;
                 inv.Term = TermList.SelectedItem != null ? TermList.SelectedItem.ToString() : "";
                 foreach (var row in IRows.Children)
                 {
