@@ -310,6 +310,8 @@ namespace IxroVio.Forms.QBooks
 
         private async void LoadData()
         {
+            try
+            {
             var a = (await qb.loadInvoices(env.invoice_no)).Cast<object>().ToList();
             if (a.Count > 0)
             {
@@ -377,6 +379,11 @@ namespace IxroVio.Forms.QBooks
                     Ref.Text = payment.name;
                 }
             }));
+            }
+            catch (Exception ex)
+            {
+                await this.Dispatcher.BeginInvoke(new Action(() => WMessageBox.Show("Loading failed " + ex.Message, false)));
+            }
         }
 
         private void PamMethot_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -491,7 +498,7 @@ namespace IxroVio.Forms.QBooks
                     if (this.env.bett_amnt <= (amnt - this.env.deductable))
                         BettAmnt.Text = this.env.bett_amnt.ToString("F2");
                     else if ((amnt - this.env.deductable) > 0)
-                        BettAmnt.Text = amnt.ToString("F2");
+                        BettAmnt.Text = (amnt - this.env.deductable).ToString("F2");
                     else BettAmnt.Text = "0";
                 }
                 else
