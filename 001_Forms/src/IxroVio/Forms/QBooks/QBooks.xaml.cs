@@ -734,6 +734,9 @@ namespace IxroVio.Forms.QBooks
 			Add = 0;
 			NonTaxPartSTL = 0;
 			decimal stotalHw = 0;
+			if (env == null)
+				return;
+
 			List<DetailItem> details = DefaultData.Instance.GetDetails(env.Envelope_id);
 			QBHelper.GetPartsAmounts(env, details, ref matAmn, ref NonTaxPart, ref Add, ref stotalHw);
 			QBHelper.GetLaborsAmnt(env, details, ref tl, ref tlh, ref rl, ref rlh, ref ml, ref mlh, ref fl, ref flh, ref gl, ref glh, ref Add);
@@ -1147,6 +1150,11 @@ namespace IxroVio.Forms.QBooks
 		private async void Save_Click(object sender, RoutedEventArgs e)
 		{
 			Save.Visibility = Visibility.Hidden;
+			if (All && CustomerList.SelectedItem == null)
+			{
+				Save.Visibility = Visibility.Visible;
+				return;
+			}
 			if (!edit)
 			{
 				SetSalesTax();
@@ -1159,13 +1167,13 @@ namespace IxroVio.Forms.QBooks
 					VIA = VIAList.SelectedItem != null ? VIAList.SelectedItem.ToString() : "",
 					REP = REPList.SelectedItem != null ? ((QBSaleReps)REPList.SelectedItem).TxnID : "",
 					Memo = SessionInfo.Instance.Name,
-					Other1 = env.Vin,
-					Other2 = env.claim
+					Other1 = env?.Vin,
+					Other2 = env?.claim
 				};
 				inv.SetDate(Date.SelectedDate.Value);
 				inv.Memo = SessionInfo.Instance.Name;
-				inv.Other1 = env.Vin;
-				inv.Other2 = env.claim;
+				inv.Other1 = env?.Vin;
+				inv.Other2 = env?.claim;
 				foreach (var q in IRows.Children)
 				{
 					if (q is QBInvRow)
@@ -1298,8 +1306,8 @@ namespace IxroVio.Forms.QBooks
 			inv.SetDate(Date.SelectedDate.Value);
 			inv.SetDate(Date.SelectedDate.Value);
 			inv.Memo = SessionInfo.Instance.Name;
-			inv.Other1 = env.Vin;
-			inv.Other2 = env.claim;
+			inv.Other1 = env?.Vin;
+			inv.Other2 = env?.claim;
 			foreach (var q in IRows.Children)
 			{
 				if (q is QBInvRow)
