@@ -177,7 +177,7 @@ namespace IxroVio.Helpers
                     { "MONTH", DateTime.Now.ToString("MM") },
                     { "DAY", DateTime.Now.ToString("dd") },
                     { "TIME", DateTime.Now.ToString("HH:mm") },
-                    { "NAME", env.OwnerName },
+                    { "NAME", env.OwnerName != null ? env.OwnerName : "" },
                     { "HOURS",env.GetHours().ToString("F2")}
 
                 };
