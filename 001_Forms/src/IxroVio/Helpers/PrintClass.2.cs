@@ -105,8 +105,8 @@ namespace IxroVio.Helpers
 
                                 var find = parts.Where(ix => ix.type == 1 && 
                                                                 (ix.db_ref == p.db_reference || 
-                                                                ix.oem_number.Contains(p.oem_number) && (!string.IsNullOrEmpty(ix.oem_number) && !string.IsNullOrEmpty(p.oem_number)) || 
-                                                                ix.line_description.Contains(p.line_description) && !string.IsNullOrEmpty(ix.line_description) && !string.IsNullOrEmpty(p.line_description))).ToList();
+                                                                (!string.IsNullOrEmpty(ix.oem_number) && !string.IsNullOrEmpty(p.oem_number)) && ix.oem_number.Contains(p.oem_number) || 
+                                                                !string.IsNullOrEmpty(ix.line_description) && !string.IsNullOrEmpty(p.line_description) && ix.line_description.Contains(p.line_description))).ToList();
 
 
                                 string dates = "";
