@@ -264,8 +264,7 @@ namespace IxroVio.Data
             var df = Math.Abs(pc.X - tc.X);
             var dh = Math.Abs(pc.Y - tc.Y);
 
-            if (df < fm) return true;
-            if (dh < fh) return true;
+            if (df < fm && dh < fh) return true;
 
             return false;
         }
