@@ -229,6 +229,7 @@ namespace IxroVio.Forms.Controls.mForms
             cp.target = 0;
             var not_qb = NotQb.IsChecked.HasValue ? NotQb.IsChecked.Value : false;
             cp.SetValue("not_qb", not_qb ? "true" : "false");
+            cp.SetValue("ded", "false");
             if (DedCheck.IsChecked.HasValue)
             {
                 if (DedCheck.IsChecked.Value)
@@ -244,6 +245,7 @@ namespace IxroVio.Forms.Controls.mForms
                     }
                 }
             }
+            cp.SetValue("bett", "false");
             if (BettAmntChk.IsChecked.HasValue)
             {
                 if (BettAmntChk.IsChecked.Value)
@@ -259,6 +261,7 @@ namespace IxroVio.Forms.Controls.mForms
                     }
                 }
             }
+            cp.SetValue("is_estimate", false.ToString());
             if (EstimCheck.IsChecked.HasValue)
             {
                 if (EstimCheck.IsChecked.Value)
