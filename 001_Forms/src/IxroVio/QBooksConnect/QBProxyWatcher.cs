@@ -85,10 +85,14 @@ namespace IxroVio.QBooksConnect
             {
                 if (MemoryReader.CheckLength(Data.WFSettings.Instance.QBResFile) > 5)
                 {
-                    var msg = new QBMessage(MemoryReader.Read(Data.WFSettings.Instance.QBResFile));
-                    Console.WriteLine("QBPRox read msg " + msg.guid);
-                    MemoryReader.Write("1", Data.WFSettings.Instance.QBResFile);
-                    return msg;
+                    var text = MemoryReader.Read(Data.WFSettings.Instance.QBResFile);
+                    if (text.Length > 0)
+                    {
+                        var msg = new QBMessage(text);
+                        Console.WriteLine("QBPRox read msg " + msg.guid);
+                        MemoryReader.Write("1", Data.WFSettings.Instance.QBResFile);
+                        return msg;
+                    }
                 }
                 tr++;
                 await Task.Run( () => System.Threading.Thread.Sleep(1000));
