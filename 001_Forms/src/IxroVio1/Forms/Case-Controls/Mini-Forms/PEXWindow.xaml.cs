@@ -36,9 +36,9 @@ namespace IxroVio.Forms.CaseControls.MiniForms
 
             this.InitializeComponent();
 
-            SetUserList();
-            Loaded = true;
             item = _item;
+            SetUserList(true);
+            Loaded = true;
             item.type = _item.type;
 
 
@@ -251,7 +251,15 @@ namespace IxroVio.Forms.CaseControls.MiniForms
                     UList.SelectedItem = emp;
                 }
             }
-            UList.SelectedIndex = 0;
+            if (UList.SelectedItem == null)
+            {
+                if (it && user_id == -2)
+                    UList.SelectedItem = shop;
+                else if (it && user_id == 0 && item.GetIntData("user_id", out _))
+                    UList.SelectedItem = no_emp;
+                else
+                    UList.SelectedIndex = 0;
+            }
         }
 
         private async void SaveBtn_Click(object sender, RoutedEventArgs e)
