@@ -53,7 +53,7 @@ namespace IxroVio.Helpers
 		{
 			try
 			{
-				File.WriteAllText(path, "");
+				File.WriteAllText(pathExp, "");
 				StringBuilder sb = new StringBuilder();
 				sb.Append(templateHeader + "\r\n");
 				foreach (PhoneBook ii in DefaultData.Phones)
