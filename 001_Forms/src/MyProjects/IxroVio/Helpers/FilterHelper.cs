@@ -262,10 +262,10 @@ namespace IxroVio.Helpers
             bool Fpassed = true;
             foreach (var f in list)
             {
-                if (!CheckFilter(f, env)) Fpassed = false;
+                if (f.type != FilterType.ICONS && !CheckFilter(f, env)) Fpassed = false;
             }
 
-            if (!Fpassed)
+            if (Fpassed && list.Any(i => i.type == FilterType.ICONS))
             {
                 Fpassed = CheckIconFilters(list.Where(i => i.type == FilterType.ICONS).ToList(), lists);
             }
