@@ -50,7 +50,7 @@ namespace IxroVio.Helpers
                     #region PARTS
                     if (IsPart(el.part_type) && !ulist.Contains(el.unique_sequence))
                     {
-                        parts["Other"].Sales += GetDouble(el.act_price * el.qty) + Convert.ToDouble(cs.est_system == "C" ? 0 : el.part_dmsk_m);
+                        parts["Other"].Sales += GetDouble(el.act_price * el.qty);
                         parts["Other"].db_refs.Add(el.db_reference);
                         parts["Other"].uniqs.Add(el.unique_sequence);
                         parts["Other"].line_descs.Add(el.line_description);
@@ -206,7 +206,8 @@ namespace IxroVio.Helpers
                     if(IsPMInv(invoice))
                     {
                         var ven_name = DataInfo.SubletVendor.Instance.GetVendorName(invoice.vendor_id);
-                        pm["PM"].AddInvoiceCost(invoice.items[0].db_ref, invoice.items[0].uniq, invoice.items[0].desc, ven_name + " " + invoice.inv_no, invoice.items[0].net, invoice.status, invoice.invoice_id);
+                        if (invoice.items.Any())
+                            pm["PM"].AddInvoiceCost(invoice.items[0].db_ref, invoice.items[0].uniq, invoice.items[0].desc, ven_name + " " + invoice.inv_no, invoice.items[0].net, invoice.status, invoice.invoice_id);
                         continue;
                     }
                     ParseReportLineInvoice(invoice, ref parts);
