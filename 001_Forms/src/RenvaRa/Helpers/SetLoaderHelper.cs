@@ -22,6 +22,7 @@ namespace IxroVio.Helpers
                     }));
                 });
                 thread.Start();
+                thread.Join();
             }
             else
             {
@@ -33,6 +34,7 @@ namespace IxroVio.Helpers
                     }));
                 });
                 thread.Start();
+                thread.Join();
 
             }
         }
