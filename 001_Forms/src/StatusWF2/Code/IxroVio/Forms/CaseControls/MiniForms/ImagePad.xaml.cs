@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
 namespace IxroVio.Forms.CaseControls.MiniForms
@@ -74,10 +75,11 @@ namespace IxroVio.Forms.CaseControls.MiniForms
                             Filter = "JPG Files (*.jpg)|*.jpg",
                             FileName = info.file
                         };
-                        if (sf.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+                        ImagePad pad = Equals(this.Tag, info) ? this : FindPad(cs, info);
+                        if (pad != null && sf.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                         {
                             var encoder = new JpegBitmapEncoder();
-                            encoder.Frames.Add(BitmapFrame.Create(IMG.Source as BitmapSource));
+                            encoder.Frames.Add(BitmapFrame.Create(pad.IMG.Source as BitmapSource));
                             using (var fileStream = new System.IO.FileStream(sf.FileName, System.IO.FileMode.Create))
                             {
                                 encoder.Save(fileStream);
@@ -92,6 +94,25 @@ namespace IxroVio.Forms.CaseControls.MiniForms
             {
 
             }
+        }
+
+        private static ImagePad FindPad(DependencyObject root, object tag)
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(root); i++)
+            {
+                DependencyObject child = VisualTreeHelper.GetChild(root, i);
+                ImagePad pad = child as ImagePad;
+                if (pad != null && Equals(pad.Tag, tag))
+                {
+                    return pad;
+                }
+                ImagePad found = FindPad(child, tag);
+                if (found != null)
+                {
+                    return found;
+                }
+            }
+            return null;
         }
 
         private void MenuItem_Click(object sender, RoutedEventArgs e)
