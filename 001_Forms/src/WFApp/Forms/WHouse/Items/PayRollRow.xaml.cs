@@ -163,7 +163,7 @@ namespace IxroVio.Forms.WHouse.Items
             else
             {
                 StatLabel.Content = "(New) " + item.date.ToString("MM/dd/yyyy");
-                PayBtn.Visibility = Visibility.Visible;
+                PayBtn.Visibility = payb && (item.status == (int)PayRollType.NEW || item.status == (int)PayRollType.WORKED) ? Visibility.Visible : Visibility.Collapsed;
             }
             mBorder.Background = colork.ToBrush();
             CheckColor();
@@ -197,7 +197,7 @@ namespace IxroVio.Forms.WHouse.Items
             else
             {
                 StatLabel.Content = "(New) " + item.date.ToString("MM/dd/yyyy");
-                PayBtn.Visibility = Visibility.Visible;
+                PayBtn.Visibility = payb && (item.status == (int)PayRollType.NEW || item.status == (int)PayRollType.WORKED) ? Visibility.Visible : Visibility.Collapsed;
             }
             mBorder.Background = colork.ToBrush();
             CheckColor();
@@ -418,7 +418,7 @@ namespace IxroVio.Forms.WHouse.Items
             }
         }
 
-        private void PayBtn_Click(object sender, RoutedEventArgs e)
+        private async void PayBtn_Click(object sender, RoutedEventArgs e)
         {
             try
             {
@@ -440,13 +440,19 @@ namespace IxroVio.Forms.WHouse.Items
                     }
                 }
                 PayBtn.Visibility = Visibility.Hidden;
+                int status = item.status;
                 item.status = (int)PayRollType.WORKED_PAID;
-                ControlHelper.RemoveFromParent(this);
                 if (item.date == DateTime.MinValue)
                 {
                     item.date = DateTime.Now;
                 }
-                DataReader.SavePayRollItem(item);
+                if (await DataReader.SavePayRollItem(item) == 0)
+                {
+                    item.status = status;
+                    PayBtn.Visibility = Visibility.Visible;
+                    throw new Exception("The payment was not saved");
+                }
+                ControlHelper.RemoveFromParent(this);
             }
             catch (Exception ex)
             {
@@ -482,7 +488,7 @@ namespace IxroVio.Forms.WHouse.Items
             item.amnt = item.hours * item.rate;
             Hours.Text = item.hours.ToString("F2");
             Amnt.Text = item.amnt.ToString("F2");
-            item.comment = "";
+            item.comment = item.comment ?? "";
             await DataReader.SavePayRollItem(item);
             WFEventManager.Event(this, Events.PayRollSaved, null);
         }
