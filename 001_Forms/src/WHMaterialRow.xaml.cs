@@ -98,7 +98,14 @@ namespace IxroVio.Forms.WHouse.Items
                 string[] files = System.IO.Directory.GetFiles(path);
                 foreach (string file in files)
                 {
-                    File.Delete(file);
+                    try
+                    {
+                        File.Delete(file);
+                    }
+                    catch (IOException)
+                    {
+                        // file still open elsewhere; it is removed on a later print
+                    }
                 }
                 if (EstGal.Visibility == Visibility.Hidden)
                 {
