@@ -70,6 +70,7 @@ namespace IxroVio.Forms.WHouse.Items
                     }));
                 });
                 ThreadBlocking.Start();
+                ThreadBlocking.Join();
             }
             else
             {
