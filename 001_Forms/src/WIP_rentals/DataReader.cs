@@ -399,9 +399,11 @@ namespace IxroVio.Data
 				msx.AddParam("items", JsonConvert.SerializeObject(items), MultiParamType.Field);
 				string answerx = await msx.GetResp(DefaultData._instance.URI);
 				JObject jsonx = JObject.Parse(answerx);
+				res = true;
 			}
-			catch
+			catch (Exception ex)
 			{
+				Logger.LightSave(ex);
 			}
 			return res;
 		}
