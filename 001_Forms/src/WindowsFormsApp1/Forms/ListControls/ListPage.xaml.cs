@@ -233,7 +233,7 @@ namespace IxroVio.Forms.ListControls
                 {
                     if (Disposing)
                     {
-                        System.Threading.Thread.ResetAbort();
+                        return;
                     }
                     await this.Dispatcher.BeginInvoke((Action)(() =>
                     {
@@ -278,6 +278,9 @@ namespace IxroVio.Forms.ListControls
             return true;
         }
 
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         public System.Drawing.Bitmap stringToImage(string inputString)
         {
 
@@ -316,8 +319,19 @@ namespace IxroVio.Forms.ListControls
                         }
                         else
                         {
-                            ((ListItem)workFlow.Children[x]).CarImage.Source =
-                            Imaging.CreateBitmapSourceFromHBitmap(IxroVio.Properties.Resources.car.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                            using (var carBmp = IxroVio.Properties.Resources.car)
+                            {
+                                IntPtr hBmp = carBmp.GetHbitmap();
+                                try
+                                {
+                                    ((ListItem)workFlow.Children[x]).CarImage.Source =
+                                    Imaging.CreateBitmapSourceFromHBitmap(hBmp, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                }
+                                finally
+                                {
+                                    DeleteObject(hBmp);
+                                }
+                            }
                         }
 
                     }
