@@ -48,9 +48,13 @@ namespace Connections
         }
         private async void TimerCallBack(object sender, ElapsedEventArgs e)
         {
-            if (Frames.Count > 0)
+            byte[] page;
+            lock (Frames)
             {
-                var page = Frames[Frames.Count - 1];
+                page = Frames.Count > 0 ? Frames[Frames.Count - 1] : null;
+            }
+            if (page != null)
+            {
                 await Dispatcher.BeginInvoke(new Action(() =>
                      {
                          Polygon.Source = null;
@@ -58,24 +62,30 @@ namespace Connections
                          Polygon.UpdateLayout();
                          frameInserted?.Invoke(Polygon, true);
                      }));
-                Frames.Remove(page);
+                lock (Frames)
+                {
+                    Frames.Remove(page);
+                }
 
             }
         }
         private async void FrameReceiveByte(byte[] data)
         {
-            if (Frames.Count > 100)
+            lock (Frames)
             {
-                Frames.Clear();
+                if (Frames.Count > 100)
+                {
+                    Frames.Clear();
+                }
+                Frames.Insert(0, data);
             }
-            Frames.Insert(0, data);
             GC.Collect();
         }
         public void Start()
         {
             try
             {
-                Frames.Clear();
+                lock (Frames) Frames.Clear();
                 st = new AccordRTSPStream(Url);
                 st.ReceiveByte += FrameReceiveByte;
                 int time = Interval;
@@ -97,7 +107,7 @@ namespace Connections
                 st.Stop();
                 st.ReceiveByte -= FrameReceiveByte;
                 st = null;
-                Frames.Clear();
+                lock (Frames) Frames.Clear();
             }
             catch (Exception e)
             {
