@@ -105,8 +105,10 @@ namespace IxroVio.Connection
             if (WFSettings.Instance.AsteriskInfo.Connecting)
             {
                 Thread.Sleep(5000);
-                APP(WFSettings.Instance.AsteriskInfo.ip, WFSettings.Instance.AsteriskInfo.login,
-                    WFSettings.Instance.AsteriskInfo.pass, WFSettings.Instance.AsteriskInfo.port);
+                var retry = new Thread(() => APP(WFSettings.Instance.AsteriskInfo.ip, WFSettings.Instance.AsteriskInfo.login,
+                    WFSettings.Instance.AsteriskInfo.pass, WFSettings.Instance.AsteriskInfo.port));
+                retry.IsBackground = Thread.CurrentThread.IsBackground;
+                retry.Start();
             }
         }
 
@@ -133,7 +135,9 @@ namespace IxroVio.Connection
             {
                 Ring r = new Ring();
                 r.param = dr;
-                r.CallerID1 = Convert.ToInt64(dr["CallerIDNum"]);
+                long callerId1;
+                long.TryParse(dr["CallerIDNum"], out callerId1);
+                r.CallerID1 = callerId1;
                 r.CallerID2 = dr.Keys.Contains("AM:Event") ? Convert.ToInt64(dr["CallerID2"] ): 0;
                 r.Event = dr["Event"];
                 r.AMEvent = dr.Keys.Contains("AM:Event") ? dr["AM:Event"] : "";
