@@ -6,7 +6,8 @@ namespace IxroVio.Connection
         public AsterManager()
         {
             Aster = new AsterClass();
-            cancellation = new System.Threading.CancellationToken();
+            cancellationSource = new System.Threading.CancellationTokenSource();
+            cancellation = cancellationSource.Token;
         }
 
         public void Start()
@@ -20,12 +21,14 @@ namespace IxroVio.Connection
 
             if (Data.WFSettings.Instance.AsteriskInfo.Connecting)
             {
+                var token = cancellation;
                 System.Threading.Tasks.Task.Run(() =>
                 {
-                    System.Threading.Thread.Sleep(20000);
+                    if (token.WaitHandle.WaitOne(20000))
+                        return;
                     Aster.APP(Data.WFSettings.Instance.AsteriskInfo.ip, Data.WFSettings.Instance.AsteriskInfo.login,
                         Data.WFSettings.Instance.AsteriskInfo.pass, Data.WFSettings.Instance.AsteriskInfo.port);
-                }, cancellation);
+                }, token);
             }
 
         }
@@ -33,11 +36,16 @@ namespace IxroVio.Connection
         public void Stop()
         {
             cancellation.ThrowIfCancellationRequested();
+            cancellationSource.Cancel();
+            cancellationSource = new System.Threading.CancellationTokenSource();
+            cancellation = cancellationSource.Token;
             Aster.StopSocket();
         }
 
         public AsterClass Aster;
 
         System.Threading.CancellationToken cancellation;
+
+        System.Threading.CancellationTokenSource cancellationSource;
     }
 }
