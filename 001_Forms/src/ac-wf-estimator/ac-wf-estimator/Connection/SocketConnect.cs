@@ -90,18 +90,20 @@ namespace IxroVio.Connection
                 socket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
                 socket.SendBufferSize = 655360;
                 socket.Connect(ipPoint);
+                Ping = 0;
                 WFEventManager.Event(this, Events.Connected, null);
                 socket.Send(Encoding.UTF8.GetBytes(json), SocketFlags.None);
 
                 int bytes = 0; // кол-во полученных байт
-                do
+                var reader = new JsonTextReader(new System.IO.StreamReader(new NetworkStream(socket), Encoding.UTF8));
+                reader.SupportMultipleContent = true;
+                while (reader.Read())
                 {
-                    byte[] data = new byte[65536]; // для получаемых данных
-                    bytes = socket.Receive(data);
-                    var jsonMsg = Encoding.UTF8.GetString(data, 0, bytes);
+                    var jsonMsg = JObject.Load(reader).ToString();
                     ParseMsg(jsonMsg);
                     Console.WriteLine(jsonMsg);
-                } while (bytes != 0);
+                }
+                throw new SocketException((int)SocketError.ConnectionReset);
             }
             catch (Exception ex)
             {
@@ -122,8 +124,10 @@ namespace IxroVio.Connection
                     socket.Send(Encoding.UTF8.GetBytes(msg));
                 else
                 {
+                    Task.Run(() => Start());
                     Thread.Sleep(5000);
-                    Start();
+                    if (socket != null && socket.Connected)
+                        socket.Send(Encoding.UTF8.GetBytes(msg));
                 }
             }
             catch (SocketException ex)
