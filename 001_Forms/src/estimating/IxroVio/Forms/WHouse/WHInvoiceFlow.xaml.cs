@@ -97,7 +97,7 @@ namespace IxroVio.Forms.WHouse {
 			SetLoader(0);
 		}
 
-		public void LoadByWHPay() {
+		public async void LoadByWHPay() {
 			DTable.Children.Clear();
 			DateTime dts = GetDatePick(sdate);
 			DateTime dte = GetDatePick(edate);
@@ -108,11 +108,16 @@ namespace IxroVio.Forms.WHouse {
 				invs = list.Where(i => i.GetStatus() == 5 || InDates(i.date_shipped, dts, dte)).ToList();
 			}
 			if (who_pay != 99) invs = invs.Where(xi => xi.GetIntPar("who_pay") == who_pay).ToList();
+			var rows = await DataReader.GetWHStaitment(0, DateHelper.GetUnixTime(DateTime.Today.AddMonths(-48)), DateHelper.GetUnixTime(DateTime.Today.AddMonths(12)));
 			var di = Helpers.Helpers.GetInvoiceDictionary(invs);
+			di = Helpers.Helpers.ParseInvVendorsByName(SubletVendor.Instance.all_vendor_list, di);
 			foreach (var i in di) {
 				var name = SubletVendor.Instance.GetVendorName(i.Key);
-				DTable.Children.Add(new WHInvoiceRow(i.Key, name, i.Value, false));
+				var inv_r = new WHInvoiceRow(i.Key, name, i.Value, false);
+				inv_r.CheckStait(rows);
+				DTable.Children.Add(inv_r);
 			}
+			SetVendorsFilter();
 		}
 
 		private bool InDates(DateTime d, DateTime dts, DateTime dte) {
