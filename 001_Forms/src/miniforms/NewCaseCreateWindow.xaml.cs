@@ -195,7 +195,7 @@ namespace IxroVio.Forms.Schedule.miniforms
             ev.global_found = true;
             var ems = Helpers.ControlHelper.GetIntTag(CreateEms.SelectedItem);
             var shouldInvite = AddInvite.IsChecked == true;
-            var d = pDate.SelectedDate?.ToString("M/dd/yyyy");
+            var d = pDate.SelectedDate?.ToString("M/dd/yyyy", CultureInfo.InvariantCulture);
             ev.insurance_id = addIns.SelectedItem != null ? Helpers.ControlHelper.GetIntTag(addIns.SelectedItem) : 0;
 
             if (CultureInfo.CurrentCulture.Name == "ru-RU")
@@ -203,8 +203,8 @@ namespace IxroVio.Forms.Schedule.miniforms
                 d = pDate.SelectedDate?.ToString("dd/MM/yyyy");
             }
 
-            var dt1 = DateTime.TryParse(d + " " + pTime.Text, out var a1) ? a1 : DateTime.Now;
-            var durd = int.TryParse(((Label)pDur.SelectedItem).Tag.ToString(), out var a2) ? a2 : WFSettings.Instance.WorkMinute;
+            var dt1 = DateTime.TryParse(d + " " + pTime.Text, CultureInfo.CurrentCulture.Name == "ru-RU" ? CultureInfo.CurrentCulture : CultureInfo.InvariantCulture, DateTimeStyles.None, out var a1) ? a1 : DateTime.Now;
+            var durd = int.TryParse((pDur.SelectedItem as Label)?.Tag?.ToString(), out var a2) ? a2 : WFSettings.Instance.WorkMinute;
             durd = durd == 0 ? WFSettings.Instance.WorkMinute : durd;
 
             var env_id = await DataReader.AddNewCase(ev, shouldInvite, ems);
