@@ -32,6 +32,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms {
 				Generate();			
 			});
 			_event.RiseAction += _event_RiseAction;
+			this.Closed += (s, e) => { _event.RiseAction -= _event_RiseAction; };
 		}
 	    public void SetLoader(bool del = false)
 	    {
