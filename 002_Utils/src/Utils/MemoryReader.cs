@@ -25,7 +25,7 @@ namespace QBProxyApp
             return iLen;
         }
 
-        public static void Write(string msg, string MemoryFile)
+        public static bool Write(string msg, string MemoryFile)
         {
             try
             {
@@ -35,9 +35,10 @@ namespace QBProxyApp
             }
             catch (Exception ex)
             {
-                
+                Console.WriteLine(MemoryFile + " " + ex.Message);
+                return false;
             }
-            
+            return true;
         }
 
         public static string Read(string MemoryFile)

@@ -105,7 +105,8 @@ namespace QBProxyApp
                 if (count > 20)
                     return false;
 
-                MemoryReader.Write(msg.ToHashString(), QBProxySetting.Instance.QBResFile);
+                if (!MemoryReader.Write(msg.ToHashString(), QBProxySetting.Instance.QBResFile))
+                    return false;
                 Console.WriteLine("Write QB Respone\r\n" + msg.XML);
                 return true;
             }
