@@ -35,6 +35,17 @@ namespace Interop.QBXMLRP2
             return ticket;
         }
 
+        public void EndSession(string ticket)
+        {
+            if (!QBXMLVersionsForSession.Remove(ticket))
+                throw new InvalidOperationException("No session is open for ticket " + ticket + ".");
+        }
+
+        public void CloseConnection()
+        {
+            appName = null;
+        }
+
         public string ProcessRequest(string ticket, string inputRequest)
         {
             if (!QBXMLVersionsForSession.ContainsKey(ticket))

@@ -22,8 +22,25 @@ namespace QBProxyApp.QuickBooks
             appName = app_name;
         }
 
+        private void disconnectFromQB()
+        {
+            if (rp == null) return;
+            try
+            {
+                if (ticket != null) rp.EndSession(ticket);
+                rp.CloseConnection();
+            }
+            catch (Exception ex)
+            {
+                ErrorList.Add(DateTime.Now, ex);
+            }
+            ticket = null;
+            rp = null;
+        }
+
         private bool connectToQB()
         {
+            disconnectFromQB();
             try
             {
                 rp = new RequestProcessor2();
