@@ -288,7 +288,7 @@ namespace IxroVio.Forms.Schedule.miniforms
                 env_id = env.Envelope_id;
                 }
 
-            string da = InDate.SelectedDate?.ToString("M/dd/yyyy");
+            string da = InDate.SelectedDate?.ToString("M/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             if (System.Globalization.CultureInfo.CurrentCulture.Name == "ru-RU")
                 {
                 da = InDate.SelectedDate?.ToString("dd/MM/yyyy");
@@ -296,8 +296,8 @@ namespace IxroVio.Forms.Schedule.miniforms
 
             int bucket = ControlHelper.GetIntTag(cBucket.SelectedItem);
             this.Visibility = Visibility.Hidden;
-            DateTime dt = (DateTime.TryParse($"{da} {pTime.Text}", out DateTime _d)) ? _d : DateTime.Now;
-            int durd = (int.TryParse(((Label)pDur.SelectedItem).Tag.ToString(), out int _d1)) ? _d1 : WFSettings.Instance.WorkMinute;
+            DateTime dt = (DateTime.TryParse($"{da} {pTime.Text}", System.Globalization.CultureInfo.CurrentCulture.Name == "ru-RU" ? System.Globalization.CultureInfo.CurrentCulture : System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime _d)) ? _d : DateTime.Now;
+            int durd = (int.TryParse((pDur.SelectedItem as Label)?.Tag?.ToString(), out int _d1)) ? _d1 : WFSettings.Instance.WorkMinute;
             durd = durd == 0 ? WFSettings.Instance.WorkMinute : durd;
             string assigns = GetAssignUsers();
             DefaultData.Instance.GetItem(env_id, out WFItem item);

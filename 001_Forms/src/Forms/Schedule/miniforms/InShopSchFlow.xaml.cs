@@ -195,7 +195,7 @@ namespace IxroVio.Forms.Schedule.miniforms
                 env_id = env.Envelope_id;
                 }
 
-            string da = InDate.SelectedDate?.ToString("M/dd/yyyy");
+            string da = InDate.SelectedDate?.ToString("M/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
             if (System.Globalization.CultureInfo.CurrentCulture.Name == "ru-RU")
                 {
                 da = InDate.SelectedDate?.ToString("dd/MM/yyyy");
@@ -203,8 +203,8 @@ namespace IxroVio.Forms.Schedule.miniforms
 
             int type = ControlHelper.GetIntTag(cBucket.SelectedItem);
             this.Visibility = Visibility.Hidden;
-            DateTime dt = (DateTime.TryParse($"{da} {pTime.Text}", out DateTime _d)) ? _d : DateTime.Now;
-            int durd = (int.TryParse(((Label)pDur.SelectedItem).Tag.ToString(), out int _d1)) ? _d1 : WFSettings.Instance.WorkMinute;
+            DateTime dt = (DateTime.TryParse($"{da} {pTime.Text}", System.Globalization.CultureInfo.CurrentCulture.Name == "ru-RU" ? System.Globalization.CultureInfo.CurrentCulture : System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime _d)) ? _d : DateTime.Now;
+            int durd = (int.TryParse((pDur.SelectedItem as Label)?.Tag?.ToString(), out int _d1)) ? _d1 : WFSettings.Instance.WorkMinute;
             durd = durd == 0 ? WFSettings.Instance.WorkMinute : durd;
             await DefaultData.SetScheduleDur(env_id, durd);
             await DefaultData.SetScheduleDate(env_id, dt, type);

@@ -174,7 +174,7 @@ namespace IxroVio.Forms.Schedule.miniforms
             var type = Helpers.ControlHelper.GetIntTag(SchType.SelectedItem);
             Visibility = Visibility.Hidden;
             var dt1 = DateTime.TryParse(d + " " + pTime.Text, CultureInfo.CurrentCulture.Name == "ru-RU" ? CultureInfo.CurrentCulture : CultureInfo.InvariantCulture, DateTimeStyles.None, out var a1) ? a1 : DateTime.Now;
-            var durd = int.TryParse(((Label)pDur.SelectedItem).Tag.ToString(), out var a2) ? a2 : WFSettings.Instance.WorkMinute;
+            var durd = int.TryParse((pDur.SelectedItem as Label)?.Tag?.ToString(), out var a2) ? a2 : WFSettings.Instance.WorkMinute;
             durd = durd == 0 ? WFSettings.Instance.WorkMinute : durd;
             await DefaultData.SetScheduleDur(env_id, durd);
             await DefaultData.SetScheduleDate(env_id, dt1,type);
@@ -185,9 +185,9 @@ namespace IxroVio.Forms.Schedule.miniforms
                 envelope_id = env_id,
                 date = dt1,
                 duration = durd,
-                ins_id = envItem.insurance_id,
+                ins_id = envItem != null ? envItem.insurance_id : default,
                 type = 0,
-                vehicle = envItem.GetYMMShort()
+                vehicle = envItem?.GetYMMShort() ?? ""
             };
 
             foreach (var x in StatusConfig.Instance.List)
@@ -231,7 +231,7 @@ namespace IxroVio.Forms.Schedule.miniforms
             
             if (SchType.SelectedIndex == 0)
             {
-                if (envItem.colItemData.MitchellJobVisibility)
+                if (envItem != null && envItem.colItemData.MitchellJobVisibility)
                 {
                     var msg = new MitchellMSG(envItem);
                     msg.NoteText.Text = "Appointment scheduled on " + dt1.ToString("M/dd/yyyy");
