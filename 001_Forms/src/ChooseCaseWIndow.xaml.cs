@@ -175,6 +175,7 @@ namespace IxroVio.Forms.Controls
                 });
 
                 t0.Start();
+                t0.Join();
             }
             else
             {
@@ -189,6 +190,7 @@ namespace IxroVio.Forms.Controls
                 });
 
                 t0.Start();
+                t0.Join();
             }
         }
         private async void Button_Click(object sender, RoutedEventArgs e)

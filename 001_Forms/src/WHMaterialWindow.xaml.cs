@@ -82,6 +82,7 @@ namespace IxroVio.Forms.WHouse.Items
                     }));
                 });
                 ThreadBlocking.Start();
+                ThreadBlocking.Join();
             }
         }
         #region WindowFunctions

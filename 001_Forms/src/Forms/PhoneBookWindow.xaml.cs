@@ -86,6 +86,7 @@ namespace IxroVio.Forms
                     }));
                 }));
                 myThread.Start();
+                myThread.Join();
             }
             else
             {
@@ -97,6 +98,7 @@ namespace IxroVio.Forms
                     }));
                 }));
                 myThread.Start();
+                myThread.Join();
             }
         }
         private void CloseEvent()

@@ -419,6 +419,7 @@ namespace IxroVio.Forms.CaseControls
 
                 }));
                 thr.Start();
+                thr.Join();
             }
             else
             {
@@ -430,6 +431,7 @@ namespace IxroVio.Forms.CaseControls
                     }));
                 }));
                 thr.Start();
+                thr.Join();
             }
         }
 

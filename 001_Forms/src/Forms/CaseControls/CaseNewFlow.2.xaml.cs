@@ -369,6 +369,7 @@ namespace IxroVio.Forms.CaseControls
                     }));
                 });
                 r.Start();
+                r.Join();
             }
             else
             {
@@ -380,6 +381,7 @@ namespace IxroVio.Forms.CaseControls
                     }));
                 });
                 r.Start();
+                r.Join();
             }
         }
         private async void PartsBtn_Click(object sender, RoutedEventArgs e)

@@ -150,6 +150,7 @@ namespace IxroVio.Forms.CaseControls
                     }));
                 });
                 sss.Start();
+                sss.Join();
             }
             else
             {
@@ -162,6 +163,7 @@ namespace IxroVio.Forms.CaseControls
                     }));
                 });
                 sss.Start();
+                sss.Join();
             }
         }
 

@@ -1062,6 +1062,7 @@ namespace IxroVio.Forms.CaseControls
                     });
                 });
                 thread.Start();
+                thread.Join();
             }
             else
             {
@@ -1073,6 +1074,7 @@ namespace IxroVio.Forms.CaseControls
                     });
                 });
                 thread2.Start();
+                thread2.Join();
             }
         }
 

@@ -120,6 +120,7 @@ namespace IxroVio.Forms.CaseControls
                     }));
                 });
                 tread.Start();
+                tread.Join();
                 return;
             }
             {
@@ -131,6 +132,7 @@ namespace IxroVio.Forms.CaseControls
                     }));
                 });
                 tread.Start();
+                tread.Join();
             }
         }
         private void SrchText_DataContextChanged_1(object sender, DependencyPropertyChangedEventArgs e)

@@ -146,6 +146,7 @@ namespace IxroVio.Forms.CaseControls
                     }));
                 });
                 tread.Start();
+                tread.Join();
                 return;
             }
             {
@@ -157,6 +158,7 @@ namespace IxroVio.Forms.CaseControls
                     }));
                 });
                 tread.Start();
+                tread.Join();
             }
         }
 

@@ -100,6 +100,7 @@ namespace IxroVio.Forms.QBooks
                     }));
                 });
                 x1.Start();
+                x1.Join();
             }
             else
             {
@@ -111,6 +112,7 @@ namespace IxroVio.Forms.QBooks
                     }));
                 });
                 x1.Start();
+                x1.Join();
             }
         }
 

@@ -139,6 +139,7 @@ namespace IxroVio.Forms.Settings
                     }));
                 });
                 t.Start();
+                t.Join();
             }
             else
             {
@@ -150,6 +151,7 @@ namespace IxroVio.Forms.Settings
                     }));
                 });
                 t.Start();
+                t.Join();
             }
         }
 

@@ -173,6 +173,7 @@ namespace IxroVio.Forms.Statistic
                     }));
                 });
                 thr.Start();
+                thr.Join();
             }
             else
             {
@@ -184,6 +185,7 @@ namespace IxroVio.Forms.Statistic
                     }));
                 });
                 thr.Start();
+                thr.Join();
             }
         }
 

@@ -190,6 +190,7 @@ namespace IxroVio.Forms.Statistic
                     Loader.Children.Add(loader);
                 })));
                 th.Start();
+                th.Join();
             }
             else
             {
@@ -198,6 +199,7 @@ namespace IxroVio.Forms.Statistic
                     Loader.Children.Clear();
                 })));
                 th.Start();
+                th.Join();
             }
 
         }

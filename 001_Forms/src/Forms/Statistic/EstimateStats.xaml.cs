@@ -229,6 +229,7 @@ namespace IxroVio.Forms.Statistic
                         }));
                     });
                     laod.Start();
+                    laod.Join();
                     break;
 
                 default:
@@ -240,6 +241,7 @@ namespace IxroVio.Forms.Statistic
                         }));
                     });
                     ls.Start();
+                    ls.Join();
                     break;
             }
         }

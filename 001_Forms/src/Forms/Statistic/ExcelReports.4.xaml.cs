@@ -35,7 +35,7 @@ namespace IxroVio.Forms.Statistic
         {
             if (x == 1)
             {
-                new Thread(() =>
+                Thread thread = new Thread(() =>
                 {
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
@@ -45,17 +45,21 @@ namespace IxroVio.Forms.Statistic
 
                     }));
 
-                }).Start();
+                });
+                thread.Start();
+                thread.Join();
             }
             else
             {
-                new Thread(() =>
+                Thread thread = new Thread(() =>
                 {
                     this.Dispatcher.BeginInvoke(new Action(() =>
                     {
                         Loader.Children.Clear();
                     }));
-                }).Start();
+                });
+                thread.Start();
+                thread.Join();
             }
         }
         private double GetNoteCCCHours(string val)

@@ -206,6 +206,7 @@ namespace IxroVio.Forms.Statistic
                     Loader.Children.Add(loader);
                 })); });
                 myNewThread.Start();
+                myNewThread.Join();
             }
             else
             {
@@ -216,6 +217,7 @@ namespace IxroVio.Forms.Statistic
                         Loader.Children.Clear();
                     }));
                 }); myNewThread2.Start();
+                myNewThread2.Join();
             }
 
         }

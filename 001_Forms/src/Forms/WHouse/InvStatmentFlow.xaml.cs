@@ -57,6 +57,7 @@ namespace IxroVio.Forms.WHouse
                     }));
                 });
                 companyListThread.Start();
+                companyListThread.Join();
             }
             else
             {
@@ -69,6 +70,7 @@ namespace IxroVio.Forms.WHouse
                     }));
                 });
                 companyListThread.Start();
+                companyListThread.Join();
             }
         }
 

@@ -114,6 +114,7 @@ namespace IxroVio.Forms.WHouse
                     }));
                 });
                 companyListThread.Start();
+                companyListThread.Join();
             }
             else
             {
@@ -126,6 +127,7 @@ namespace IxroVio.Forms.WHouse
                     }));
                 });
                 companyListThread.Start();
+                companyListThread.Join();
             }
 
         }

@@ -150,6 +150,7 @@ namespace IxroVio.Forms.WHouse
                     }), null);
                 });
                 t.Start();
+                t.Join();
             }
             else
             {
@@ -160,6 +161,7 @@ namespace IxroVio.Forms.WHouse
                     }), null);
                 });
                 t.Start();
+                t.Join();
             }
 
         }

@@ -551,6 +551,7 @@ namespace IxroVio.Forms.WHouse
                     }));
                 });
                 th.Start();
+                th.Join();
 
             }
             else
@@ -563,6 +564,7 @@ namespace IxroVio.Forms.WHouse
                     }));
                 });
                 th.Start();
+                th.Join();
             }
         }
 

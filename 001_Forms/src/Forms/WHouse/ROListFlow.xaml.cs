@@ -63,6 +63,7 @@ namespace IxroVio.Forms.WHouse
                     }));
                 });
                 thread.Start();
+                thread.Join();
             }
             else
             {
@@ -74,6 +75,7 @@ namespace IxroVio.Forms.WHouse
                     }));
                 });
                 thread.Start();
+                thread.Join();
             }
         }
 

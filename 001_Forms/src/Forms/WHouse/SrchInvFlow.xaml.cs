@@ -24,6 +24,7 @@ namespace IxroVio.Forms.WHouse {
 					}));
 				});
 				newThread.Start();
+				newThread.Join();
 			} else {
 				System.Threading.Thread newThread = new System.Threading.Thread(() => {
 					App.Current.Dispatcher.BeginInvoke((Action)(() => {
@@ -31,6 +32,7 @@ namespace IxroVio.Forms.WHouse {
 					}));
 				});
 				newThread.Start();
+				newThread.Join();
 			}
 		}
 		private async void SearchBtn_Click(object sender, System.Windows.RoutedEventArgs e) {

@@ -128,6 +128,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
                     }));
                 }));
                 t1.Start();
+                t1.Join();
             }
             else
             {
@@ -139,6 +140,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
                     }));
                 }));
                 t1.Start();
+                t1.Join();
             }
         }
 

@@ -228,6 +228,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
                     }));
                 });
                 thread.Start();
+                thread.Join();
             }
             else
             {
@@ -239,6 +240,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
                     }));
                 });
                 thread.Start();
+                thread.Join();
             }
 
         }

@@ -399,6 +399,7 @@ namespace IxroVio.Forms.CaseControls
                     });
                 }));
                 th.Start();
+                th.Join();
             }
             else
             {
@@ -410,6 +411,7 @@ namespace IxroVio.Forms.CaseControls
                     });
                 }));
                 th.Start();
+                th.Join();
             }
         }
                 

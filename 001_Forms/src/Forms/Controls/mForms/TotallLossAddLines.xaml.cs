@@ -134,6 +134,7 @@ namespace IxroVio.Forms.Controls.mForms
 
                 });
                 load.Start();
+                load.Join();
             }
             else
             {
@@ -146,6 +147,7 @@ namespace IxroVio.Forms.Controls.mForms
 
                 });
                 load.Start();
+                load.Join();
             }
 
         }

@@ -70,6 +70,7 @@ namespace IxroVio.Forms.Controls.mForms
 
                 });
                 load.Start();
+                load.Join();
             }
             else
             {
@@ -82,6 +83,7 @@ namespace IxroVio.Forms.Controls.mForms
 
                 });
                 load.Start();
+                load.Join();
             }
 
         }

@@ -32,6 +32,7 @@ namespace IxroVio.Forms.Statistic.miniForms
                     }));
                 });
                 thr.Start();
+                thr.Join();
             }
             else
             {
@@ -43,6 +44,7 @@ namespace IxroVio.Forms.Statistic.miniForms
                     }));
                 });
                 thr.Start();
+                thr.Join();
             }
         }
 

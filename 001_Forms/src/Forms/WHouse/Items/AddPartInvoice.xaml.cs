@@ -2482,6 +2482,7 @@ namespace IxroVio.Forms.WHouse.Items
 
                 });
                 thr.Start();
+                thr.Join();
             }
             else
             {
@@ -2494,6 +2495,7 @@ namespace IxroVio.Forms.WHouse.Items
 
                 });
                 thr.Start();
+                thr.Join();
             }
         }
 

@@ -199,6 +199,7 @@ namespace IxroVio.Forms.WHouse.Items
                     }));
                 }));
                 thr.Start();
+                thr.Join();
             }
             else
             {
@@ -210,6 +211,7 @@ namespace IxroVio.Forms.WHouse.Items
                     }));
                 }));
                 thr.Start();
+                thr.Join();
 
             }
         }

@@ -166,6 +166,7 @@ namespace IxroVio.Forms.WHouse.Items
 
                 });
                 t.Start();
+                t.Join();
             }
             else
             {
@@ -176,6 +177,7 @@ namespace IxroVio.Forms.WHouse.Items
 
                 });
                 t.Start();
+                t.Join();
             }
         }
     }

@@ -216,6 +216,7 @@ namespace IxroVio.Forms.WHouse.Items
                     }));
                 });
                 t.Start();
+                t.Join();
 
                 return;
             }
@@ -228,6 +229,7 @@ namespace IxroVio.Forms.WHouse.Items
                 }));
             });
             ss.Start();
+            ss.Join();
         }
 
         private void Window_Closing(object sender, System.ComponentModel.CancelEventArgs e)

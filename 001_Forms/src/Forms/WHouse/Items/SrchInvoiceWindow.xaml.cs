@@ -121,6 +121,7 @@ namespace IxroVio.Forms.WHouse.Items
                     }));
                 });
                 showThread.Start();
+                showThread.Join();
                 return;
             }
             Thread hideThread = new Thread(() =>
@@ -131,6 +132,7 @@ namespace IxroVio.Forms.WHouse.Items
                 }));
             });
             hideThread.Start();
+            hideThread.Join();
         }
 
         private async void SearchBtn_Click(object sender, RoutedEventArgs e)

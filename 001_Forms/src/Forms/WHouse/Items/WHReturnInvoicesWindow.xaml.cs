@@ -98,6 +98,7 @@ namespace IxroVio.Forms.WHouse.Items
                                 }));
                 }));
                 thread.Start();
+                thread.Join();
             }
             else
             {
@@ -110,6 +111,7 @@ namespace IxroVio.Forms.WHouse.Items
                                 }));
                 }));
                 thread.Start();
+                thread.Join();
             }
         }
         public async void Load()

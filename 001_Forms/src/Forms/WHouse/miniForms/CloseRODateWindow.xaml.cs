@@ -120,6 +120,7 @@ namespace IxroVio.Forms.WHouse.miniForms
                     }));
                 });
                 senderTread.Start();
+                senderTread.Join();
             }
             else
             {
@@ -132,6 +133,7 @@ namespace IxroVio.Forms.WHouse.miniForms
                     }));
                 });
                 senderTread.Start();
+                senderTread.Join();
             }
         }
         private async void Save_Click(object sender, RoutedEventArgs e)

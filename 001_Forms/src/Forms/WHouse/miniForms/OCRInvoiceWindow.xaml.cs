@@ -328,6 +328,7 @@ namespace IxroVio.Forms.WHouse.miniForms {
                     }));
                 });
                 th.Start();
+                th.Join();
 
             }
             else {
@@ -337,6 +338,7 @@ namespace IxroVio.Forms.WHouse.miniForms {
                     }));
                 });
                 th.Start();
+                th.Join();
             }
         }
         double stWidth = 0, stHeigth = 0;

@@ -97,6 +97,7 @@ namespace IxroVio.Forms.Statistic
                     }));
                 });
                 load.Start();
+                load.Join();
             }
             else
             {
@@ -108,6 +109,7 @@ namespace IxroVio.Forms.Statistic
                     }));
                 });
                 load.Start();
+                load.Join();
             }
         }
 

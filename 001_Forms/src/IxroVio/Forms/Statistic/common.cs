@@ -73,6 +73,7 @@ namespace IxroVio.Forms.Statistic
                     }));
                 });
                 thread.Start();
+                thread.Join();
             }
             else
             {
@@ -84,6 +85,7 @@ namespace IxroVio.Forms.Statistic
                     }));
                 });
                 thread.Start();
+                thread.Join();
             }
         }
         public async void Load()

@@ -45,6 +45,7 @@ namespace IxroVio.Forms.WHouse
                     }));
                 });
                 thread.Start();
+                thread.Join();
 
             }
             else
@@ -57,6 +58,7 @@ namespace IxroVio.Forms.WHouse
                     }));
                 });
                 thread.Start();
+                thread.Join();
             }
         }
 

@@ -72,6 +72,7 @@ namespace IxroVio.Forms.WHouse
                         }));
                 });
                 thread.Start();
+                thread.Join();
             }
             else
             {
@@ -84,6 +85,7 @@ namespace IxroVio.Forms.WHouse
                         }));
                 });
                 thread.Start();
+                thread.Join();
             }
         }
         private void Load_Click(object sender, RoutedEventArgs e)

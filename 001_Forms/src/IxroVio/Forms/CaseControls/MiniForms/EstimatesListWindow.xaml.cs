@@ -285,6 +285,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
                 });
 
                 thLoaderOn.Start();
+                thLoaderOn.Join();
             }else
             {
                 Thread thLoaderOn = new Thread(() =>
@@ -296,6 +297,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
                 });
 
                 thLoaderOn.Start();
+                thLoaderOn.Join();
             }
             
         }

@@ -46,6 +46,7 @@ namespace IxroVio.Forms.WHouse.Items
                     }));
                 });
                 thread.Start();
+                thread.Join();
             }
             else
             {
@@ -57,6 +58,7 @@ namespace IxroVio.Forms.WHouse.Items
                     }));
                 });
                 thread.Start();
+                thread.Join();
             }
         }
         private void CloseEvent()

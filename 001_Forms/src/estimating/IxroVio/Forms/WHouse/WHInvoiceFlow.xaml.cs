@@ -226,6 +226,7 @@ namespace IxroVio.Forms.WHouse {
 					}));
 				}));
 				tr.Start();
+				tr.Join();
 			} else {
 				var tr = new System.Threading.Thread(new System.Threading.ThreadStart(() => {
 					Dispatcher.BeginInvoke(new Action(() => {
@@ -233,6 +234,7 @@ namespace IxroVio.Forms.WHouse {
 					}));
 				}));
 				tr.Start();
+				tr.Join();
 			}
 		}
 

@@ -81,6 +81,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
                     }));
                 });
                 trd.Start();
+                trd.Join();
             }
             else
             {
@@ -94,6 +95,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
                     }));
                 });
                 trd.Start();
+                trd.Join();
             }
         }
         private void CloseEvent()
