@@ -238,6 +238,8 @@ namespace IxroVio.Forms.WHouse
 
             List<WFItem> l = await DataReader.GlobalSearch(q);
 
+            DTable.Children.Clear();
+
             foreach (WFItem it in l)
             {
                 it.global_found = true;
