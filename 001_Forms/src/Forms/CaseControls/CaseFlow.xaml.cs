@@ -71,11 +71,7 @@ namespace IxroVio.Forms.CaseControls
             }
             catch
             {
-                this.mImg.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                    Properties.Resources.car.GetHbitmap(),
-                    IntPtr.Zero,
-                    Int32Rect.Empty,
-                    BitmapSizeOptions.FromEmptyOptions());
+                this.mImg.Source = ListControls.ListItem.FromBitmap(Properties.Resources.car);
             }
             foreach (Data.OwnerInfo oi in env.owners)
             {
@@ -116,11 +112,7 @@ namespace IxroVio.Forms.CaseControls
         {
             if (ims.Height < 10)
             {
-                this.mImg.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                    Properties.Resources.car.GetHbitmap(),
-                    IntPtr.Zero,
-                    Int32Rect.Empty,
-                    BitmapSizeOptions.FromEmptyOptions());
+                this.mImg.Source = ListControls.ListItem.FromBitmap(Properties.Resources.car);
             }
             else
                 this.mImg.Source = ims;

@@ -17,12 +17,7 @@ namespace IxroVio.Forms.ListControls
         }
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            HeaderBtn.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                    Properties.Resources.Triangle.GetHbitmap(),
-                    IntPtr.Zero,
-                    Int32Rect.Empty,
-                    BitmapSizeOptions.FromEmptyOptions()
-                    );
+            HeaderBtn.Source = ListItem.FromBitmap(Properties.Resources.Triangle);
         }
         public void HeaderBtn_MouseDown(object sender, MouseButtonEventArgs e)
         {
@@ -30,23 +25,13 @@ namespace IxroVio.Forms.ListControls
             {
                 LbtList.Height = 40;
                 pList.Visibility = Visibility.Hidden;
-                HeaderBtn.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                    Properties.Resources.Triangle_3.GetHbitmap(),
-                    IntPtr.Zero,
-                    Int32Rect.Empty,
-                    BitmapSizeOptions.FromEmptyOptions()
-                    );
+                HeaderBtn.Source = ListItem.FromBitmap(Properties.Resources.Triangle_3);
             }
             else
             {
                 LbtList.Height = Double.NaN;
                 pList.Visibility = Visibility.Visible;
-                HeaderBtn.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
-                    Properties.Resources.Triangle.GetHbitmap(),
-                    IntPtr.Zero,
-                    Int32Rect.Empty,
-                    BitmapSizeOptions.FromEmptyOptions()
-                    );
+                HeaderBtn.Source = ListItem.FromBitmap(Properties.Resources.Triangle);
             }
         }
     }

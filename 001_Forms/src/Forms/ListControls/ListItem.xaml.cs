@@ -127,7 +127,7 @@ namespace IxroVio.Forms.ListControls
         }
         [DllImport("gdi32.dll")]
         private static extern bool DeleteObject(IntPtr hObject);
-        private static BitmapSource FromBitmap(System.Drawing.Bitmap bmp)
+        internal static BitmapSource FromBitmap(System.Drawing.Bitmap bmp)
         {
             IntPtr h = bmp.GetHbitmap();
             try

@@ -67,7 +67,7 @@ namespace IxroVio.Forms.CaseControls {
                 img.Source = GetImg(DefaultData._instance.URI + "/dl/" + it.type + "/" + it.env_id + "/" + it.reference + "/" + it.file.Replace(".jpg", "_m"));
             }
             catch {
-                img.Source = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(IxroVio.Properties.Resources.no_image.GetHbitmap(), IntPtr.Zero, System.Windows.Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                img.Source = ListControls.ListItem.FromBitmap(IxroVio.Properties.Resources.no_image);
             }
             img.Width = 140;
             img.Height = 150;
