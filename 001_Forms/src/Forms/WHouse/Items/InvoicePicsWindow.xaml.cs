@@ -153,7 +153,8 @@ namespace IxroVio.Forms.WHouse.Items
                     elementItem.SetImage();
                 }
             }
-            timer.Start();
+            if (_event != null)
+                timer.Start();
             SetLoader(0);
         }
 
