@@ -53,6 +53,7 @@ namespace IxroVio.Forms
             var r = $" RO {env.env_no.ToString()} ";
             openCar.Content = r;
             _event.RiseAction += RiseAction;
+            Closed += (s, a) => _event.RiseAction -= RiseAction;
             foreach (var z in UserList.Children)
             {
                 if (z is EstChatUser)
@@ -130,6 +131,7 @@ namespace IxroVio.Forms
             var r = $" RO {env.env_no.ToString()} ";
             openCar.Content = r;
             _event.RiseAction += RiseAction;
+            Closed += (s, a) => _event.RiseAction -= RiseAction;
             lb_part.Content = GetTabs(Forms.CaseControls.CaseDetailWindow.lowerLine);
             foreach (var child in UserList.Children)
             {

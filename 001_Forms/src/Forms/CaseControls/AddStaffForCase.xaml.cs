@@ -24,6 +24,7 @@ namespace IxroVio.Forms.CaseControls
             _event = EvenManager.WFEventManager.Instance;
             _col = col;
             _event.RiseAction += RiseEvent;
+            Closed += (s, a) => _event.RiseAction -= RiseEvent;
             _env = env;
             this.DataContext = ViewModels.LanguageVM.INS;
             Generate();

@@ -23,6 +23,7 @@ namespace IxroVio.Forms.CaseControls.MiniForms
 
             _event = WFEventManager.Instance;
             _event.RiseAction += RiseEvent;
+            Closed += (s, a) => _event.RiseAction -= RiseEvent;
 
             #region Загрузка из списка
 
