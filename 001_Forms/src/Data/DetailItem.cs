@@ -247,7 +247,7 @@ namespace IxroVio.Data
                 if (p.param == name)
                 {
                     decimal val;
-                    if (decimal.TryParse(p.value, out val))
+                    if (decimal.TryParse(p.value, System.Globalization.NumberStyles.Number & ~System.Globalization.NumberStyles.AllowThousands, System.Globalization.CultureInfo.CurrentCulture, out val))
                     {
                         value = val;
                     }

@@ -39,7 +39,7 @@ namespace IxroVio.Helpers
         {
             if (j == null) return 0;
             double i;
-            if (double.TryParse(j.Value<string>(), out i)) return i;
+            if (double.TryParse(j.Value<string>(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out i)) return i;
             //ок, если не парсится с точкой то может с запятой
             else
             {

@@ -14,7 +14,7 @@ namespace IxroVio.Data
         public double GetDouble()
         {
             double outVal;
-            if (double.TryParse(this.value, out outVal))
+            if (double.TryParse(this.value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out outVal))
             {
                 if (outVal > 0)
                 {
