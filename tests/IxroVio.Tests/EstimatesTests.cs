@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using IxroVio.Data.EMS;
@@ -56,6 +57,26 @@ namespace IxroVio.Tests
             }
             finally
             {
+                File.Delete(path);
+            }
+        }
+
+        // the file's numbers have a dot for their decimals whatever the culture of the machine that reads them
+        [Fact]
+        public void NumbersAreReadTheSameInACommaDecimalCulture()
+        {
+            string path = WriteDbf(new[] { ("DB_PRICE", 'N', (byte)8), ("DB_HRS", 'F', (byte)6) }, new[] { " " + "120.50".PadLeft(8) + "1.5".PadLeft(6) });
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                var table = DBFReader.ReadDBF(path);
+                Assert.Equal(120.50m, table.Rows[0]["DB_PRICE"]);
+                Assert.Equal(1.5, table.Rows[0]["DB_HRS"]);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
                 File.Delete(path);
             }
         }

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using IxroVio.Data;
 using IxroVio.Data.Reports;
 using IxroVio.Helpers;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace IxroVio.Tests
@@ -88,6 +89,18 @@ namespace IxroVio.Tests
 
             var other = ReportHelper.GetReportLines(new[] { report }.ToList()).SelectMany(d => d.Values).Single(l => l.Description == "Other" && l.Sales > 0);
             Assert.Equal(30, other.Sales);
+        }
+
+        // a part line's markup counts once in the parts' sales, and a paint material invoice without items is passed over
+        [Fact]
+        public void CaseReportCountsAPartMarkupOnceAndPassesOverAnEmptyPaintInvoice()
+        {
+            var report = new CaseReportItem(JObject.Parse("{\"est_system\":\"M\",\"estimate_lines\":[],\"labor_payrolls\":[],\"vendor_invoices\":[]}"));
+            report.estimate_lines.Add(new DetailItem { line_description = "Hood", part_type = "PAN", labor_type = "", act_price = 10, qty = 1, part_dmsk_m = 5, unique_sequence = 1 });
+            report.vendor_invoices.Add(new CaseReportInvoice { is_pm = true });
+
+            var parts = ReportHelper.GetReportLines(new[] { report }.ToList())[0]["Other"];
+            Assert.Equal(15, parts.Sales);
         }
 
         // the case report's "All to Excel": the cases of the last days come back with their vehicle and number

@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading.Tasks;
 using IxroVio.Connection;
 using IxroVio.Data;
@@ -216,6 +219,31 @@ namespace IxroVio.Tests
             }, 2000) as Ring;
             Assert.Equal(3055551234, ring.CallerID1);
             Assert.Equal("171.5", ring.Uniqueid1);
+        }
+
+        // events that the server writes one after another reach the socket in one read at times: each of them is heard
+        [Fact]
+        public async Task EventsThatComeInOneReadAreAllHeard()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            SocketConnect.port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            var socket = new SocketConnect();
+            _ = Task.Run(socket.Start);
+            try
+            {
+                using var peer = await listener.AcceptTcpClientAsync();
+                byte[] twoRings = Encoding.UTF8.GetBytes("{\"action\":\"show_ring\",\"data\":{\"CallerID1\":\"3055550001\",\"Uniqueid1\":\"1.1\"}}"
+                    + "{\"action\":\"show_ring\",\"data\":{\"CallerID1\":\"3055550002\",\"Uniqueid1\":\"1.2\"}}");
+                var second = await WaitEvent(Events.AsterNewCall, d => d is Ring r && r.CallerID1 == 3055550002,
+                    () => peer.GetStream().WriteAsync(twoRings, 0, twoRings.Length), 5000);
+                Assert.NotNull(second);
+            }
+            finally
+            {
+                socket.SocketDestroy();
+                listener.Stop();
+            }
         }
 
         // Asterisk: a new channel from the trunk is an incoming call; one of the office's own is not

@@ -113,6 +113,20 @@ namespace IxroVio.Tests
             Assert.False(late.CheckFilters(registered));
         }
 
+        // the grid's text filters (AddFilterSet): "contains" chooses a case whose field holds the text, "not contains" the others
+        [Fact]
+        public void GridTextFilterChoosesCasesWhoseFieldHoldsTheText()
+        {
+            var toyota = GridClasses.GetFields(new JObject { ["Make"] = "Toyota" });
+            var contains = new ChooseFilter();
+            contains.AndList.Add(new StrFIlter("Make", "toy", GridFilterType.CONTAIN));
+            var notContains = new ChooseFilter();
+            notContains.AndList.Add(new StrFIlter("Make", "toy", GridFilterType.NOT_CONTAIN));
+
+            Assert.True(contains.CheckFilters(toyota));
+            Assert.False(notContains.CheckFilters(toyota));
+        }
+
         // SMapFLow's address search: an address the server cannot place is not parsed (the map keeps its place)
         [Fact]
         public async Task UnknownAddressIsNotPlaced()
