@@ -1,4 +1,4 @@
-// Stand-in handlers for the payroll screen's area (issue 9's payroll, issue 12's PayPal payments in QuickBooks).
+// Stand-in handlers for the payroll screen's area (the payroll, and the PayPal payments in QuickBooks).
 // Each is written from the DataReader method that posts its action (named beside it).
 using System;
 using System.Linq;

@@ -11,7 +11,7 @@ namespace IxroVio.Forms.EMessages
 {
     /// <summary>
     /// The estimate messages screen: pads of chats, tasks and notifications. EstMessageHelper shows a chat
-    /// in it when a chat user is clicked or a task is answered (the screen itself is the messages issue's)
+    /// in it when a chat user is clicked or a task is answered
     /// </summary>
     public partial class MessagesFlow : UserControl
     {
