@@ -135,8 +135,7 @@ namespace IxroVio.Connection
             {
                 Ring r = new Ring();
                 r.param = dr;
-                long callerId1;
-                long.TryParse(dr["CallerIDNum"], out callerId1);
+                long.TryParse(dr["CallerIDNum"], out long callerId1);
                 r.CallerID1 = callerId1;
                 r.CallerID2 = dr.Keys.Contains("AM:Event") ? Convert.ToInt64(dr["CallerID2"] ): 0;
                 r.Event = dr["Event"];

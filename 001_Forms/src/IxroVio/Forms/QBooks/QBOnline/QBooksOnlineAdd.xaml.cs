@@ -1378,9 +1378,9 @@ namespace IxroVio.Forms.QBooks.QBOnline
                 inv.SetDate(Date.SelectedDate.Value);
                 inv.Memo = SessionInfo.Instance.Name;
                 inv.QBOnlineTaxItem = TaxInvList.SelectedItem;
-                inv.Other1 = env != null ? env.Vin : null;
-                inv.Other2 = env != null ? env.claim : null;
-                inv.Other3 = env != null ? env.env_no : null;
+                inv.Other1 = env?.Vin;
+                inv.Other2 = env?.claim;
+                inv.Other3 = env?.env_no;
                 inv.Term = TermList.SelectedItem != null ? TermList.SelectedItem.ToString() : "";
                 foreach (var row in IRows.Children)
                 {
