@@ -168,6 +168,7 @@ namespace IxroVio.Forms.Controls.mForms
                             row.detail.db_reference = await DataReader.SaveCustomDetail(row.detail, false);
                             if (row.detail.db_reference == 0)
                                 throw new Exception("The line " + row.detail.line_description + " was not saved");
+                            row.Chk.IsChecked = false;
                             int user_id = ControlHelper.GetIntTag(row.UserList.SelectedItem);
                             if(user_id != 0 && row.detail.db_reference>0)
                             {
