@@ -259,6 +259,37 @@ namespace IxroVio.Tests
             Assert.Equal("from-trunk", ring.Context);
         }
 
+        // the manager's events share a read at times, and one may end in the next read: each of them is heard
+        [Fact]
+        public async Task AsteriskEventsThatShareOrSplitAReadAreAllHeard()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var aster = new AsterClass();
+            _ = Task.Run(() => aster.APP("127.0.0.1", "asterisk", "asterisk", ((IPEndPoint)listener.LocalEndpoint).Port));
+            try
+            {
+                using var peer = await listener.AcceptTcpClientAsync();
+                var stream = peer.GetStream();
+                Task Write(string s) => stream.WriteAsync(Encoding.ASCII.GetBytes(s), 0, s.Length);
+
+                Assert.NotNull(await WaitEvent(Events.AsterNewCall, d => d is Ring r && r.CallerID1 == 3055550003,
+                    () => Write("Event: Newchannel\r\nCallerIDNum: 101\r\nContext: from-internal\r\n\r\n"
+                        + "Event: Newchannel\r\nCallerIDNum: 3055550003\r\nContext: from-trunk\r\n\r\n"), 5000));
+                Assert.NotNull(await WaitEvent(Events.AsterNewCall, d => d is Ring r && r.CallerID1 == 3055550004, async () =>
+                {
+                    await Write("Event: Newchannel\r\nCallerIDNum: 3055550004\r\nCon");
+                    await Task.Delay(300);
+                    await Write("text: from-trunk\r\n\r\n");
+                }, 5000));
+            }
+            finally
+            {
+                aster.StopSocket();
+                listener.Stop();
+            }
+        }
+
         // the manager connection signs in, and its read loop ends when the connection is stopped (a Receive that
         // throws once the socket is shut used to leave the loop spinning: it hung here now and then)
         [Fact]

@@ -55,6 +55,7 @@ namespace IxroVio.Connection
             }
 
             
+            string rest = "";
             do
             {
                 var Buffer = new byte[400];
@@ -66,29 +67,34 @@ namespace IxroVio.Connection
                 catch (Exception e)
                 { bytesRead = 0; }
 
-                var response = Encoding.ASCII.GetString(Buffer, 0, bytesRead);
-
-                Match AddCall = Regex.Match(response, @"Event: Newchannel", RegexOptions.IgnoreCase);
-                if (AddCall.Success)
+                // a read may hold several events and end inside one: each whole event is parsed, the rest waits for the next read
+                var read = rest + Encoding.ASCII.GetString(Buffer, 0, bytesRead);
+                int end = read.LastIndexOf("\r\n\r\n");
+                rest = read.Substring(end < 0 ? 0 : end + 4);
+                foreach (var response in read.Substring(0, end < 0 ? 0 : end + 4).Split(new[] { "\r\n\r\n" }, StringSplitOptions.RemoveEmptyEntries))
                 {
-                    string[] lines = response.Split("\n".ToCharArray());
-                    ParseLines(lines);
-                }
+                    Match AddCall = Regex.Match(response, @"Event: Newchannel", RegexOptions.IgnoreCase);
+                    if (AddCall.Success)
+                    {
+                        string[] lines = response.Split("\n".ToCharArray());
+                        ParseLines(lines);
+                    }
 
-                Match bridges = Regex.Match(response, @"Event: Bridge", RegexOptions.IgnoreCase);
-                Match unlink = Regex.Match(response, @"Event: Unlink", RegexOptions.IgnoreCase);
-                if (bridges.Success || unlink.Success)
-                {
-                    string[] lines = response.Split("\n".ToCharArray());
-                    ParseLines(lines);
-                }
+                    Match bridges = Regex.Match(response, @"Event: Bridge", RegexOptions.IgnoreCase);
+                    Match unlink = Regex.Match(response, @"Event: Unlink", RegexOptions.IgnoreCase);
+                    if (bridges.Success || unlink.Success)
+                    {
+                        string[] lines = response.Split("\n".ToCharArray());
+                        ParseLines(lines);
+                    }
 
-                Match newchAM = Regex.Match(response, @"AM:Event: Newchannel", RegexOptions.IgnoreCase);
-                Match unlinkAM = Regex.Match(response, @"Event: Unlink", RegexOptions.IgnoreCase);
-                if (newchAM.Success || unlinkAM.Success)
-                {
-                    string[] lines = response.Split("\n".ToCharArray());
-                    ParseLines(lines);
+                    Match newchAM = Regex.Match(response, @"AM:Event: Newchannel", RegexOptions.IgnoreCase);
+                    Match unlinkAM = Regex.Match(response, @"Event: Unlink", RegexOptions.IgnoreCase);
+                    if (newchAM.Success || unlinkAM.Success)
+                    {
+                        string[] lines = response.Split("\n".ToCharArray());
+                        ParseLines(lines);
+                    }
                 }
 
             }
