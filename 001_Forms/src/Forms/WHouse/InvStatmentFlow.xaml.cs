@@ -33,7 +33,7 @@ namespace IxroVio.Forms.WHouse
             if (!SessionInfo.Instance.roles.Contains(2)) return;
             SetLoader(1);
             DTable.Children.Clear();
-            var dt = await DataReader.GetWHStaitment(0, sdate.SelectedDate.Value.GetUnixTime(), edate.SelectedDate.Value.GetUnixTime());
+            var dt = await DataReader.GetWHStaitment(0, (sdate.SelectedDate ?? DateTime.Today.AddDays(-DateTime.Today.Day)).GetUnixTime(), (edate.SelectedDate ?? DateTime.Today).GetUnixTime());
 
             foreach (var s in dt)
             {

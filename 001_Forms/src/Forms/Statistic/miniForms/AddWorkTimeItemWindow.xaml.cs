@@ -155,7 +155,7 @@ namespace IxroVio.Forms.Statistic.miniForms
         private async void Button_Click_1(object sender, RoutedEventArgs e)
         {
             Hide();
-            item.date = DateTime.SelectedDate.Value;
+            item.date = DateTime.SelectedDate.HasValue ? DateTime.SelectedDate.Value : item.date;
             item.date = item.date.AddHours(0 - item.date.Hour);
             item.date = item.date.AddMinutes(0 - item.date.Minute);
             item.date = item.date.AddHours(double.TryParse(Hours.Text, out double h) ? h : 9);
