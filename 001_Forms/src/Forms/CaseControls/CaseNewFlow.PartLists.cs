@@ -240,6 +240,8 @@ namespace IxroVio.Forms.CaseControls
             Dispatcher.Invoke(() =>
             {
                 PartList.Children.Clear();
+                // the not-in-estimate rows that this method lays in the estimate panel are laid anew below
+                foreach (CaseFlowPartRow r in PartEstList.Children.OfType<CaseFlowPartRow>().Where(x => x.RowType == CasePartRowType.Unknown).ToList()) PartEstList.Children.Remove(r);
             });
 
 
