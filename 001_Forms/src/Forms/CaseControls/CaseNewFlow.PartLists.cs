@@ -241,7 +241,10 @@ namespace IxroVio.Forms.CaseControls
             {
                 PartList.Children.Clear();
                 // the not-in-estimate rows that this method lays in the estimate panel are laid anew below
-                foreach (CaseFlowPartRow r in PartEstList.Children.OfType<CaseFlowPartRow>().Where(x => x.RowType == CasePartRowType.Unknown).ToList()) PartEstList.Children.Remove(r);
+                foreach (CaseFlowPartRow r in PartEstList.Children.OfType<CaseFlowPartRow>().Where(x => x.RowType == CasePartRowType.Unknown).ToList())
+                {
+                    PartEstList.Children.Remove(r);
+                }
             });
 
 
